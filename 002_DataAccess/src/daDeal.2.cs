@@ -5,7 +5,6 @@ namespace DataAccess
     public partial class daDeal
     {
         // co-signor info
-        string _coSignorLastName;
         /// <summary>
         /// The class is partial, so other files may add members to daDeal. In this file every
         /// property is plain storage: no setter validates, trims, converts or raises a change
@@ -19,49 +18,42 @@ namespace DataAccess
             set { _coSignorLastName = value; }
         }
 
-        string _coSignorFirstName;
         public string CoSignorFirstName
         {
             get { return _coSignorFirstName; }
             set { _coSignorFirstName = value; }
         }
 
-        string _coSignorMiddleName;
         public string CoSignorMiddleName
         {
             get { return _coSignorMiddleName; }
             set { _coSignorMiddleName = value; }
         }
 
-        string _coSignorGender;
         public string CoSignorGender
         {
             get { return _coSignorGender; }
             set { _coSignorGender = value; }
         }
 
-        string _coSignorStreet;
         public string CoSignorStreet
         {
             get { return _coSignorStreet; }
             set { _coSignorStreet = value; }
         }
 
-        string _coSignorCity;
         public string CoSignorCity
         {
             get { return _coSignorCity; }
             set { _coSignorCity = value; }
         }
 
-        string _coSignorState;
         public string CoSignorState
         {
             get { return _coSignorState; }
             set { _coSignorState = value; }
         }
 
-        string _coSignorZip;
         public string CoSignorZip
         {
             get { return _coSignorZip; }
@@ -71,7 +63,6 @@ namespace DataAccess
 
 
         // deal info
-        int _dealID;
         /// <summary>
         /// DealID starts at 0 like every int here. Readers cannot tell an unset ID from one that
         /// was stored as 0.
@@ -82,14 +73,12 @@ namespace DataAccess
             set { _dealID = value; }
         }
 
-        int _autoInsuranceAgentID;
         public int AutoInsuranceAgentID
         {
             get { return _autoInsuranceAgentID; }
             set { _autoInsuranceAgentID = value; }
         }
 
-        int _autoInsuranceCompanyID;
         public int AutoInsuranceCompanyID
         {
             get { return _autoInsuranceCompanyID; }
@@ -101,49 +90,42 @@ namespace DataAccess
         /// Trade2StockNumber. Changing one does not clear or update the other, so both must be set
         /// together.
         /// </summary>
-        int _trade1VehicleID;
         public int Trade1VehicleID
         {
             get { return _trade1VehicleID; }
             set { _trade1VehicleID = value; }
         }
 
-        string _trade1StockNumber;
         public string Trade1StockNumber
         {
             get { return _trade1StockNumber; }
             set { _trade1StockNumber = value; }
         }
 
-        int _trade2VehicleID;
         public int Trade2VehicleID
         {
             get { return _trade2VehicleID; }
             set { _trade2VehicleID = value; }
         }
 
-        string _trade2StockNumber;
         public string Trade2StockNumber
         {
             get { return _trade2StockNumber; }
             set { _trade2StockNumber = value; }
         }
 
-        int _salesmanID;
         public int SalesmanID
         {
             get { return _salesmanID; }
             set { _salesmanID = value; }
         }
 
-        string _salesmanFirstName;
         public string SalesmanFirstName
         {
             get { return _salesmanFirstName; }
             set { _salesmanFirstName = value; }
         }
 
-        string _salesmanLastName;
         public string SalesmanLastName
         {
             get { return _salesmanLastName; }
@@ -155,7 +137,6 @@ namespace DataAccess
         /// SalesmanLastName here. Setting either part leaves this value unchanged until a caller
         /// rewrites it.
         /// </summary>
-        string _salesmanFirstNameMiddleInitialLastName;
         public string SalesmanFirstNameMiddleInitialLastName
         {
             get { return _salesmanFirstNameMiddleInitialLastName; }
@@ -166,7 +147,6 @@ namespace DataAccess
         /// FinanceType is a byte, so it holds only 0 to 255. An unchecked cast such as (byte)300
         /// wraps to 44 without an error.
         /// </summary>
-        byte _financeType;
         public byte FinanceType
         {
             get { return _financeType; }
@@ -177,21 +157,18 @@ namespace DataAccess
         /// DateTime is a value type, so an unset date reads as DateTime.MinValue, not null. Readers
         /// that show or compare dates must treat MinValue as "no date".
         /// </summary>
-        DateTime _houseLoanPayoffDate;
         public DateTime HouseLoanPayoffDate
         {
             get { return _houseLoanPayoffDate; }
             set { _houseLoanPayoffDate = value; }
         }
 
-        string _salesType;
         public string SalesType
         {
             get { return _salesType; }
             set { _salesType = value; }
         }
 
-        string _salesSource;
         public string SalesSource
         {
             get { return _salesSource; }
@@ -203,14 +180,12 @@ namespace DataAccess
         /// decimal. Combining them needs an explicit conversion, and double cannot hold amounts
         /// such as 0.10 exactly.
         /// </summary>
-        double _salesCommission;
         public double SalesCommission
         {
             get { return _salesCommission; }
             set { _salesCommission = value; }
         }
 
-        double _houseLoanPickupAmount;
         public double HouseLoanPickupAmount
         {
             get { return _houseLoanPickupAmount; }
@@ -220,28 +195,24 @@ namespace DataAccess
         /// <summary>
         /// This count is a byte, capped at 255. An unchecked cast such as (byte)260 wraps to 4.
         /// </summary>
-        byte _numberOfHouseLoanPickupPayments;
         public byte NumberOfHouseLoanPickupPayments
         {
             get { return _numberOfHouseLoanPickupPayments; }
             set { _numberOfHouseLoanPickupPayments = value; }
         }
 
-        string _lifeDisabilityFactorsSet;
         public string LifeDisabilityFactorsSet
         {
             get { return _lifeDisabilityFactorsSet; }
             set { _lifeDisabilityFactorsSet = value; }
         }
 
-        string _disabilityInsuranceType;
         public string DisabilityInsuranceType
         {
             get { return _disabilityInsuranceType; }
             set { _disabilityInsuranceType = value; }
         }
 
-        string _lifeInsuranceType;
         public string LifeInsuranceType
         {
             get { return _lifeInsuranceType; }
@@ -252,28 +223,24 @@ namespace DataAccess
         /// Insurance terms are double, not integer counts. Fractional values are accepted as they
         /// are.
         /// </summary>
-        double _disabilityInsuranceTerm;
         public double DisabilityInsuranceTerm
         {
             get { return _disabilityInsuranceTerm; }
             set { _disabilityInsuranceTerm = value; }
         }
 
-        double _lifeInsuranceTerm;
         public double LifeInsuranceTerm
         {
             get { return _lifeInsuranceTerm; }
             set { _lifeInsuranceTerm = value; }
         }
 
-        DateTime _loanDate;
         public DateTime LoanDate
         {
             get { return _loanDate; }
             set { _loanDate = value; }
         }
 
-        double _loanTerm;
         public double LoanTerm
         {
             get { return _loanTerm; }
@@ -285,14 +252,12 @@ namespace DataAccess
         /// instance until a caller sets it, and dividing a double by 0 gives Infinity or NaN rather
         /// than an exception.
         /// </summary>
-        double _yearLengthInDays;
         public double YearLengthInDays
         {
             get { return _yearLengthInDays; }
             set { _yearLengthInDays = value; }
         }
 
-        string _bankCompoundingPeriod;
         public string BankCompoundingPeriod
         {
             get { return _bankCompoundingPeriod; }
@@ -303,35 +268,30 @@ namespace DataAccess
         /// DaysToFirstPayment is a short, so it holds -32768 to 32767. Negative values are not
         /// rejected here.
         /// </summary>
-        short _daysToFirstPayment;
         public short DaysToFirstPayment
         {
             get { return _daysToFirstPayment; }
             set { _daysToFirstPayment = value; }
         }
 
-        double _nominalRate;
         public double NominalRate
         {
             get { return _nominalRate; }
             set { _nominalRate = value; }
         }
 
-        double _retentionRate;
         public double RetentionRate
         {
             get { return _retentionRate; }
             set { _retentionRate = value; }
         }
 
-        double _prepaidFinanceCharge;
         public double PrepaidFinanceCharge
         {
             get { return _prepaidFinanceCharge; }
             set { _prepaidFinanceCharge = value; }
         }
 
-        string _lifeDisabilityCoverage;
         public string LifeDisabilityCoverage
         {
             get { return _lifeDisabilityCoverage; }
@@ -342,42 +302,36 @@ namespace DataAccess
         /// The six coverage flags below are independent bools. Nothing here keeps single, joint and
         /// single-or-joint from all being true, or all false, at once.
         /// </summary>
-        bool _singleLifeCoverage;
         public bool SingleLifeCoverage
         {
             get { return _singleLifeCoverage; }
             set { _singleLifeCoverage = value; }
         }
 
-        bool _jointLifeCoverage;
         public bool JointLifeCoverage
         {
             get { return _jointLifeCoverage; }
             set { _jointLifeCoverage = value; }
         }
 
-        bool _singleOrJointLifeCoverage;
         public bool SingleOrJointLifeCoverage
         {
             get { return _singleOrJointLifeCoverage; }
             set { _singleOrJointLifeCoverage = value; }
         }
 
-        bool _singleDisabilityCoverage;
         public bool SingleDisabilityCoverage
         {
             get { return _singleDisabilityCoverage; }
             set { _singleDisabilityCoverage = value; }
         }
 
-        bool _jointDisabilityCoverage;
         public bool JointDisabilityCoverage
         {
             get { return _jointDisabilityCoverage; }
             set { _jointDisabilityCoverage = value; }
         }
 
-        bool _singleOrJointDisabilityCoverage;
         public bool SingleOrJointDisabilityCoverage
         {
             get { return _singleOrJointDisabilityCoverage; }
@@ -388,7 +342,6 @@ namespace DataAccess
         /// Tax percentages are stored as given. The class does not fix whether 6 or 0.06 means six
         /// percent, so writers and readers must agree on the scale.
         /// </summary>
-        double _localTaxPercentage;
         public double LocalTaxPercentage
         {
             get { return _localTaxPercentage; }
@@ -399,35 +352,30 @@ namespace DataAccess
         /// EffectiveRate, FinanceCharge, AmountFinanced, TotalOfPayments and Payment are stored,
         /// not computed. Changing NominalRate, LoanTerm or PaymentsPerYear does not refresh them.
         /// </summary>
-        double _effectiveRate;
         public double EffectiveRate
         {
             get { return _effectiveRate; }
             set { _effectiveRate = value; }
         }
 
-        double _financeCharge;
         public double FinanceCharge
         {
             get { return _financeCharge; }
             set { _financeCharge = value; }
         }
 
-        double _amountFinanced;
         public double AmountFinanced
         {
             get { return _amountFinanced; }
             set { _amountFinanced = value; }
         }
 
-        double _totalOfPayments;
         public double TotalOfPayments
         {
             get { return _totalOfPayments; }
             set { _totalOfPayments = value; }
         }
 
-        double _tradeAllowance;
         public double TradeAllowance
         {
             get { return _tradeAllowance; }
@@ -437,21 +385,18 @@ namespace DataAccess
         /// <summary>
         /// TotalACV is not summed from the trade-ins here. It holds whatever was last assigned.
         /// </summary>
-        double _totalACV;
         public double TotalACV
         {
             get { return _totalACV; }
             set { _totalACV = value; }
         }
 
-        double _vsi;
         public double Vsi
         {
             get { return _vsi; }
             set { _vsi = value; }
         }
 
-        double _payment;
         public double Payment
         {
             get { return _payment; }
@@ -462,56 +407,48 @@ namespace DataAccess
         /// PaymentsPerYear is a double. Any caller that divides by it gets Infinity or NaN when it
         /// is left at 0.
         /// </summary>
-        double _paymentsPerYear;
         public double PaymentsPerYear
         {
             get { return _paymentsPerYear; }
             set { _paymentsPerYear = value; }
         }
 
-        string _autoInsurancePolicyNumber;
         public string AutoInsurancePolicyNumber
         {
             get { return _autoInsurancePolicyNumber; }
             set { _autoInsurancePolicyNumber = value; }
         }
 
-        DateTime _autoInsuranceEffectiveDate;
         public DateTime AutoInsuranceEffectiveDate
         {
             get { return _autoInsuranceEffectiveDate; }
             set { _autoInsuranceEffectiveDate = value; }
         }
 
-        DateTime _autoInsuranceExpirationDate;
         public DateTime AutoInsuranceExpirationDate
         {
             get { return _autoInsuranceExpirationDate; }
             set { _autoInsuranceExpirationDate = value; }
         }
 
-        double _autoInsuranceCollisionDeductible;
         public double AutoInsuranceCollisionDeductible
         {
             get { return _autoInsuranceCollisionDeductible; }
             set { _autoInsuranceCollisionDeductible = value; }
         }
 
-        double _autoInsuranceComprehensiveDeductible;
         public double AutoInsuranceComprehensiveDeductible
         {
             get { return _autoInsuranceComprehensiveDeductible; }
             set { _autoInsuranceComprehensiveDeductible = value; }
         }
 
-        int _extendedWarrantyCompanyID;
         public int ExtendedWarrantyCompanyID
         {
             get { return _extendedWarrantyCompanyID; }
             set { _extendedWarrantyCompanyID = value; }
         }
 
-        string _extendedWarrantyCompanyName;
         public string ExtendedWarrantyCompanyName
         {
             get { return _extendedWarrantyCompanyName; }
@@ -521,84 +458,72 @@ namespace DataAccess
         /// <summary>
         /// Warranty months is a short, so it holds up to 32767. Warranty miles is an int.
         /// </summary>
-        short _extendedWarrantyMonths;
         public short ExtendedWarrantyMonths
         {
             get { return _extendedWarrantyMonths; }
             set { _extendedWarrantyMonths = value; }
         }
 
-        int _extendedWarrantyMiles;
         public int ExtendedWarrantyMiles
         {
             get { return _extendedWarrantyMiles; }
             set { _extendedWarrantyMiles = value; }
         }
 
-        int _gapInsuranceCompanyID;
         public int GapInsuranceCompanyID
         {
             get { return _gapInsuranceCompanyID; }
             set { _gapInsuranceCompanyID = value; }
         }
 
-        string _gapInsuranceCompanyName;
         public string GapInsuranceCompanyName
         {
             get { return _gapInsuranceCompanyName; }
             set { _gapInsuranceCompanyName = value; }
         }
 
-        int _lifeDisabilityCompanyID;
         public int LifeDisabilityCompanyID
         {
             get { return _lifeDisabilityCompanyID; }
             set { _lifeDisabilityCompanyID = value; }
         }
 
-        string _lifeDisabilityCompanyName;
         public string LifeDisabilityCompanyName
         {
             get { return _lifeDisabilityCompanyName; }
             set { _lifeDisabilityCompanyName = value; }
         }
 
-        int _otherInsuranceCompanyID;
         public int OtherInsuranceCompanyID
         {
             get { return _otherInsuranceCompanyID; }
             set { _otherInsuranceCompanyID = value; }
         }
 
-        string _otherInsuranceCompanyName;
         public string OtherInsuranceCompanyName
         {
             get { return _otherInsuranceCompanyName; }
             set { _otherInsuranceCompanyName = value; }
         }
 
-        int _salesTaxFormulaID;
         public int SalesTaxFormulaID
         {
             get { return _salesTaxFormulaID; }
             set { _salesTaxFormulaID = value; }
         }
 
-        string _salesTaxJurisdiction;
         public string SalesTaxJurisdiction
         {
             get { return _salesTaxJurisdiction; }
             set { _salesTaxJurisdiction = value; }
         }
 
-        string _salesTaxFormulaDescription;
         public string SalesTaxFormulaDescription
         {
             get { return _salesTaxFormulaDescription; }
             set { _salesTaxFormulaDescription = value; }
         }
 
-        double _stateTaxPercentage;
         public double StateTaxPercentage
         {
             get { return _stateTaxPercentage; }
@@ -609,42 +534,36 @@ namespace DataAccess
         /// PlateType is a byte, capped at 255. NewPlate is an int, not a bool, so values other than
         /// 0 and 1 are stored unchanged.
         /// </summary>
-        byte _plateType;
         public byte PlateType
         {
             get { return _plateType; }
             set { _plateType = value; }
         }
 
-        int _newPlate;
         public int NewPlate
         {
             get { return _newPlate; }
             set { _newPlate = value; }
         }
 
-        string _plateNumber;
         public string PlateNumber
         {
             get { return _plateNumber; }
             set { _plateNumber = value; }
         }
 
-        DateTime _plateExpirationDate;
         public DateTime PlateExpirationDate
         {
             get { return _plateExpirationDate; }
             set { _plateExpirationDate = value; }
         }
 
-        int _feeSetID;
         public int FeeSetID
         {
             get { return _feeSetID; }
             set { _feeSetID = value; }
         }
 
-        string _notes;
         public string Notes
         {
             get { return _notes; }
@@ -655,140 +574,120 @@ namespace DataAccess
         /// The ten state fees and ten dealer fees are separate slots. No total is kept in this
         /// class, so a reader that sums fees must read each slot.
         /// </summary>
-        double _stateFee1;
         public double StateFee1
         {
             get { return _stateFee1; }
             set { _stateFee1 = value; }
         }
 
-        double _stateFee2;
         public double StateFee2
         {
             get { return _stateFee2; }
             set { _stateFee2 = value; }
         }
 
-        double _stateFee3;
         public double StateFee3
         {
             get { return _stateFee3; }
             set { _stateFee3 = value; }
         }
 
-        double _stateFee4;
         public double StateFee4
         {
             get { return _stateFee4; }
             set { _stateFee4 = value; }
         }
 
-        double _stateFee5;
         public double StateFee5
         {
             get { return _stateFee5; }
             set { _stateFee5 = value; }
         }
 
-        double _stateFee6;
         public double StateFee6
         {
             get { return _stateFee6; }
             set { _stateFee6 = value; }
         }
 
-        double _stateFee7;
         public double StateFee7
         {
             get { return _stateFee7; }
             set { _stateFee7 = value; }
         }
 
-        double _stateFee8;
         public double StateFee8
         {
             get { return _stateFee8; }
             set { _stateFee8 = value; }
         }
 
-        double _stateFee9;
         public double StateFee9
         {
             get { return _stateFee9; }
             set { _stateFee9 = value; }
         }
 
-        double _stateFee10;
         public double StateFee10
         {
             get { return _stateFee10; }
             set { _stateFee10 = value; }
         }
 
-        double _dealerFee1;
         public double DealerFee1
         {
             get { return _dealerFee1; }
             set { _dealerFee1 = value; }
         }
 
-        double _dealerFee2;
         public double DealerFee2
         {
             get { return _dealerFee2; }
             set { _dealerFee2 = value; }
         }
 
-        double _dealerFee3;
         public double DealerFee3
         {
             get { return _dealerFee3; }
             set { _dealerFee3 = value; }
         }
 
-        double _dealerFee4;
         public double DealerFee4
         {
             get { return _dealerFee4; }
             set { _dealerFee4 = value; }
         }
 
-        double _dealerFee5;
         public double DealerFee5
         {
             get { return _dealerFee5; }
             set { _dealerFee5 = value; }
         }
 
-        double _dealerFee6;
         public double DealerFee6
         {
             get { return _dealerFee6; }
             set { _dealerFee6 = value; }
         }
 
-        double _dealerFee7;
         public double DealerFee7
         {
             get { return _dealerFee7; }
             set { _dealerFee7 = value; }
         }
 
-        double _dealerFee8;
         public double DealerFee8
         {
             get { return _dealerFee8; }
             set { _dealerFee8 = value; }
         }
 
-        double _dealerFee9;
         public double DealerFee9
         {
             get { return _dealerFee9; }
             set { _dealerFee9 = value; }
         }
 
-        double _dealerFee10;
         public double DealerFee10
         {
             get { return _dealerFee10; }
@@ -799,70 +698,60 @@ namespace DataAccess
         /// The numbered down-payment, sale-price and equity slots are parallel values. Nothing here
         /// links one slot to another or keeps them consistent.
         /// </summary>
-        double _totalLoanDown1;
         public double TotalLoanDown1
         {
             get { return _totalLoanDown1; }
             set { _totalLoanDown1 = value; }
         }
 
-        double _totalLoanDown2;
         public double TotalLoanDown2
         {
             get { return _totalLoanDown2; }
             set { _totalLoanDown2 = value; }
         }
 
-        double _totalLoanDown3;
         public double TotalLoanDown3
         {
             get { return _totalLoanDown3; }
             set { _totalLoanDown3 = value; }
         }
 
-        double _totalLoanDown4;
         public double TotalLoanDown4
         {
             get { return _totalLoanDown4; }
             set { _totalLoanDown4 = value; }
         }
 
-        double _totalSalePrice1;
         public double TotalSalePrice1
         {
             get { return _totalSalePrice1; }
             set { _totalSalePrice1 = value; }
         }
 
-        double _totalSalePrice2;
         public double TotalSalePrice2
         {
             get { return _totalSalePrice2; }
             set { _totalSalePrice2 = value; }
         }
 
-        double _totalSalePrice3;
         public double TotalSalePrice3
         {
             get { return _totalSalePrice3; }
             set { _totalSalePrice3 = value; }
         }
 
-        double _totalSalePrice4;
         public double TotalSalePrice4
         {
             get { return _totalSalePrice4; }
             set { _totalSalePrice4 = value; }
         }
 
-        double _tradeEquity1;
         public double TradeEquity1
         {
             get { return _tradeEquity1; }
             set { _tradeEquity1 = value; }
         }
 
-        double _tradeEquity2;
         public double TradeEquity2
         {
             get { return _tradeEquity2; }
@@ -873,49 +762,42 @@ namespace DataAccess
         /// NegativeTradeEquity is stored on its own. It is not derived from TradeEquity1 or
         /// TradeEquity2, and its sign is not enforced.
         /// </summary>
-        double _negativeTradeEquity;
         public double NegativeTradeEquity
         {
             get { return _negativeTradeEquity; }
             set { _negativeTradeEquity = value; }
         }
 
-        double _totalDown1;
         public double TotalDown1
         {
             get { return _totalDown1; }
             set { _totalDown1 = value; }
         }
 
-        double _totalDown2;
         public double TotalDown2
         {
             get { return _totalDown2; }
             set { _totalDown2 = value; }
         }
 
-        double _totalDown3;
         public double TotalDown3
         {
             get { return _totalDown3; }
             set { _totalDown3 = value; }
         }
 
-        double _totalDown4;
         public double TotalDown4
         {
             get { return _totalDown4; }
             set { _totalDown4 = value; }
         }
 
-        double _totalDown5;
         public double TotalDown5
         {
             get { return _totalDown5; }
             set { _totalDown5 = value; }
         }
 
-        DateTime _dueDateOfFirstPayment;
         public DateTime DueDateOfFirstPayment
         {
             get { return _dueDateOfFirstPayment; }
@@ -926,14 +808,12 @@ namespace DataAccess
         /// These termination dates are strings, unlike the DateTime due dates around them. They can
         /// be null or any text and are never parsed here.
         /// </summary>
-        string _lifeCoverageTerminationDate;
         public string LifeCoverageTerminationDate
         {
             get { return _lifeCoverageTerminationDate; }
             set { _lifeCoverageTerminationDate = value; }
         }
 
-        string _disabilityCoverageTerminationDate;
         /// <summary>
         /// The property name is spelled DisbilityCoverageTerminationDate while its field is
         /// _disabilityCoverageTerminationDate. Callers must use the property name exactly as
@@ -945,21 +825,18 @@ namespace DataAccess
             set { _disabilityCoverageTerminationDate = value; }
         }
 
-        double _initialAmountOfLifeInsuranceCoverage;
         public double InitialAmountOfLifeInsuranceCoverage
         {
             get { return _initialAmountOfLifeInsuranceCoverage; }
             set { _initialAmountOfLifeInsuranceCoverage = value; }
         }
 
-        double _totalAmountOfDisabilityInsuranceCoverage;
         public double TotalAmountOfDisabilityInsuranceCoverage
         {
             get { return _totalAmountOfDisabilityInsuranceCoverage; }
             set { _totalAmountOfDisabilityInsuranceCoverage = value; }
         }
 
-        DateTime _dueDateOfLastPayment;
         public DateTime DueDateOfLastPayment
         {
             get { return _dueDateOfLastPayment; }
@@ -969,70 +846,60 @@ namespace DataAccess
         /// <summary>
         /// The warranty expiration date is a string, while the expiration mileage below is an int.
         /// </summary>
-        string _extendedWarrantyExpirationDate;
         public string ExtendedWarrantyExpirationDate
         {
             get { return _extendedWarrantyExpirationDate; }
             set { _extendedWarrantyExpirationDate = value; }
         }
 
-        int _extendedWarrantyExpirationMileage;
         public int ExtendedWarrantyExpirationMileage
         {
             get { return _extendedWarrantyExpirationMileage; }
             set { _extendedWarrantyExpirationMileage = value; }
         }
 
-        string _dealerName;
         public string DealerName
         {
             get { return _dealerName; }
             set { _dealerName = value; }
         }
 
-        string _dealerDin;
         public string DealerDin
         {
             get { return _dealerDin; }
             set { _dealerDin = value; }
         }
 
-        string _dealerStreet;
         public string DealerStreet
         {
             get { return _dealerStreet; }
             set { _dealerStreet = value; }
         }
 
-        string _dealerAddress2;
         public string DealerAddress2
         {
             get { return _dealerAddress2; }
             set { _dealerAddress2 = value; }
         }
 
-        string _dealerAddress3;
         public string DealerAddress3
         {
             get { return _dealerAddress3; }
             set { _dealerAddress3 = value; }
         }
 
-        string _dealerCity;
         public string DealerCity
         {
             get { return _dealerCity; }
             set { _dealerCity = value; }
         }
 
-        string _dealerState;
         public string DealerState
         {
             get { return _dealerState; }
             set { _dealerState = value; }
         }
 
-        string _dealerZip;
         public string DealerZip
         {
             get { return _dealerZip; }
@@ -1044,28 +911,24 @@ namespace DataAccess
         /// DealerStreet, DealerCity, DealerState or DealerZip does not rebuild them, so all related
         /// fields must be set together.
         /// </summary>
-        string _dealerCityStateZip;
         public string DealerCityStateZip
         {
             get { return _dealerCityStateZip; }
             set { _dealerCityStateZip = value; }
         }
 
-        string _dealerStreetCityStateZip;
         public string DealerStreetCityStateZip
         {
             get { return _dealerStreetCityStateZip; }
             set { _dealerStreetCityStateZip = value; }
         }
 
-        string _dealerPhone;
         public string DealerPhone
         {
             get { return _dealerPhone; }
             set { _dealerPhone = value; }
         }
 
-        string _dealerFax;
         public string DealerFax
         {
             get { return _dealerFax; }
@@ -1076,14 +939,12 @@ namespace DataAccess
         /// Sales and profit figures are decimal, unlike the double loan figures. Mixing the two in
         /// one expression needs an explicit cast.
         /// </summary>
-        decimal _vehicleSales;
         public decimal VehicleSales
         {
             get { return _vehicleSales; }
             set { _vehicleSales = value; }
         }
 
-        decimal _vehicleProfit;
         public decimal VehicleProfit
         {
             get { return _vehicleProfit; }
@@ -1095,35 +956,30 @@ namespace DataAccess
         /// TotalProfit is not summed from the other profit fields here. It keeps its last assigned
         /// value.
         /// </summary>
-        decimal _totalProfit;
         public decimal TotalProfit
         {
             get { return _totalProfit; }
             set { _totalProfit = value; }
         }
 
-        decimal _extendedWarrantyProfit;
         public decimal ExtendedWarrantyProfit
         {
             get { return _extendedWarrantyProfit; }
             set { _extendedWarrantyProfit = value; }
         }
 
-        decimal _lifeDisabilityProfit;
         public decimal LifeDisabilityProfit
         {
             get { return _lifeDisabilityProfit; }
             set { _lifeDisabilityProfit = value; }
         }
 
-        decimal _gapInsuranceProfit;
         public decimal GapInsuranceProfit
         {
             get { return _gapInsuranceProfit; }
             set { _gapInsuranceProfit = value; }
         }
 
-        decimal _otherInsuranceProfit;
         public decimal OtherInsuranceProfit
         {
             get { return _otherInsuranceProfit; }
@@ -1134,21 +990,18 @@ namespace DataAccess
         /// FIProfit is independent of ExtendedWarrantyProfit, LifeDisabilityProfit,
         /// GapInsuranceProfit and OtherInsuranceProfit. Nothing here adds them together.
         /// </summary>
-        decimal _fIProfit;
         public decimal FIProfit
         {
             get { return _fIProfit; }
             set { _fIProfit = value; }
         }
 
-        decimal _notaryProfit;
         public decimal NotaryProfit
         {
             get { return _notaryProfit; }
             set { _notaryProfit = value; }
         }
 
-        DateTime _inDate;
         public DateTime InDate
         {
             get { return _inDate; }
@@ -1158,7 +1011,6 @@ namespace DataAccess
         /// <summary>
         /// DeliveredStatus is an int whose values are not limited here.
         /// </summary>
-        int _deliveredStatus;
         public int DeliveredStatus
         {
             get { return _deliveredStatus; }
@@ -1169,21 +1021,18 @@ namespace DataAccess
         /// DaysInInventory is stored, not computed from InDate. The two can disagree unless the
         /// writer sets both.
         /// </summary>
-        int _daysInInventory;
         public int DaysInInventory
         {
             get { return _daysInInventory; }
             set { _daysInInventory = value; }
         }
 
-        string _acquiredFrom;
         public string AcquiredFrom
         {
             get { return _acquiredFrom; }
             set { _acquiredFrom = value; }
         }
 
-        string _stockNumber;
         public string StockNumber
         {
             get { return _stockNumber; }
@@ -1194,63 +1043,54 @@ namespace DataAccess
         /// Year is a short, while TwoDigitYear is a separate string. Changing Year does not update
         /// TwoDigitYear, MakeModel or YearMakeModel.
         /// </summary>
-        short _year;
         public short Year
         {
             get { return _year; }
             set { _year = value; }
         }
 
-        string _twoDigitYear;
         public string TwoDigitYear
         {
             get { return _twoDigitYear; }
             set { _twoDigitYear = value; }
         }
 
-        string _make;
         public string Make
         {
             get { return _make; }
             set { _make = value; }
         }
 
-        string _model;
         public string Model
         {
             get { return _model; }
             set { _model = value; }
         }
 
-        string _series;
         public string Series
         {
             get { return _series; }
             set { _series = value; }
         }
 
-        string _makeModel;
         public string MakeModel
         {
             get { return _makeModel; }
             set { _makeModel = value; }
         }
 
-        string _yearMakeModel;
         public string YearMakeModel
         {
             get { return _yearMakeModel; }
             set { _yearMakeModel = value; }
         }
 
-        string _style;
         public string Style
         {
             get { return _style; }
             set { _style = value; }
         }
 
-        string _color;
         public string Color
         {
             get { return _color; }
@@ -1261,7 +1101,6 @@ namespace DataAccess
         /// Cylinders is a byte here, but the trade-in cylinder fields are short. Copying a trade
         /// value into this one needs a cast, and values above 255 wrap.
         /// </summary>
-        byte _cylinders;
         public byte Cylinders
         {
             get { return _cylinders; }
@@ -1272,28 +1111,24 @@ namespace DataAccess
         /// Mileage is a string. MileageDistributed1 and MileageDistributed2 are stored separately
         /// and are not split from it here.
         /// </summary>
-        string _mileage;
         public string Mileage
         {
             get { return _mileage; }
             set { _mileage = value; }
         }
 
-        string _mileageDistributed1;
         public string MileageDistributed1
         {
             get { return _mileageDistributed1; }
             set { _mileageDistributed1 = value; }
         }
 
-        string _mileageDistributed2;
         public string MileageDistributed2
         {
             get { return _mileageDistributed2; }
             set { _mileageDistributed2 = value; }
         }
 
-        string _title;
         public string Title
         {
             get { return _title; }
@@ -1304,21 +1139,18 @@ namespace DataAccess
         /// Vin is stored apart from VinDistributed1 and VinDistributed2. Changing Vin does not
         /// refresh the split parts.
         /// </summary>
-        string _vin;
         public string Vin
         {
             get { return _vin; }
             set { _vin = value; }
         }
 
-        string _vinDistributed1;
         public string VinDistributed1
         {
             get { return _vinDistributed1; }
             set { _vinDistributed1 = value; }
         }
 
-        string _vinDistributed2;
         public string VinDistributed2
         {
             get { return _vinDistributed2; }
@@ -1330,14 +1162,12 @@ namespace DataAccess
         /// at most 32767. Copying a larger value into a trade field needs a cast and wraps without
         /// an error.
         /// </summary>
-        int _gvwr;
         public int GVWR
         {
             get { return _gvwr; }
             set { _gvwr = value; }
         }
 
-        int _emptyWeight;
         public int EmptyWeight
         {
             get { return _emptyWeight; }
@@ -1348,63 +1178,54 @@ namespace DataAccess
         /// AskingPrice is a double, while Trade1AskingPrice is a decimal. Moving a price between
         /// the sold vehicle and a trade-in needs a conversion.
         /// </summary>
-        double _askingPrice;
         public double AskingPrice
         {
             get { return _askingPrice; }
             set { _askingPrice = value; }
         }
 
-        string _feature1;
         public string Feature1
         {
             get { return _feature1; }
             set { _feature1 = value; }
         }
 
-        string _feature2;
         public string Feature2
         {
             get { return _feature2; }
             set { _feature2 = value; }
         }
 
-        string _feature3;
         public string Feature3
         {
             get { return _feature3; }
             set { _feature3 = value; }
         }
 
-        string _feature4;
         public string Feature4
         {
             get { return _feature4; }
             set { _feature4 = value; }
         }
 
-        string _feature5;
         public string Feature5
         {
             get { return _feature5; }
             set { _feature5 = value; }
         }
 
-        string _feature6;
         public string Feature6
         {
             get { return _feature6; }
             set { _feature6 = value; }
         }
 
-        string _feature7;
         public string Feature7
         {
             get { return _feature7; }
             set { _feature7 = value; }
         }
 
-        string _feature8;
         public string Feature8
         {
             get { return _feature8; }
@@ -1414,28 +1235,24 @@ namespace DataAccess
         /// <summary>
         /// Pack and the cost fields are decimal.
         /// </summary>
-        decimal _pack;
         public decimal Pack
         {
             get { return _pack; }
             set { _pack = value; }
         }
 
-        bool _consignment;
         public bool Consignment
         {
             get { return _consignment; }
             set { _consignment = value; }
         }
 
-        decimal _inCost;
         public decimal InCost
         {
             get { return _inCost; }
             set { _inCost = value; }
         }
 
-        decimal _addedCost;
         public decimal AddedCost
         {
             get { return _addedCost; }
@@ -1446,7 +1263,6 @@ namespace DataAccess
         /// TotalCost is stored, not computed from InCost plus AddedCost. For example, InCost 8000
         /// and AddedCost 500 do not set TotalCost to 8500 unless a caller does so.
         /// </summary>
-        decimal _totalCost;
         public decimal TotalCost
         {
             get { return _totalCost; }
@@ -1457,112 +1273,96 @@ namespace DataAccess
         /// The trade-in 1 fields mirror the sold vehicle's fields, but several types differ.
         /// Cylinders, EmptyWeight and GVWR are short, and AskingPrice is decimal.
         /// </summary>
-        DateTime _trade1InDate;
         public DateTime Trade1InDate
         {
             get { return _trade1InDate; }
             set { _trade1InDate = value; }
         }
 
-        int _trade1DeliveredStatus;
         public int Trade1DeliveredStatus
         {
             get { return _trade1DeliveredStatus; }
             set { _trade1DeliveredStatus = value; }
         }
 
-        string _trade1AcquiredFrom;
         public string Trade1AcquiredFrom
         {
             get { return _trade1AcquiredFrom; }
             set { _trade1AcquiredFrom = value; }
         }
 
-        short _trade1Year;
         public short Trade1Year
         {
             get { return _trade1Year; }
             set { _trade1Year = value; }
         }
 
-        string _trade1TwoDigitYear;
         public string Trade1TwoDigitYear
         {
             get { return _trade1TwoDigitYear; }
             set { _trade1TwoDigitYear = value; }
         }
 
-        string _trade1Make;
         public string Trade1Make
         {
             get { return _trade1Make; }
             set { _trade1Make = value; }
         }
 
-        string _trade1Model;
         public string Trade1Model
         {
             get { return _trade1Model; }
             set { _trade1Model = value; }
         }
 
-        string _trade1Series;
         public string Trade1Series
         {
             get { return _trade1Series; }
             set { _trade1Series = value; }
         }
 
-        string _trade1MakeModel;
         public string Trade1MakeModel
         {
             get { return _trade1MakeModel; }
             set { _trade1MakeModel = value; }
         }
 
-        string _trade1YearMakeModel;
         public string Trade1YearMakeModel
         {
             get { return _trade1YearMakeModel; }
             set { _trade1YearMakeModel = value; }
         }
 
-        string _trade1Style;
         public string Trade1Style
         {
             get { return _trade1Style; }
             set { _trade1Style = value; }
         }
 
-        string _trade1Color;
         public string Trade1Color
         {
             get { return _trade1Color; }
             set { _trade1Color = value; }
         }
 
-        short _trade1Cylinders;
         public short Trade1Cylinders
         {
             get { return _trade1Cylinders; }
             set { _trade1Cylinders = value; }
         }
 
-        string _trade1Mileage;
         public string Trade1Mileage
         {
             get { return _trade1Mileage; }
             set { _trade1Mileage = value; }
         }
 
-        string _trade1MileageDistributed1;
         public string Trade1MileageDistributed1
         {
             get { return _trade1MileageDistributed1; }
             set { _trade1MileageDistributed1 = value; }
         }
 
-        string _trade1MileageDistributed2;
         public string Trade1MileageDistributed2
         {
             get { return _trade1MileageDistributed2; }
@@ -1573,35 +1373,30 @@ namespace DataAccess
         /// Trade1EmptyWeight is a short, holding at most 32767. An unchecked cast of 40000 stores
         /// -25536.
         /// </summary>
-        short _trade1EmptyWeight;
         public short Trade1EmptyWeight
         {
             get { return _trade1EmptyWeight; }
             set { _trade1EmptyWeight = value; }
         }
 
-        string _trade1Title;
         public string Trade1Title
         {
             get { return _trade1Title; }
             set { _trade1Title = value; }
         }
 
-        string _trade1Vin;
         public string Trade1Vin
         {
             get { return _trade1Vin; }
             set { _trade1Vin = value; }
         }
 
-        string _trade1VinDistributed1;
         public string Trade1VinDistributed1
         {
             get { return _trade1VinDistributed1; }
             set { _trade1VinDistributed1 = value; }
         }
 
-        string _trade1VinDistributed2;
         public string Trade1VinDistributed2
         {
             get { return _trade1VinDistributed2; }
@@ -1612,77 +1407,66 @@ namespace DataAccess
         /// Trade1GVWR is a short with the same 32767 limit, while the sold vehicle's GVWR is an
         /// int.
         /// </summary>
-        short _trade1GVWR;
         public short Trade1GVWR
         {
             get { return _trade1GVWR; }
             set { _trade1GVWR = value; }
         }
 
-        decimal _trade1AskingPrice;
         public decimal Trade1AskingPrice
         {
             get { return _trade1AskingPrice; }
             set { _trade1AskingPrice = value; }
         }
 
-        string _trade1Feature1;
         public string Trade1Feature1
         {
             get { return _trade1Feature1; }
             set { _trade1Feature1 = value; }
         }
 
-        string _trade1Feature2;
         public string Trade1Feature2
         {
             get { return _trade1Feature2; }
             set { _trade1Feature2 = value; }
         }
 
-        string _trade1Feature3;
         public string Trade1Feature3
         {
             get { return _trade1Feature3; }
             set { _trade1Feature3 = value; }
         }
 
-        string _trade1Feature4;
         public string Trade1Feature4
         {
             get { return _trade1Feature4; }
             set { _trade1Feature4 = value; }
         }
 
-        string _trade1Feature5;
         public string Trade1Feature5
         {
             get { return _trade1Feature5; }
             set { _trade1Feature5 = value; }
         }
 
-        string _trade1Feature6;
         public string Trade1Feature6
         {
             get { return _trade1Feature6; }
             set { _trade1Feature6 = value; }
         }
 
-        string _trade1Feature7;
         public string Trade1Feature7
         {
             get { return _trade1Feature7; }
             set { _trade1Feature7 = value; }
         }
 
-        string _trade1Feature8;
         public string Trade1Feature8
         {
             get { return _trade1Feature8; }
             set { _trade1Feature8 = value; }
         }
 
-        decimal _trade1Pack;
         public decimal Trade1Pack
         {
             get { return _trade1Pack; }
@@ -1693,112 +1477,96 @@ namespace DataAccess
         /// The trade-in 2 fields follow the trade-in 1 layout, with the same short widths for
         /// cylinders and empty weight.
         /// </summary>
-        DateTime _trade2InDate;
         public DateTime Trade2InDate
         {
             get { return _trade2InDate; }
             set { _trade2InDate = value; }
         }
 
-        int _trade2DeliveredStatus;
         public int Trade2DeliveredStatus
         {
             get { return _trade2DeliveredStatus; }
             set { _trade2DeliveredStatus = value; }
         }
 
-        string _trade2AcquiredFrom;
         public string Trade2AcquiredFrom
         {
             get { return _trade2AcquiredFrom; }
             set { _trade2AcquiredFrom = value; }
         }
 
-        short _trade2Year;
         public short Trade2Year
         {
             get { return _trade2Year; }
             set { _trade2Year = value; }
         }
 
-        string _trade2TwoDigitYear;
         public string Trade2TwoDigitYear
         {
             get { return _trade2TwoDigitYear; }
             set { _trade2TwoDigitYear = value; }
         }
 
-        string _trade2Make;
         public string Trade2Make
         {
             get { return _trade2Make; }
             set { _trade2Make = value; }
         }
 
-        string _trade2Model;
         public string Trade2Model
         {
             get { return _trade2Model; }
             set { _trade2Model = value; }
         }
 
-        string _trade2Series;
         public string Trade2Series
         {
             get { return _trade2Series; }
             set { _trade2Series = value; }
         }
 
-        string _trade2MakeModel;
         public string Trade2MakeModel
         {
             get { return _trade2MakeModel; }
             set { _trade2MakeModel = value; }
         }
 
-        string _trade2YearMakeModel;
         public string Trade2YearMakeModel
         {
             get { return _trade2YearMakeModel; }
             set { _trade2YearMakeModel = value; }
         }
 
-        string _trade2Style;
         public string Trade2Style
         {
             get { return _trade2Style; }
             set { _trade2Style = value; }
         }
 
-        string _trade2Color;
         public string Trade2Color
         {
             get { return _trade2Color; }
             set { _trade2Color = value; }
         }
 
-        short _trade2Cylinders;
         public short Trade2Cylinders
         {
             get { return _trade2Cylinders; }
             set { _trade2Cylinders = value; }
         }
 
-        string _trade2Mileage;
         public string Trade2Mileage
         {
             get { return _trade2Mileage; }
             set { _trade2Mileage = value; }
         }
 
-        string _trade2MileageDistributed1;
         public string Trade2MileageDistributed1
         {
             get { return _trade2MileageDistributed1; }
             set { _trade2MileageDistributed1 = value; }
         }
 
-        string _trade2MileageDistributed2;
         public string Trade2MileageDistributed2
         {
             get { return _trade2MileageDistributed2; }
@@ -1808,7 +1576,6 @@ namespace DataAccess
         /// <summary>
         /// Trade2EmptyWeight is a short, holding at most 32767.
         /// </summary>
-        short _trade2EmptyWeight;
         public short Trade2EmptyWeight
         {
             get { return _trade2EmptyWeight; }

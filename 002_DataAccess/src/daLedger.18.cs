@@ -9,10 +9,9 @@ using System.Windows.Forms;
 
 namespace DataAccess {
     //=============================================================
-    public class daLedger {
+    public partial class daLedger {
 
         //=============================================================
-        public int LedgerAccountID { get; set; }
         //=============================================================
         public DataTable GetTableOfPostDatedCosts(DateTime endDate) {
             //--This is used to list all post-dated costs in Vehicle Cost Summary Report

@@ -527,7 +527,7 @@ namespace DataAccess
                 SqlCommand cmd = new SqlCommand(whereString, thisConnection);
                 // The enum is passed as its int value because FinanceType is compared as an
                 // integer column.
-                cmd.Parameters.AddWithValue("@FinanceType", (int)FinanceTypeState.HouseLoan);
+                cmd.Parameters.AddWithValue("@FinanceType", (int)FinanceType.HouseLoanCustomer);
                 
                 SqlDataReader reader = cmd.ExecuteReader();
 

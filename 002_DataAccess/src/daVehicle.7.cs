@@ -8,20 +8,8 @@ using Pelbeza;
 
 namespace DataAccess
 {
-    public class daVehicle:daBase
+    public partial class daVehicle:daBase
     {
-        public int VehicleID { get; set; }
-        public string StockNumber { get; set; }
-        public DateTime InDate { get; set; }
-        public int DeliveredStatus { get; set; }
-        public short Year { get; set; }
-        public string Make { get; set; }
-        public string Model { get; set; }
-        public string Color { get; set; }
-        public string Mileage { get; set; }
-        public string Vin { get; set; }
-        public decimal AskingPrice { get; set; }
-        public decimal Pack { get; set; }
 
         /// <summary>
         /// Builds the pricing export table with one row per vehicle in stock as of today, ordered
