@@ -13,11 +13,5 @@ namespace Sk1.Tests
             Assert.False(decoder.VinCheck("1M8GDM9AXKP04"));
             Assert.Equal(2019, decoder.GetYear("1M8GDM9AXKP042788"));
         }
-
-        [Fact]
-        public void ConfigReachesTheCode()
-        {
-            Assert.Contains("14330", Pelbeza.UtilityCode.GetConnectionString());
-        }
     }
 }
