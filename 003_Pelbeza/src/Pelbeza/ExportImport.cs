@@ -626,7 +626,7 @@ namespace Pelbeza
                     headerCommand.Dispose();
                     while (headerReader.Read())
                     {
-                        line = "FFH|";
+                        line = "FFH|1|";
                         decimal formId = NullHandler.ToDecimal(headerReader["FormID"].ToString());
                         line = line + formId.ToString() + "|";
                         // Text columns are trimmed and numeric ones are written as is. Every
@@ -663,7 +663,7 @@ namespace Pelbeza
                         detailCommand.Dispose();
                         while (detailReader.Read())
                         {
-                            line = "FFD|";
+                            line = "FFD|1|";
                             line = line + detailReader["FormID"].ToString() + "|";
                             line = line + detailReader["FieldNameOf"].ToString().Trim() + "|";
                             line = line + detailReader["FieldTop"].ToString() + "|";
