@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Pelbeza;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    public class AccountsPayableTests
+    {
+        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        static int Account(string type)
+        {
+            string name = Unique(type);
+            new daLedger().AddNewLedgerAccount(name, type);
+            return new daLedger().GetLedgerAccountID(name);
+        }
+
+        static int Vendor(string name) =>
+            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = "1 Main St", City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
+
+        // The bill grid: a blank last row (no Amount) is what an unfinished entry line leaves.
+        static DataTable Lines(int account, int control, params decimal[] amounts)
+        {
+            DataTable lines = new DataTable();
+            foreach (string c in new[] { "LedgerAccountID", "Amount", "ControlID", "Memo" }) lines.Columns.Add(c);
+            foreach (decimal a in amounts) lines.Rows.Add(account, a, control, "line " + a);
+            lines.Rows.Add(account, DBNull.Value, control, "");
+            return lines;
+        }
+
+        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
+
+        [Fact]
+        public void ABillWithThreeLinesReadsBackWholeAndIsOwedToItsVendor()
+        {
+            LedgerAccountMapping.AccountsPayable = Account("Liability");
+            int expense = Account("Operating Expense");
+            string vendorName = Unique("Parts Co");
+            int vendor = Vendor(vendorName);
+            DateTime date = new DateTime(2031, 3, 5);
+            daBill bill = new daBill(), read = new daBill();
+            ArrayList payables = null;
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                bill.SaveBill(0, vendor, "B-100", date, Lines(expense, 0, 100m, 20.5m, 3.25m));
+                read.GetBill(bill.BillID);
+                payables = new daLedger().GetPayables(date);
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(new object[] { vendorName, "B-100", date }, new object[] { read.VendorName, read.BillNumber, read.BillDate });
+            Assert.Equal(new[] { 100m, 20.5m, 3.25m }, Amounts(read.BillDetails));
+            Assert.Equal("line 20.5", read.BillDetails.Rows[1]["Memo"]);
+            Assert.Equal(123.75m, new daLedger().GetAPBalance(vendor, date));
+            Assert.Equal(123.75m, ((DataTable)payables[0]).Select("VendorID = " + vendor).Single()["Balance"]);
+            Assert.Equal(123.75m, Db.Scalar("SELECT Balance FROM TempAccountsPayable WHERE VendorID = @p0", vendor));
+
+            MessageBoxes.Capture(() => bill.DeleteBill(bill.BillID));
+            Assert.Equal(0, Db.Scalar("SELECT COUNT(*) FROM BillDetails WHERE BillID = @p0", bill.BillID));
+            Assert.Equal(0m, new daLedger().GetAPBalance(vendor, date));
+        }
+
+        [Fact]
+        public void AnEditReplacesTheLinesAndBillsAreFoundAndStepped()
+        {
+            int expense = Account("Operating Expense");
+            int vendor = Vendor(Unique("Tires Inc"));
+            DateTime date = new DateTime(2031, 4, 1);
+            daBill first = new daBill(), second = new daBill(), read = new daBill();
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                first.SaveBill(0, vendor, "T-1", date, Lines(expense, 0, 10m));
+                second.SaveBill(0, vendor, "T-2", date, Lines(expense, 0, 5m));
+                first.SaveBill(first.BillID, vendor, "T-1", date, Lines(expense, 0, 7m, 8m));
+                read.GetBill(first.BillID);
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(new[] { 7m, 8m }, Amounts(read.BillDetails));
+            Assert.True(first.FindBillNumber(vendor, "T-2", first.BillID));
+            Assert.False(first.FindBillNumber(vendor, "T-1", first.BillID));
+            Assert.Equal(second.BillID, first.GetNextBillID(first.BillID));
+            Assert.Equal(first.BillID, first.GetPreviousBillID(second.BillID));
+        }
+
+        [Fact]
+        public void ChecksPaidToAVendorLowerWhatIsOwedAndSyncMendsUnknownPayees()
+        {
+            int payable = LedgerAccountMapping.AccountsPayable = Account("Liability");
+            int bank = Account("Asset"), expense = Account("Operating Expense");
+            int vendor = Vendor(Unique("Glass Ltd"));
+            DateTime date = new DateTime(2031, 5, 2);
+            daBill bill = new daBill(), orphan = new daBill();
+            daCheck check = new daCheck(), stray = new daCheck();
+            DataTable paid = new DataTable();
+            foreach (string c in new[] { "AccountID", "Amount", "ControlID", "Memo" }) paid.Columns.Add(c);
+            paid.Rows.Add(payable, 400m, vendor, "part payment");
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                bill.SaveBill(0, vendor, "G-1", date, Lines(expense, 0, 1000m));
+                check.SaveCheck(0, bank, vendor, "5001", date, paid);
+                orphan.SaveBill(0, 999999, "G-2", date, Lines(expense, 0, 1m));
+                paid.Rows[0]["ControlID"] = 999998;
+                stray.SaveCheck(0, bank, vendor, "5002", date, paid);
+                new daLedger().SyncAccountsPayable();
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(600m, new daLedger().GetAPBalance(vendor, date));
+            Assert.Equal(1, Db.Scalar("SELECT VendorID FROM BillHeader WHERE BillID = @p0", orphan.BillID));
+            Assert.Equal(1, Db.Scalar("SELECT ControlID FROM CheckDetails WHERE CheckID = @p0", stray.CheckID));
+            Assert.Equal(vendor, Db.Scalar("SELECT VendorID FROM BillHeader WHERE BillID = @p0", bill.BillID));
+        }
+    }
+}
