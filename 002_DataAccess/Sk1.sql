@@ -350,8 +350,9 @@ CREATE TABLE [dbo].[EarningsRecords] (
     [WageAttachment] money NULL
 );
 
+-- a payee (VendorID) above 10000 is an employee (daCheck, daLedger.3/.4/.18), so employees are numbered from 10001
 CREATE TABLE [dbo].[Employees] (
-    [EmployeeID] int IDENTITY(1,1) PRIMARY KEY,
+    [EmployeeID] int IDENTITY(10001,1) PRIMARY KEY,
     [Advance] money NULL,
     [City] nvarchar(100) NULL,
     [FederalWithholdingPercentage] decimal(18,4) NULL,
