@@ -1,0 +1,97 @@
+using System;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Pelbeza;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    public class DepositTests
+    {
+        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        static int Account(string name, string type)
+        {
+            new daLedger().AddNewLedgerAccount(name, type);
+            return new daLedger().GetLedgerAccountID(name);
+        }
+
+        // The deposit grid: a blank last row (no Amount) is what an unfinished entry line leaves.
+        static DataTable Lines(int account, int control, params decimal[] amounts)
+        {
+            DataTable lines = new DataTable();
+            foreach (string c in new[] { "CustomerID", "LedgerAccountID", "Amount", "RefNumber", "Memo", "ControlID" }) lines.Columns.Add(c);
+            foreach (decimal a in amounts) lines.Rows.Add(0, account, a, "ck" + a, "memo " + a, control);
+            lines.Rows.Add(0, account, DBNull.Value, "", "", control);
+            return lines;
+        }
+
+        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
+
+        [Fact]
+        public void ADepositWithThreeLinesIsNumberedAndReadsBackWhole()
+        {
+            int bank = Account(Unique("Bank"), "Asset");
+            string salesName = Unique("Sales");
+            int sales = Account(salesName, "Sales");
+            string stock = Guid.NewGuid().ToString("N").Substring(0, 10);
+            int vehicle = new daVehicle { StockNumber = stock, Year = 2019, Make = "Kia", Model = "Rio", Vin = "" }.Save(0);
+            DateTime date = new DateTime(2034, 2, 3);
+            daDeposit first = new daDeposit(), second = new daDeposit(), read = new daDeposit();
+            DataView view = null;
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                first.SaveDeposit(0, bank, date, Lines(sales, vehicle, 500m, 250.25m, 9.75m));
+                second.SaveDeposit(0, bank, date, Lines(sales, 0, 1m));
+                read.GetDeposit(first.DepositID);
+                view = read.GetDepositDetails(first.DepositID);
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(new object[] { bank, date, 1, UtilityCode.MaxDate }, new object[] { daDeposit.BankID, read.DepositDate, read.DepositNumber, read.ClearedDate });
+            Assert.Equal(new[] { 500m, 250.25m, 9.75m }, Amounts(read.DepositDetails));
+            Assert.Equal(2, Db.Scalar("SELECT DepositNumber FROM DepositHeader WHERE DepositID = @p0", second.DepositID));
+            DataRowView line = view.Cast<DataRowView>().First();
+            Assert.Equal(new object[] { salesName, stock, "ck500", "memo 500", 500m },
+                new[] { line["LedgerAccountName"], line["StockNumber"], line["CheckNumber"], line["Memo"], line["Amount"] });
+            Assert.Equal(3, new daDeposit().GetNextDepositNumber(bank));
+
+            MessageBoxes.Capture(() => first.DeleteDeposit(bank, first.DepositID));
+            Assert.Equal(0, Db.Scalar("SELECT COUNT(*) FROM DepositDetails WHERE DepositID = @p0", first.DepositID));
+            Assert.Equal(0, first.GetBankID(first.DepositID));
+        }
+
+        [Fact]
+        public void DepositsAreSteppedByDateEditedInPlaceAndClearedAndAnUnknownBankIsRepaired()
+        {
+            int bank = Account(Unique("Bank"), "Asset"), sales = Account(Unique("Sales"), "Sales");
+            string checkingName = Unique("Checking");
+            LedgerAccountMapping.DefaultChecking = Account(checkingName, "Asset");
+            DateTime day = new DateTime(2034, 3, 1);
+            daDeposit early = new daDeposit(), late = new daDeposit(), sameDay = new daDeposit(), read = new daDeposit();
+            string name = null;
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                late.SaveDeposit(0, bank, day.AddDays(5), Lines(sales, 0, 1m));
+                early.SaveDeposit(0, bank, day, Lines(sales, 0, 2m));
+                sameDay.SaveDeposit(0, bank, day, Lines(sales, 0, 3m));
+                early.SaveDeposit(early.DepositID, bank, day, Lines(sales, 0, 4m, 5m));
+                early.UpdateClearedStatus(true, early.DepositID, day.AddDays(9));
+                read.GetDeposit(early.DepositID);
+                Db.Execute("UPDATE DepositHeader SET BankID = 999999 WHERE DepositID = @p0", late.DepositID);
+                name = late.GetCheckingAccountName(late.DepositID);
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(new object[] { 2, day.AddDays(9) }, new object[] { read.DepositNumber, read.ClearedDate });
+            Assert.Equal(new[] { 4m, 5m }, Amounts(read.DepositDetails));
+            Assert.Equal(new[] { sameDay.DepositID, 0 }, new[] { early.GetNextDepositID(early.DepositID, bank, day), early.GetPreviousDepositID(early.DepositID, bank, day) });
+            Assert.Equal(early.DepositID, sameDay.GetPreviousDepositID(sameDay.DepositID, bank, day));
+            Assert.Equal(checkingName, name);
+            Assert.Equal(LedgerAccountMapping.DefaultChecking, late.GetBankID(late.DepositID));
+        }
+    }
+}
