@@ -47,18 +47,18 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                bill.SaveBill(0, vendor, "B-100", date, Lines(expense, 0, 100m, 20.5m, 3.25m));
+                bill.SaveBill(0, vendor, "B-100", date, Lines(expense, 0, 1000m, 20.5m, 3.25m));
                 read.GetBill(bill.BillID);
                 payables = new daLedger().GetPayables(date);
             });
 
             Assert.Empty(shown);
             Assert.Equal(new object[] { vendorName, "B-100", date }, new object[] { read.VendorName, read.BillNumber, read.BillDate });
-            Assert.Equal(new[] { 100m, 20.5m, 3.25m }, Amounts(read.BillDetails));
+            Assert.Equal(new[] { 1000m, 20.5m, 3.25m }, Amounts(read.BillDetails));
             Assert.Equal("line 20.5", read.BillDetails.Rows[1]["Memo"]);
-            Assert.Equal(123.75m, new daLedger().GetAPBalance(vendor, date));
-            Assert.Equal(123.75m, ((DataTable)payables[0]).Select("VendorID = " + vendor).Single()["Balance"]);
-            Assert.Equal(123.75m, Db.Scalar("SELECT Balance FROM TempAccountsPayable WHERE VendorID = @p0", vendor));
+            Assert.Equal(1023.75m, new daLedger().GetAPBalance(vendor, date));
+            Assert.Equal(1023.75m, ((DataTable)payables[0]).Select("VendorID = " + vendor).Single()["Balance"]);
+            Assert.Equal(1023.75m, Db.Scalar("SELECT Balance FROM TempAccountsPayable WHERE VendorID = @p0", vendor));
 
             MessageBoxes.Capture(() => bill.DeleteBill(bill.BillID));
             Assert.Equal(0, Db.Scalar("SELECT COUNT(*) FROM BillDetails WHERE BillID = @p0", bill.BillID));
