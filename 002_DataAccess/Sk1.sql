@@ -882,6 +882,12 @@ INSERT INTO [dbo].[LedgerAccountMapping] ([ComboBoxName], [LedgerAccountID]) VAL
     ('Account37', NULL), ('Account38', NULL), ('Account39', NULL), ('Account40', NULL), ('Account41', NULL), ('Account42', NULL),
     ('Account43', NULL), ('Account44', NULL), ('Account45', NULL), ('Account46', NULL), ('Account47', NULL);
 
+-- daInventoryFeeds.Save only updates, so each listing feed that daVehicle builds a list for must exist.
+INSERT INTO [dbo].[InventoryFeeds] ([InventoryFeedID], [Description], [AutoUpload], [CostAdjustment]) VALUES
+    (1, 'Autotrader', 0, 0), (2, 'CarsForSale', 0, 0), (3, 'CreditAcceptance', 0, 0), (4, 'DealerInsite', 0, 0),
+    (5, 'DealerSpecialties', 0, 0), (6, 'DealerCenter', 0, 0), (7, 'RedBumper', 0, 0), (8, 'VAuto', 0, 0),
+    (9, 'HomeNetAuto', 0, 0), (10, 'DealerCarSearch', 0, 0), (11, 'ProMax', 0, 0), (12, 'Cars', 0, 0);
+
 -- The 50 states and DC, listed by daStates.GetStates.
 INSERT INTO [dbo].[States] ([Abbreviation]) VALUES
     ('AK'), ('AL'), ('AR'), ('AZ'), ('CA'), ('CO'), ('CT'), ('DC'), ('DE'), ('FL'),
