@@ -216,5 +216,41 @@ namespace Sk1.Tests
             Assert.Equal(new object[] { asOf, "Left a message", open }, comment.ToArray());
             Assert.Equal("Left a message", Assert.Single(comments.Rows.Cast<DataRow>())["Comment"]);
         }
+            [Fact]
+        public void InterestScheduleStepsAndNonLoansFollowTheLoanRules()
+        {
+            daHouseLoan loan = new daHouseLoan();
+            Assert.Equal(147.96, loan.GetInterest(10000, 30, 0.18));
+            Assert.Equal(-3.29, loan.GetInterest(1000, -10, 0.12));
+            DateTime first = DateTime.Today.AddDays(-20);
+            Assert.Equal(first.AddMonths(1), loan.GetNextScheduledPaymentDate(first, 12));
+            Assert.Equal(first.AddDays(28), loan.GetNextScheduledPaymentDate(first, 26));
+            Assert.Equal(first.AddDays(21), loan.GetNextScheduledPaymentDate(first, 52));
+            Assert.Equal(first, loan.GetNextScheduledPaymentDate(first, 4));
+
+            DateTime start = new DateTime(2019, 5, 1);
+            int biweekly = SellVehicle(Unique(), 2, start), weekly = SellVehicle(Unique(), 2, start), cash = SellVehicle(Unique(), 0, start);
+            Db.Execute("UPDATE Deals SET PaymentsPerYear = 26 WHERE DealID = @p0", biweekly);
+            Db.Execute("UPDATE Deals SET PaymentsPerYear = 52 WHERE DealID = @p0", weekly);
+            ArrayList biweeklySchedule = null, weeklySchedule = null, cashSchedule = null;
+            double cashPayoff = -1;
+            DataTable all = null;
+            var shown = MessageBoxes.Capture(() =>
+            {
+                biweeklySchedule = loan.GetOriginalAmortSchedule(biweekly);
+                weeklySchedule = loan.GetPaymentsOnlySchedule(weekly);
+                cashSchedule = loan.GetAmortSchedule(cash, start.AddDays(60));
+                cashPayoff = loan.GetPayoff(cash, start.AddDays(60));
+                all = loan.GetAllHouseLoans(start);
+            });
+            Assert.Empty(shown);
+            DataTable rows = (DataTable)biweeklySchedule[0];
+            Assert.Equal(((DateTime)rows.Rows[1]["Date"]).AddDays(14), (DateTime)rows.Rows[2]["Date"]);
+            Assert.Equal(start.AddDays(30).AddDays(7 * 11), (DateTime)((DataTable)weeklySchedule[1]).Rows[11]["Date"]);
+            Assert.Empty(cashSchedule);
+            Assert.Equal(0, cashPayoff);
+            Assert.Single(all.Select("LoanID = " + biweekly));
+            Assert.Empty(all.Select("LoanID = " + cash));
+        }
     }
 }

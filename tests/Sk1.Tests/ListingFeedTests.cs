@@ -51,6 +51,25 @@ namespace Sk1.Tests
             Assert.Equal(600m, Row(markedUp[1], "U" + tag)["Cost"]);
         }
 
+        [Fact]
+        public void VehiclesAwaitingDeliveryOrInStatusTwoStayOnTheLotButNotInTheInStockLists()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            string pending = "Pend" + tag.Substring(2);
+            HouseLoanTests.SellVehicle(pending, 0, DateTime.Today.AddDays(3));
+            DataView onLot = null, inStock = null;
+            var shown = MessageBoxes.Capture(() =>
+            {
+                new daVehicle { StockNumber = "T" + tag, InDate = DateTime.Today.AddDays(-3), DeliveredStatus = 2, Make = "Kia", Model = "Rio", Vin = "", Mileage = "", Color = "", Style = "" }.Save(0);
+                onLot = new daVehicle().GetDealerInsiteList(0);
+                inStock = new daVehicle().GetAutotraderList();
+            });
+            Assert.Empty(shown);
+            Row(onLot, pending);
+            Row(onLot, "T" + tag);
+            Assert.Empty(inStock.Table.Select("StockNumber IN ('" + pending + "', 'T" + tag + "')"));
+        }
+
         private static DataRow Row(DataView view, string stock)
         {
             return Assert.Single(view.Table.Select("StockNumber = '" + stock + "'"));
