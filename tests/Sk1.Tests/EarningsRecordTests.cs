@@ -39,7 +39,7 @@ namespace Sk1.Tests
             daEmployee employee = new daEmployee { LastName = last, FirstName = "Dan", MiddleName = "Q", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", TerminationDate = UtilityCode.MinDate };
             DateTime yearStart = UtilityCode.GetEndOfLastFiscalYear(DateTime.Today).AddDays(1), today = DateTime.Today;
             int employeeID = 0, bankID = new Random().Next(100, 999);
-            daEarningsRecord first = Paycheck(1000m, 100m), second = Paycheck(1200m, 150m), rates = new daEarningsRecord(), stub = new daEarningsRecord();
+            daEarningsRecord first = Paycheck(1000m, 100m), second = Paycheck(1200m, 150m), rates = new daEarningsRecord(), saved = new daEarningsRecord(), stub = new daEarningsRecord();
             ArrayList summary = null;
             DataTable payStub = null, payDates = null;
             DataRow prior = null;
@@ -47,10 +47,12 @@ namespace Sk1.Tests
             {
                 employeeID = employee.Save(0);
                 rates.GetPayrollTaxRates();
-                decimal oldOasdi = rates.EEOasdi;
+                daEarningsRecord oldRates = new daEarningsRecord();
+                oldRates.GetPayrollTaxRates();
                 rates.EEOasdi = rates.EROasdi = 0.062m;
                 rates.EEMedicare = rates.ERMedicare = 0.0145m;
                 rates.SavePayrollTaxRates();
+                saved.GetPayrollTaxRates();
                 first.Save(0, employeeID, yearStart, bankID, "5001", Lines(900m, 100m));
                 first.Gross = 1100m;
                 first.Save(first.EarningsRecordID, employeeID, yearStart, bankID, "5001", Lines(1100m, 100m));
@@ -59,8 +61,7 @@ namespace Sk1.Tests
                 payStub = stub.GetPayStub(employeeID, today);
                 prior = stub.GetPriorPays(employeeID, today, payStub);
                 payDates = stub.GetPayDates(employeeID);
-                rates.EEOasdi = rates.EROasdi = rates.EEMedicare = rates.ERMedicare = oldOasdi;
-                rates.SavePayrollTaxRates();
+                oldRates.SavePayrollTaxRates();
             });
             Assert.Empty(shown);
             int paycheckID = Convert.ToInt32(Db.Scalar("SELECT PaycheckID FROM PaycheckHeader WHERE EarningsRecordID = @p0", first.EarningsRecordID));
@@ -71,6 +72,9 @@ namespace Sk1.Tests
 
             DataRow row = ((DataTable)summary[0]).Select("EmployeeName = '" + last + ", Dan Q'")[0];
             Assert.Equal(new object[] { 2400m, 250m, 153m }, new object[] { row["Gross"], row["Federal"], row["Fica"] });
+            Assert.Equal(new[] { 0.062m, 0.0145m }, new[] { saved.EROasdi, saved.ERMedicare });
+            DataTable all = (DataTable)summary[0];
+            Assert.Equal((decimal)all.Compute("SUM(Federal)", "") + (decimal)all.Compute("SUM(Gross)", "") * 0.153m, (decimal)summary[1]);
             Assert.Equal(2, payStub.Rows.Count);
             Assert.Equal(new object[] { 1200m, 2300m, 2300m }, new object[] { payStub.Rows[0]["Gross"], payStub.Rows[1]["Gross"], prior["Gross"] });
             Assert.Equal(new[] { today, yearStart }, new[] { (DateTime)payDates.Rows[0]["PayDate"], (DateTime)payDates.Rows[1]["PayDate"] });

@@ -23,6 +23,7 @@ namespace Sk1.Tests
                 Assert.Equal(first, slush.GetPreviousSlush(second, DateTime.Today));
                 Assert.Equal(125.50m, slush.SlushAmount);
                 Assert.Equal(second, slush.GetNextSlush(first, DateTime.Today));
+                Assert.Equal(0, slush.GetNextSlush(0, DateTime.Today));
                 slush.DeleteSlush(first);
             });
             Assert.Empty(shown);
