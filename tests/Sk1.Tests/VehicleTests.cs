@@ -1,0 +1,141 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Pelbeza;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    public class VehicleTests
+    {
+        private static string Unique() { return Guid.NewGuid().ToString("N").Substring(0, 7); }
+
+        private static daVehicle NewVehicle(string stockNumber, DateTime inDate, decimal pack)
+        {
+            return new daVehicle
+            {
+                StockNumber = stockNumber, InDate = inDate, Year = 2015, Make = "Honda", Model = "Civic", Series = "EX", Style = "4D",
+                Color = "Red", AcquiredFrom = "Auction", Mileage = "42000", Cylinders = 4, Title = "T" + stockNumber, Vin = "VIN" + stockNumber,
+                GVWR = 3000, EmptyWeight = 2800, AskingPrice = 9995m, Feature1 = "Air", Feature2 = "", Feature3 = "", Feature4 = "",
+                Feature5 = "", Feature6 = "", Feature7 = "", Feature8 = "Roof", Pack = pack
+            };
+        }
+
+        private static int Save(daVehicle vehicle)
+        {
+            int id = 0;
+            Assert.Empty(MessageBoxes.Capture(() => id = vehicle.Save(0)));
+            return id;
+        }
+
+        [Fact]
+        public void VehiclesAreSavedFoundListedRepricedAndDeleted()
+        {
+            string stock = "9" + new Random().Next(1000000, 9999999);
+            string other = stock + "B";
+            int first = Save(NewVehicle(stock, new DateTime(2030, 1, 15), 250m));
+            int second = Save(NewVehicle(other, new DateTime(2030, 2, 1), 0m));
+            Assert.Equal(first + 1, second);
+
+            daVehicle vehicle = new daVehicle();
+            var shown = MessageBoxes.Capture(() => vehicle.GetVehicleInfo(first));
+            Assert.Equal(new object[] { stock, new DateTime(2030, 1, 15), (short)2015, "Honda", "Civic", "EX", "Red", "42000", (short)4, "VIN" + stock, (short)3000, 9995m, "Air", "", "Roof", 250m },
+                new object[] { vehicle.StockNumber, vehicle.InDate, vehicle.Year, vehicle.Make, vehicle.Model, vehicle.Series, vehicle.Color, vehicle.Mileage, vehicle.Cylinders, vehicle.Vin, vehicle.GVWR, vehicle.AskingPrice, vehicle.Feature1, vehicle.Feature2, vehicle.Feature8, vehicle.Pack });
+
+            vehicle.Model = "Accord";
+            int saved = 0, next = 0;
+            bool foundStock = false, foundVin = false, foundMissing = true;
+            decimal pack = 0;
+            DataTable stockNumbers = null;
+            shown.AddRange(MessageBoxes.Capture(() =>
+            {
+                saved = vehicle.Save(first);
+                vehicle.SaveAField(second, "Color", "Blue");
+                new daVehicle().UpdateAskingPrices(new DataTable { Columns = { "VehicleID", "AskingPrice" }, Rows = { { first, 8500m } } });
+                vehicle.GetVehicleInfo(other);
+                foundStock = vehicle.FoundStockNumber(stock);
+                foundVin = vehicle.FoundVehicleVin("VIN" + other);
+                foundMissing = vehicle.FoundStockNumber(stock + "X");
+                next = vehicle.GetNextStockNumer();
+                pack = vehicle.GetPack(first);
+                stockNumbers = vehicle.GetStockNumbers(false);
+            }));
+            Assert.Equal(first, saved);
+            Assert.Equal(new object[] { second, "Blue" }, new object[] { vehicle.VehicleID, vehicle.Color });
+            Assert.Equal(new object[] { "Accord", 8500m }, Db.Table("SELECT Model, AskingPrice FROM Vehicles WHERE VehicleID = @p0", first).Rows[0].ItemArray);
+            Assert.True(foundStock && foundVin);
+            Assert.False(foundMissing);
+            Assert.True(next > int.Parse(stock));
+            Assert.Equal(250m, pack);
+            Assert.Equal(stock.PadRight(8) + "   2015 Honda      Accord    ", stockNumbers.Rows.Cast<DataRow>().Single(r => (int)r["VehicleID"] == first)["StockNumber"]);
+
+            shown.AddRange(MessageBoxes.Capture(() => vehicle.DeleteVehicle(second)));
+            Assert.False(vehicle.FoundVehicleID(second));
+            Assert.Empty(shown);
+        }
+
+        private static int SaveWithStatus(string stock, int status, DateTime inDate, decimal pack, DateTime? delivered)
+        {
+            daVehicle vehicle = NewVehicle(stock, inDate, pack);
+            vehicle.DeliveredStatus = status;
+            int id = Save(vehicle);
+            if (delivered.HasValue) Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", id, delivered.Value);
+            return id;
+        }
+
+        [Fact]
+        public void OnlyUndeliveredStockWithACostIsForSaleAndPacksCountUntilDelivery()
+        {
+            string stock = "P" + Unique();
+            int inStock = SaveWithStatus(stock + "0", 0, new DateTime(2020, 1, 1), 300m, null);
+            int noCost = SaveWithStatus(stock + "N", 0, new DateTime(2020, 1, 1), 0m, null);
+            int delivered = SaveWithStatus(stock + "1", 1, new DateTime(2020, 1, 1), 200m, new DateTime(2024, 6, 1));
+            int trade = SaveWithStatus(stock + "3", 3, new DateTime(2020, 1, 1), 100m, null);
+            daVehicle vehicle = new daVehicle();
+            DataTable forSale = null;
+            ArrayList before = null, after = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                forSale = vehicle.GetVehiclesAvailableForSale();
+                before = vehicle.GetPackAmountsOutstanding(new DateTime(2024, 1, 1));
+                after = vehicle.GetPackAmountsOutstanding(new DateTime(2025, 1, 1));
+            }));
+            int[] mine = { inStock, noCost, delivered, trade };
+            Assert.Equal(new[] { inStock }, forSale.Rows.Cast<DataRow>().Select(r => (int)r["VehicleID"]).Where(mine.Contains));
+            Assert.Equal(300m, forSale.Rows.Cast<DataRow>().Single(r => (int)r["VehicleID"] == inStock)["Cost"]);
+            Assert.Equal(new[] { inStock, delivered }, ((DataTable)before[0]).Rows.Cast<DataRow>().Select(r => (int)r["VehicleID"]).Where(mine.Contains));
+            Assert.Equal(new[] { inStock }, ((DataTable)after[0]).Rows.Cast<DataRow>().Select(r => (int)r["VehicleID"]).Where(mine.Contains));
+            Assert.Equal(((DataTable)before[0]).Rows.Count, (int)before[2]);
+        }
+
+        [Fact]
+        public void DeliveredStatusesAndInDatesComeFromTheSaleAndTheEarliestCost()
+        {
+            string stock = "D" + Unique();
+            int delivered = SaveWithStatus(stock + "1", 1, new DateTime(2020, 1, 1), 0m, new DateTime(2024, 6, 1));
+            int inDeal = SaveWithStatus(stock + "2", 2, new DateTime(2020, 1, 1), 0m, null);
+            int plain = SaveWithStatus(stock + "0", 0, new DateTime(2020, 1, 1), 0m, null);
+            Db.Execute("INSERT INTO Deals (DealID) VALUES (@p0)", inDeal);
+            int billID = Convert.ToInt32(Db.Scalar("INSERT INTO BillHeader (BillDate) VALUES (@p0); SELECT SCOPE_IDENTITY()", new DateTime(2019, 5, 5)));
+            Db.Execute("INSERT INTO BillDetails (BillID, LedgerAccountID, ControlID, Amount) VALUES (@p0, @p1, @p2, 5000)", billID, LedgerAccountMapping.VehicleInventory, plain);
+            Db.Execute("INSERT INTO SlushFund (VehicleID, SlushDate, SlushAmount) VALUES (@p0, @p1, 50)", plain, new DateTime(2019, 7, 7));
+            daVehicle vehicle = new daVehicle();
+            int[] statuses = null, tradeStatuses = null;
+            DateTime[] deliveryDates = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                statuses = new[] { vehicle.GetDeliveredStatus(delivered), vehicle.GetDeliveredStatus(inDeal) };
+                tradeStatuses = new[] { vehicle.GetTradeDeliveredStatus(delivered), vehicle.GetTradeDeliveredStatus(inDeal), vehicle.GetTradeDeliveredStatus(plain) };
+                deliveryDates = new[] { vehicle.GetDeliveryDate(delivered), vehicle.GetDeliveryDate(plain) };
+                vehicle.SyncInDates();
+            }));
+            Assert.Equal(new[] { 1, 2 }, statuses);
+            Assert.Equal(new[] { 1, 2, 0 }, tradeStatuses);
+            Assert.Equal(new[] { new DateTime(2024, 6, 1), DateTime.MaxValue.Date }, deliveryDates.Select(d => d.Date));
+            Assert.Equal(new DateTime(2019, 5, 5), Db.Scalar("SELECT InDate FROM Vehicles WHERE VehicleID = @p0", plain));
+            Assert.Equal(DBNull.Value, Db.Scalar("SELECT InDate FROM Vehicles WHERE VehicleID = @p0", inDeal));
+        }
+    }
+}
