@@ -194,13 +194,19 @@ namespace Pelbeza
         }
 
         /// <summary>
-        /// Present value of an annuity of one per period over the term at the periodic rate,
-        /// divided by the factor (the odd-days factor); a factor of 0 counts as 1.
+        /// Present value of an annuity of one per period over the term at the periodic rate, when
+        /// the first payment falls factor periods after the loan date (whole periods plus the odd
+        /// days as a fraction of a period, as blDeal works it out). As in blDeal.GetEffectiveRate,
+        /// whole periods are discounted at compound interest and odd days at simple interest, so a
+        /// factor of 1 gives the ordinary annuity; a factor of 0 counts as 1.
         /// </summary>
         public static double GetPresentValue(double periodicRate, double term, double factor)
         {
-            double presentValue = periodicRate == 0 ? term : (1 - Math.Pow(1 + periodicRate, -term)) / periodicRate;
-            return factor == 0 ? presentValue : presentValue / factor;
+            if (periodicRate == 0) return term;
+            if (factor == 0) factor = 1;
+            double wholePeriods = Math.Floor(factor);
+            double presentValue = (1 - Math.Pow(1 + periodicRate, -term)) / periodicRate;
+            return presentValue * Math.Pow(1 + periodicRate, 1 - wholePeriods) / (1 + periodicRate * (factor - wholePeriods));
         }
 
         /// <summary>
