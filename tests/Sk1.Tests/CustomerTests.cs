@@ -27,19 +27,34 @@ namespace Sk1.Tests
             return customer.CustomerID;
         }
 
+        private static daCustomer Filled(string last, string first, string middle, string gender)
+        {
+            daCustomer customer = NewCustomer(last, first, middle, gender);
+            customer.CoBuyerDateOfBirth = new DateTime(1982, 2, 3);
+            customer.CoOwnerDateOfBirth = new DateTime(1983, 4, 5);
+            foreach (var p in typeof(daCustomer).GetProperties().Where(p => p.PropertyType == typeof(string) && p.GetValue(customer) == null))
+                p.SetValue(customer, p.Name.Substring(0, Math.Min(p.Name.Length, 40)) + first);
+            return customer;
+        }
+
+        private static object[] Values(daCustomer customer)
+        {
+            return typeof(daCustomer).GetProperties().Where(p => p.Name != "CustomerID").Select(p => p.GetValue(customer)).ToArray();
+        }
+
         [Fact]
         public void CustomersAreAddedEditedFoundListedAndDeleted()
         {
             string last = "Cust" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            int first = Save(NewCustomer(last, "Ann", "Marie", "Female"));
-            int second = Save(NewCustomer(last + "B", "Bob", "Lee", "Male"));
+            daCustomer ann = Filled(last, "Ann", "Marie", "Female"), bob = Filled(last + "B", "Bob", "Lee", "Male");
+            int first = Save(ann);
+            int second = Save(bob);
             Assert.Equal(first + 1, second);
 
-            daCustomer read = new daCustomer();
-            var shown = MessageBoxes.Capture(() => read.GetCustomerInfo(first));
-            Assert.Equal(new[] { last, "Ann", "Marie", "Female", "Dayton", "OH", "45402", "Ann@example.com", "Owner" + last, "45403" },
-                new[] { read.BuyerLastName, read.BuyerFirstName, read.BuyerMiddleName, read.BuyerGender, read.BuyerCity, read.BuyerState, read.BuyerZip, read.BuyerEmail, read.CoOwnerLastName, read.CoSignorZip });
-            Assert.Equal(new DateTime(1980, 5, 17), read.BuyerDateOfBirth);
+            daCustomer read = new daCustomer(), readBob = new daCustomer();
+            var shown = MessageBoxes.Capture(() => { read.GetCustomerInfo(first); readBob.GetCustomerInfo(second); });
+            Assert.Equal(Values(ann), Values(read));
+            Assert.Equal(Values(bob), Values(readBob));
 
             read.BuyerCity = "Akron";
             read.CoBuyerFirstName = "Carl";
@@ -61,7 +76,7 @@ namespace Sk1.Tests
                 list = edited.GetCustomers();
                 fixedList = edited.GetFixedLengthList(20);
             }));
-            Assert.Equal("Akron", edited.BuyerCity);
+            Assert.Equal(Values(read), Values(edited));
             Assert.Equal(last + ", Ann M & Carl", fullName);
             Assert.Equal(first, foundID);
             Assert.Equal("(937) 555-1234", phone);

@@ -25,7 +25,14 @@ namespace Sk1.Tests
                 StateFee1 = 50, DealerFee1 = 100, CashDown = 1000, TradeAllowance = 2000, Trade1ACV = 1500, Trade2StockNumber = "",
                 Trade1StockNumber = "T" + u, Trade1Year = 2009, Trade1Make = "Honda", Trade1Model = "Fit", Trade1Series = "", Trade1Style = "", Trade1Color = "",
                 Trade1Mileage = "", Trade1Title = "", Trade1Vin = "", Trade1Feature1 = "", Trade1Feature2 = "", Trade1Feature3 = "", Trade1Feature4 = "",
-                Trade1Feature5 = "", Trade1Feature6 = "", Trade1Feature7 = "", Trade1Feature8 = "", Trade1DeliveredStatus = 3
+                Trade1Feature5 = "", Trade1Feature6 = "", Trade1Feature7 = "", Trade1Feature8 = "", Trade1DeliveredStatus = 3,
+                NominalRate = 9.5, EffectiveRate = 9.75, LoanTerm = 36, PaymentsPerYear = 12, YearLengthInDays = 365, Payment = 321.09, AmountFinanced = 8000,
+                FinanceCharge = 1234.56, RetentionRate = 0.2, PrepaidFinanceCharge = 25, Vsi = 11, ExtendedWarrantyMonths = 24, ExtendedWarrantyMiles = 24000,
+                LifeInsuranceTerm = 30, DisabilityInsuranceTerm = 31, TotalACV = 1500, LifeInsurancePremium = 40.5, DisabilityInsurancePremium = 60.25, PlateType = 2,
+                NumberOfHouseLoanPickupPayments = 3, HouseLoanPickupAmount = 99, AutoInsuranceCollisionDeductible = 500, AutoInsuranceComprehensiveDeductible = 250,
+                ExtendedWarrantyCompanyID = 7, GapInsuranceCompanyID = 8, LifeDisabilityCompanyID = 9, OtherInsuranceCompanyID = 10, AutoInsuranceAgentID = 11,
+                AutoInsuranceCompanyID = 12, BankID = 13, SalesTaxFormulaID = 14, FeeSetID = 15, StateTaxPercentage = 6, LocalTaxPercentage = 1, Trade1LienholderID = 16,
+                DaysToFirstPayment = 45, Rebate = 5
             };
         }
 
@@ -47,21 +54,30 @@ namespace Sk1.Tests
                 sources = deal.GetSalesSources();
             });
             int tradeID = deal.Trade1VehicleID;
+            DataRow row = Db.Table("SELECT * FROM Deals WHERE DealID = @p0", vehicleID).Rows[0];
+            foreach (DataColumn c in row.Table.Columns.Cast<DataColumn>().Where(c => c.ColumnName != "DealID" && c.ColumnName != "HouseLoanPayoffDate"))
+            {
+                object want = typeof(daDeal).GetProperty(c.ColumnName).GetValue(deal), got = row[c];
+                Assert.True(want == null || want is string || want is DateTime ? (want ?? DBNull.Value).Equals(got) : !(got is DBNull) && Convert.ToDecimal(want) == Convert.ToDecimal(got), c.ColumnName + ": " + want + " <> " + got);
+            }
             Assert.Equal(new object[] { 10000m, customerID, tradeID, "note " + u }, Db.Table("SELECT SalesPrice, CustomerID, Trade1VehicleID, Notes FROM Deals WHERE DealID = @p0", vehicleID).Rows[0].ItemArray);
             Assert.Equal(new object[] { "T" + u, 3 }, Db.Table("SELECT StockNumber, DeliveredStatus FROM Vehicles WHERE VehicleID = @p0", tradeID).Rows[0].ItemArray);
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT DeliveredStatus FROM Vehicles WHERE VehicleID = @p0", vehicleID)));
             Assert.Equal(new DateTime(2030, 3, 1), Db.Scalar("SELECT DeliveryDate FROM VehicleSaleHeader WHERE VehicleID = @p0", vehicleID));
             var lines = Db.Table("SELECT ControlID, Amount FROM VehicleSaleDetails WHERE VehicleID = @p0", vehicleID).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1]).OrderBy(l => l);
-            Assert.Equal(new[] { tradeID + ":1500.0000", vehicleID + ":-100.0000", vehicleID + ":-650.0000", vehicleID + ":-9500.0000", vehicleID + ":1000.0000" }.OrderBy(l => l), lines);
+            Assert.Equal(new[] { tradeID + ":1500.0000", vehicleID + ":-100.0000", vehicleID + ":-650.0000", vehicleID + ":-9495.0000", vehicleID + ":989.0000" }.OrderBy(l => l), lines);
             Assert.Equal(customerID, foundCustomer);
             Assert.Equal("Retail", salesType);
             Assert.Contains("Src" + u, sources.Rows.Cast<DataRow>().Select(r => (string)r["Source"]));
 
+            object[] inserted = Db.Table("SELECT * FROM Deals WHERE DealID = @p0", vehicleID).Rows[0].ItemArray;
             deal.SalesPrice = 12000;
             deal.Trade1StockNumber = "";
             shown.AddRange(MessageBoxes.Capture(() => deal.Save(vehicleID)));
-            Assert.Equal(12000m, Db.Scalar("SELECT SalesPrice FROM Deals WHERE DealID = @p0", vehicleID));
-            Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM Deals WHERE DealID = @p0", vehicleID)));
+            DataTable updated = Db.Table("SELECT * FROM Deals WHERE DealID = @p0", vehicleID);
+            Assert.Equal(12000m, Assert.Single(updated.Rows.Cast<DataRow>())["SalesPrice"]);
+            inserted[updated.Columns["SalesPrice"].Ordinal] = 12000m;
+            Assert.Equal(inserted, updated.Rows[0].ItemArray);
 
             deal.DeliveredStatus = 0;
             shown.AddRange(MessageBoxes.Capture(() => deal.DeleteDeal(vehicleID)));

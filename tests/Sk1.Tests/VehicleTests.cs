@@ -19,7 +19,7 @@ namespace Sk1.Tests
                 StockNumber = stockNumber, InDate = inDate, Year = 2015, Make = "Honda", Model = "Civic", Series = "EX", Style = "4D",
                 Color = "Red", AcquiredFrom = "Auction", Mileage = "42000", Cylinders = 4, Title = "T" + stockNumber, Vin = "VIN" + stockNumber,
                 GVWR = 3000, EmptyWeight = 2800, AskingPrice = 9995m, Feature1 = "Air", Feature2 = "", Feature3 = "", Feature4 = "",
-                Feature5 = "", Feature6 = "", Feature7 = "", Feature8 = "Roof", Pack = pack
+                Feature5 = "", Feature6 = "F6", Feature7 = "", Feature8 = "Roof", Pack = pack, Consignment = true
             };
         }
 
@@ -28,6 +28,11 @@ namespace Sk1.Tests
             int id = 0;
             Assert.Empty(MessageBoxes.Capture(() => id = vehicle.Save(0)));
             return id;
+        }
+
+        private static object[] Values(daVehicle vehicle)
+        {
+            return typeof(daVehicle).GetProperties().Where(p => p.Name != "VehicleID").Select(p => p.GetValue(vehicle)).ToArray();
         }
 
         [Fact]
@@ -41,8 +46,7 @@ namespace Sk1.Tests
 
             daVehicle vehicle = new daVehicle();
             var shown = MessageBoxes.Capture(() => vehicle.GetVehicleInfo(first));
-            Assert.Equal(new object[] { stock, new DateTime(2030, 1, 15), (short)2015, "Honda", "Civic", "EX", "Red", "42000", (short)4, "VIN" + stock, (short)3000, 9995m, "Air", "", "Roof", 250m },
-                new object[] { vehicle.StockNumber, vehicle.InDate, vehicle.Year, vehicle.Make, vehicle.Model, vehicle.Series, vehicle.Color, vehicle.Mileage, vehicle.Cylinders, vehicle.Vin, vehicle.GVWR, vehicle.AskingPrice, vehicle.Feature1, vehicle.Feature2, vehicle.Feature8, vehicle.Pack });
+            Assert.Equal(Values(NewVehicle(stock, new DateTime(2030, 1, 15), 250m)), Values(vehicle));
 
             vehicle.Model = "Accord";
             int saved = 0, next = 0;
