@@ -141,5 +141,25 @@ namespace Sk1.Tests
             Assert.Equal(new DateTime(2019, 5, 5), Db.Scalar("SELECT InDate FROM Vehicles WHERE VehicleID = @p0", plain));
             Assert.Equal(DBNull.Value, Db.Scalar("SELECT InDate FROM Vehicles WHERE VehicleID = @p0", inDeal));
         }
+
+        [Fact]
+        public void EachStockNumberListShowsTheStatusesItIsFor()
+        {
+            string stock = "L" + Unique().Substring(0, 6);
+            int[] ids = { SaveWithStatus(stock + "0", 0, new DateTime(2020, 1, 1), 0m, null), SaveWithStatus(stock + "1", 1, new DateTime(2020, 1, 1), 0m, new DateTime(2024, 6, 1)),
+                SaveWithStatus(stock + "2", 2, new DateTime(2020, 1, 1), 0m, null), SaveWithStatus(stock + "3", 3, new DateTime(2020, 1, 1), 0m, null) };
+            daVehicle vehicle = new daVehicle();
+            DataTable[] lists = null;
+            DataTable list = null;
+            Assert.Empty(MessageBoxes.Capture(() => list = vehicle.GetStockNumberList()));
+            Assert.Empty(MessageBoxes.Capture(() => lists = new[] { vehicle.GetStockNumbers(true), vehicle.GetStockNumbers2(false), vehicle.GetDeliveredStockNumbers(),
+                vehicle.GetCleanStockNumbers(), vehicle.GetStockNumbersQuikQuote(), vehicle.GetAllStockNumbers(false), vehicle.GetStockNumbersToSearch() }));
+            Func<DataTable, string> statuses = t => string.Concat(t.Rows.Cast<DataRow>().Select(r => Array.IndexOf(ids, (int)r["VehicleID"])).Where(i => i >= 0).OrderBy(i => i));
+            Assert.Equal(new[] { "012", "012", "1", "0", "023", "0123", "012" }, lists.Select(statuses));
+            Func<DataTable, int, string> text = (t, i) => (string)t.Rows.Cast<DataRow>().Single(r => (int)r["VehicleID"] == ids[i])["StockNumber"];
+            Assert.Equal(stock + "1   2015 Honda                Civic                    Delivered", text(lists[0], 1));
+            Assert.Equal(new[] { stock + "1 D 2015 Civic     ", stock + "2 P 2015 Civic     " }, new[] { text(lists[1], 1), text(lists[1], 2) });
+            Assert.Equal(new[] { "In Stock", "Delivered", "Pending Delivery", "Pending Trade-in" }, ids.Select((id, i) => list.Rows.Cast<DataRow>().Single(r => (string)r["Stock #"] == stock + i)["Status"]));
+        }
     }
 }
