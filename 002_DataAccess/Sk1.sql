@@ -350,8 +350,9 @@ CREATE TABLE [dbo].[EarningsRecords] (
     [WageAttachment] money NULL
 );
 
+-- employee IDs start at 10000: checks and commission lines tell employees from vendors by it
 CREATE TABLE [dbo].[Employees] (
-    [EmployeeID] int IDENTITY(1,1) PRIMARY KEY,
+    [EmployeeID] int IDENTITY(10000,1) PRIMARY KEY,
     [Advance] money NULL,
     [City] nvarchar(100) NULL,
     [FederalWithholdingPercentage] decimal(18,4) NULL,
