@@ -95,5 +95,27 @@ namespace Sk1.Tests
             Assert.Equal(4000m, ledger.GetVehicleGrossProfit(financed, day, true));
             Assert.Equal(24000m + 800m + 300m - 17000m, gross);
         }
+
+        [Fact]
+        public void CostsAfterTheReportDateCountOnlyWhenAskedAndBackendProfitNeedsAKnownType()
+        {
+            DateTime day = new DateTime(2060, 1, 1).AddDays(new Random().Next(10000));
+            daDeal deal = new daDeal();
+            daLedger ledger = new daLedger();
+            int sold = 0;
+            decimal[] profits = null;
+            var shown = MessageBoxes.Capture(() =>
+            {
+                MapAccounts();
+                sold = Sell("L" + Guid.NewGuid().ToString("N").Substring(0, 5), day, 1, 9000, 6000m, d => { d.FinanceType = 1; d.ExtendedWarranty = 500; });
+                int entry = Convert.ToInt32(Db.Scalar("INSERT INTO JournalEntryHeader (EntryDate) VALUES (@p0); SELECT SCOPE_IDENTITY()", day.AddDays(10)));
+                Db.Execute("INSERT INTO JournalEntryDetails (EntryID, LedgerAccountID, ControlID, Amount) VALUES (@p0, @p1, @p2, 250)", entry, inventoryAccount, sold);
+                profits = new[] { (decimal)deal.GetSalesProfitRecap(day, day, true, false)[0]["VehicleProfit"], (decimal)deal.GetSalesProfitRecap(day, day, false, false)[0]["AddedCosts"],
+                    ledger.GetVehicleGrossProfit(sold, day, true), ledger.GetVehicleGrossProfit(sold, day, false),
+                    deal.GetBackendProfit(sold, "Ext Warranty"), deal.GetBackendProfit(sold, "Warranty") };
+            });
+            Assert.Empty(shown);
+            Assert.Equal(new[] { 3000m, 250m, 3000m, 2750m, 500m, 0m }, profits);
+        }
     }
 }
