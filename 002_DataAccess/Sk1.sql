@@ -350,7 +350,8 @@ CREATE TABLE [dbo].[EarningsRecords] (
     [WageAttachment] money NULL
 );
 
--- a payee (VendorID) above 10000 is an employee (daCheck, daLedger.3/.4/.18), so employees are numbered from 10001
+-- checks and commission lines tell employees from vendors by the ID: a payee of 10000 or above
+-- (daCheck, daLedger.SyncCommissions) or above 10000 (daLedger.3/.4/.18) is an employee
 CREATE TABLE [dbo].[Employees] (
     [EmployeeID] int IDENTITY(10001,1) PRIMARY KEY,
     [Advance] money NULL,
