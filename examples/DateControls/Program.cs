@@ -9,27 +9,33 @@ namespace DateControls
     /// <summary>
     /// Shows DateBox, DateBoxEntry (which checks dates against the lock date in the database) and
     /// the packager's MessageBoxIcon on one form. Given a file name, it saves the drawn window
-    /// there as a PNG and closes.
+    /// there as a PNG (copied from the screen) and closes.
     /// </summary>
     static class Program
     {
         [STAThread]
         static void Main(string[] args)
         {
-            Form form = new Form { Text = "Date controls", ClientSize = new Size(320, 150) };
-            form.Controls.Add(new Label { Text = "DateBox", Location = new Point(10, 15), AutoSize = true });
-            form.Controls.Add(new DateBox { Location = new Point(110, 10) });
-            form.Controls.Add(new Label { Text = "DateBoxEntry", Location = new Point(10, 55), AutoSize = true });
-            form.Controls.Add(new DateBoxEntry { Location = new Point(110, 50) });
-            form.Controls.Add(new Package.SQLPackage.MessageBoxIcon { Icon = SystemIcons.Information, Location = new Point(10, 90) });
+            // The boxes hold the focus on an empty date, so they start with today's.
+            string today = DateTime.Today.ToString("MM/dd/yy");
+            Form form = new Form { Text = "Date controls", ClientSize = new Size(480, 270) };
+            form.Controls.Add(new Label { Text = "DateBox", Location = new Point(10, 8), AutoSize = true });
+            form.Controls.Add(new DateBox { Location = new Point(10, 28), TextDate = today });
+            form.Controls.Add(new Label { Text = "DateBoxEntry", Location = new Point(245, 8), AutoSize = true });
+            form.Controls.Add(new DateBoxEntry { Location = new Point(245, 28), TextDate = today });
+            form.Controls.Add(new Package.SQLPackage.MessageBoxIcon { Icon = SystemIcons.Information, Location = new Point(10, 225) });
             if (args.Length > 0)
             {
                 form.Shown += delegate
                 {
                     Application.DoEvents();
-                    using (Bitmap picture = new Bitmap(form.Width, form.Height))
+                    Rectangle area = form.RectangleToScreen(form.ClientRectangle);
+                    using (Bitmap picture = new Bitmap(area.Width, area.Height))
                     {
-                        form.DrawToBitmap(picture, new Rectangle(Point.Empty, form.Size));
+                        using (Graphics graphics = Graphics.FromImage(picture))
+                        {
+                            graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
+                        }
                         picture.Save(args[0], ImageFormat.Png);
                     }
                     form.Close();
