@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using DataAccess;
 using Xunit;
 
@@ -7,14 +8,18 @@ namespace Sk1.Tests
 {
     public class JournalEntryTests
     {
-        // The entry grid as the form hands it over: Account, Amount, Memo, Control.
-        internal static DataTable Lines(params object[] cells)
+        // A grid as a form hands it over: the named columns, then the cells row by row.
+        internal static DataTable Grid(string columns, params object[] cells)
         {
             DataTable grid = new DataTable();
-            foreach (string name in new[] { "Account", "Amount", "Memo", "Control" }) grid.Columns.Add(name);
-            for (int i = 0; i < cells.Length; i += 4) grid.Rows.Add(cells[i], cells[i + 1], cells[i + 2], cells[i + 3]);
+            foreach (string name in columns.Split(',')) grid.Columns.Add(name);
+            for (int i = 0; i < cells.Length; i += grid.Columns.Count)
+                grid.Rows.Add(new ArraySegment<object>(cells, i, grid.Columns.Count).ToArray());
             return grid;
         }
+
+        // The journal entry grid: Account, Amount, Memo, Control.
+        internal static DataTable Lines(params object[] cells) => Grid("Account,Amount,Memo,Control", cells);
 
         internal static int NewEntry(DateTime date, string description, DataTable lines)
         {
