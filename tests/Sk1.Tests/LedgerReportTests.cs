@@ -1,0 +1,60 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    public class LedgerReportTests
+    {
+        [Fact]
+        public void TheLedgerReportsAddUpAMonthOfEntries()
+        {
+            int cash = ChartOfAccountsTests.NewAccount("Asset"), sales = ChartOfAccountsTests.NewAccount("Sales"), cost = ChartOfAccountsTests.NewAccount("Cost of Sales");
+            int rent = ChartOfAccountsTests.NewAccount("Operating Expense"), interest = ChartOfAccountsTests.NewAccount("Other Income/Expense");
+            DateTime start = new DateTime(2047, 3, 1), end = new DateTime(2047, 3, 31);
+            JournalEntryTests.NewEntry(new DateTime(2047, 2, 1), "earlier sale", JournalEntryTests.Lines(cash, "200", "", "", sales, "-200", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(9), "sale", JournalEntryTests.Lines(cash, "1000", "car", 55, sales, "-1000", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(14), "its cost", JournalEntryTests.Lines(cost, "600", "", "", cash, "-600", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(19), "rent", JournalEntryTests.Lines(rent, "150", "", "", cash, "-150", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(24), "interest", JournalEntryTests.Lines(interest, "30", "", "", cash, "-30", "", ""));
+
+            daLedger ledger = new daLedger();
+            ArrayList trial = null;
+            DataTable detail = null, control = null;
+            decimal net = 0, operating = 0;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                trial = ledger.GetTrialBalance(start, end, false, false);
+                detail = ledger.GetLedgerAccountDetail(cash, 200, start, end, false);
+                control = ledger.GetControlDetail(cash, 55, 0, start, end, false);
+                net = ledger.GetNetIncome(start, end);
+                operating = ledger.GetOperatingIncome(start, end);
+            }));
+            DataTable rows = (DataTable)trial[0];
+            DataRow Row(int id) => rows.Select("LedgerAccountID = " + id).Single();
+            Assert.Equal(new object[] { 200m, 220m, 420m }, new[] { Row(cash)["Beginning"], Row(cash)["Activity"], Row(cash)["Ending"] });
+            Assert.Equal(new object[] { -200m, -1000m, -1200m }, new[] { Row(sales)["Beginning"], Row(sales)["Activity"], Row(sales)["Ending"] });
+            Assert.Equal(-220m, net);
+            Assert.Equal(-250m, operating);
+            Assert.Equal(new object[] { "Balance", 200m }, new[] { detail.Rows[0]["Transaction"], detail.Rows[0]["Balance"] });
+            Assert.Equal(5, detail.Rows.Count);
+            Assert.Equal(420m, detail.Rows[4]["Balance"]);
+            Assert.Equal(2, control.Rows.Count);
+            Assert.Equal(new object[] { 1000m, 1000m }, new[] { control.Rows[1]["Amount"], control.Rows[1]["Balance"] });
+        }
+
+        [Fact]
+        public void AnUnbalancedEntryShowsInItsJournal()
+        {
+            DateTime day = new DateTime(2048, 11, 1).AddDays(new Random().Next(28));
+            JournalEntryTests.NewEntry(day, "unbalanced", JournalEntryTests.Lines(ChartOfAccountsTests.NewAccount("Asset"), "100", "", "", ChartOfAccountsTests.NewAccount("Sales"), "-90", "", ""));
+            DataTable journals = null;
+            Assert.Empty(MessageBoxes.Capture(() => journals = new daLedger().FindOutOfBalanceJournal(day, day)));
+            Assert.Equal(10m, journals.Select("Journal = 'JournalEntryDetails'").Single()["Balance"]);
+            Assert.Equal(0m, journals.Select("Journal = 'CheckDetails'").Single()["Balance"]);
+        }
+    }
+}
