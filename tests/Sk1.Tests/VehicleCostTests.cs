@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Pelbeza;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    public class VehicleCostTests
+    {
+        [Fact]
+        public void AVehiclesCostsAddUpAndItsPurchaseIsTheInCost()
+        {
+            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset");
+            string stock = ChartOfAccountsTests.Unique("S").Substring(2);
+            // Dated in the past: SetInCostFlag looks at costs up to today.
+            DateTime inDate = new DateTime(2019, 4, 1), monthEnd = new DateTime(2019, 4, 30);
+            decimal packsBefore = new daVehicle().GetAllPacksBeforeDate(inDate.AddDays(1));
+            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack) VALUES (@p0, 0, @p1, 100); SELECT SCOPE_IDENTITY()", stock, inDate));
+            JournalEntryTests.NewEntry(inDate, "bought", JournalEntryTests.Lines(inventory, "5000", "", vehicle, cash, "-5000", "", ""));
+            JournalEntryTests.NewEntry(inDate.AddDays(9), "repair", JournalEntryTests.Lines(inventory, "300", "", vehicle, cash, "-300", "", ""));
+
+            int mapped = LedgerAccountMapping.VehicleInventory;
+            LedgerAccountMapping.VehicleInventory = inventory;
+            try
+            {
+                daLedger ledger = new daLedger();
+                DataTable recap = null;
+                Assert.Empty(MessageBoxes.Capture(() =>
+                {
+                    Assert.Equal(5400m, ledger.GetVehicleCost(vehicle, monthEnd));
+                    Assert.Equal(5100m, ledger.GetVehicleCost(vehicle, inDate.AddDays(4)));
+                    Assert.Equal(5000m, ledger.GetInCost(vehicle, monthEnd));
+                    recap = ledger.GetVehicleInventoryRecap(monthEnd, 25);
+                    ledger.SetInCostFlag(vehicle);
+                }));
+                DataRow row = recap.Select("VehicleID = " + vehicle).Single();
+                Assert.Equal(new object[] { 5025m, 400m, 5425m }, new[] { row["InCost"], row["AddedCost"], row["TotalCost"] });
+                Assert.Equal(5000m, Db.Scalar("SELECT Amount FROM JournalEntryDetails WHERE ControlID = @p0 AND InCostOverride = 1", vehicle));
+                Assert.Equal(packsBefore + 100m, new daVehicle().GetAllPacksBeforeDate(inDate.AddDays(1)));
+            }
+            finally
+            {
+                LedgerAccountMapping.VehicleInventory = mapped;
+            }
+        }
+
+        [Fact]
+        public void CostsPostedAfterDeliveryArePostDated()
+        {
+            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset");
+            string stock = ChartOfAccountsTests.Unique("P").Substring(2);
+            DateTime delivered = new DateTime(2052, 6, 20), monthEnd = new DateTime(2052, 6, 30);
+            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack) VALUES (@p0, 1, @p1, 0); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
+            Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", vehicle, delivered);
+            JournalEntryTests.NewEntry(delivered.AddDays(-30), "bought", JournalEntryTests.Lines(inventory, "4000", "", vehicle, cash, "-4000", "", ""));
+            JournalEntryTests.NewEntry(monthEnd.AddDays(3), "late bill", JournalEntryTests.Lines(inventory, "80", "late", vehicle, cash, "-80", "", ""));
+
+            int mapped = LedgerAccountMapping.VehicleInventory;
+            LedgerAccountMapping.VehicleInventory = inventory;
+            try
+            {
+                DataTable postDated = null;
+                Assert.Empty(MessageBoxes.Capture(() => postDated = new daLedger().GetTableOfPostDatedCosts(monthEnd)));
+                DataRow row = postDated.Select("Control = '" + stock + "'").Single();
+                Assert.Equal(80m, row["Amount"]);
+                Assert.Equal(monthEnd.AddDays(3), row["Date"]);
+            }
+            finally
+            {
+                LedgerAccountMapping.VehicleInventory = mapped;
+            }
+        }
+    }
+}
