@@ -5,23 +5,12 @@ using System.Linq;
 using DataAccess;
 using Pelbeza;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class AccountsPayableTests
     {
-        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        static int Account(string type)
-        {
-            string name = Unique(type);
-            new daLedger().AddNewLedgerAccount(name, type);
-            return new daLedger().GetLedgerAccountID(name);
-        }
-
-        static int Vendor(string name) =>
-            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = "1 Main St", City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
-
         // The bill grid: a blank last row (no Amount) is what an unfinished entry line leaves.
         static DataTable Lines(int account, int control, params decimal[] amounts)
         {
@@ -31,8 +20,6 @@ namespace Sk1.Tests
             lines.Rows.Add(account, DBNull.Value, control, "");
             return lines;
         }
-
-        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
 
         [Fact]
         public void ABillWithThreeLinesReadsBackWholeAndIsOwedToItsVendor()

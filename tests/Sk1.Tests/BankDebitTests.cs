@@ -4,18 +4,12 @@ using System.Linq;
 using DataAccess;
 using Pelbeza;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class BankDebitTests
     {
-        static int Account(string type)
-        {
-            string name = type + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            new daLedger().AddNewLedgerAccount(name, type);
-            return new daLedger().GetLedgerAccountID(name);
-        }
-
         // The debit grid: a blank last row (no Amount) is what an unfinished entry line leaves.
         static DataTable Lines(int account, params decimal[] amounts)
         {
@@ -25,8 +19,6 @@ namespace Sk1.Tests
             lines.Rows.Add(account, DBNull.Value, "", "", 0);
             return lines;
         }
-
-        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
 
         [Fact]
         public void ABankDebitWithThreeLinesReadsBackWholeAndIsDeleted()

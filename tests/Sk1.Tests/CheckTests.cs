@@ -4,23 +4,12 @@ using System.Linq;
 using DataAccess;
 using Pelbeza;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class CheckTests
     {
-        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        static int Account(string type)
-        {
-            string name = Unique(type);
-            new daLedger().AddNewLedgerAccount(name, type);
-            return new daLedger().GetLedgerAccountID(name);
-        }
-
-        static int Vendor(string name, string street) =>
-            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = street, City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
-
         // The check grid: a blank last row (no Amount) is what an unfinished entry line leaves.
         static DataTable Lines(int account, params decimal[] amounts)
         {
@@ -30,8 +19,6 @@ namespace Sk1.Tests
             lines.Rows.Add(account, DBNull.Value, 0, "");
             return lines;
         }
-
-        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
 
         [Fact]
         public void ACheckWithThreeLinesReadsBackWholeAndPrintsItsAmountInWords()

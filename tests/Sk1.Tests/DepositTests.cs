@@ -4,19 +4,12 @@ using System.Linq;
 using DataAccess;
 using Pelbeza;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class DepositTests
     {
-        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        static int Account(string name, string type)
-        {
-            new daLedger().AddNewLedgerAccount(name, type);
-            return new daLedger().GetLedgerAccountID(name);
-        }
-
         // The deposit grid: a blank last row (no Amount) is what an unfinished entry line leaves.
         static DataTable Lines(int account, int control, params decimal[] amounts)
         {
@@ -27,14 +20,12 @@ namespace Sk1.Tests
             return lines;
         }
 
-        static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
-
         [Fact]
         public void ADepositWithThreeLinesIsNumberedAndReadsBackWhole()
         {
-            int bank = Account(Unique("Bank"), "Asset");
+            int bank = Account("Asset", Unique("Bank"));
             string salesName = Unique("Sales");
-            int sales = Account(salesName, "Sales");
+            int sales = Account("Sales", salesName);
             string stock = Guid.NewGuid().ToString("N").Substring(0, 10);
             int vehicle = new daVehicle { StockNumber = stock, Year = 2019, Make = "Kia", Model = "Rio", Vin = "" }.Save(0);
             DateTime date = new DateTime(2034, 2, 3);
@@ -66,9 +57,9 @@ namespace Sk1.Tests
         [Fact]
         public void DepositsAreSteppedByDateEditedInPlaceAndClearedAndAnUnknownBankIsRepaired()
         {
-            int bank = Account(Unique("Bank"), "Asset"), sales = Account(Unique("Sales"), "Sales");
+            int bank = Account("Asset", Unique("Bank")), sales = Account("Sales", Unique("Sales"));
             string checkingName = Unique("Checking");
-            LedgerAccountMapping.DefaultChecking = Account(checkingName, "Asset");
+            LedgerAccountMapping.DefaultChecking = Account("Asset", checkingName);
             DateTime day = new DateTime(2034, 3, 1);
             daDeposit early = new daDeposit(), late = new daDeposit(), sameDay = new daDeposit(), read = new daDeposit();
             string name = null;

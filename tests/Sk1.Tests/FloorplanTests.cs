@@ -5,23 +5,12 @@ using System.Linq;
 using DataAccess;
 using Pelbeza;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class FloorplanTests
     {
-        static string Unique(string what) => what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        static int Account(string type)
-        {
-            string name = Unique(type);
-            new daLedger().AddNewLedgerAccount(name, type);
-            return new daLedger().GetLedgerAccountID(name);
-        }
-
-        static int Vendor(string name) =>
-            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = "", City = "", State = "", Zip = "", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
-
         static DataTable Lines(int account, int control, params decimal[] amounts)
         {
             DataTable lines = new DataTable();

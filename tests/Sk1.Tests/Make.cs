@@ -1,0 +1,29 @@
+using System;
+using System.Data;
+using System.Linq;
+using DataAccess;
+using Xunit;
+
+namespace Sk1.Tests
+{
+    /// <summary>
+    /// Data that many tests need, made through the program's own calls.
+    /// </summary>
+    internal static class Make
+    {
+        internal static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        internal static int Account(string type, string name = null)
+        {
+            name = name ?? Unique(type);
+            daLedger ledger = new daLedger();
+            Assert.Empty(MessageBoxes.Capture(() => ledger.AddNewLedgerAccount(name, type)));
+            return ledger.GetLedgerAccountID(name);
+        }
+
+        internal static int Vendor(string name, string street = "1 Main St") =>
+            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = street, City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
+
+        internal static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
+    }
+}
