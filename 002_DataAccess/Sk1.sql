@@ -898,6 +898,29 @@ INSERT INTO [dbo].[States] ([Abbreviation]) VALUES
     ('NH'), ('NJ'), ('NM'), ('NV'), ('NY'), ('OH'), ('OK'), ('OR'), ('PA'), ('RI'),
     ('SC'), ('SD'), ('TN'), ('TX'), ('UT'), ('VA'), ('VT'), ('WA'), ('WI'), ('WV'),
     ('WY');
+
+-- The standard statement categories the code names by ID (daLedger.13/.15/.16 walk them, AddNewLedgerAccount
+-- hangs new categories under 1, 4, 5, 8, 9, 14, 15); new categories continue after the highest ID.
+SET IDENTITY_INSERT [dbo].[FSCategories] ON;
+INSERT INTO [dbo].[FSCategories] ([CategoryID], [CategoryName], [StatementType], [LedgerAccountType], [ParentCategory], [Collapse], [IsProtected], [ReverseSign], [SortOrder]) VALUES
+    (1, 'Assets', 'Balance Sheet', 'Asset', 0, 0, 1, 0, 1),
+    (2, 'Inventory', 'Balance Sheet', 'Asset', 1, 1, 1, 0, 1),
+    (49, 'House Loans', 'Balance Sheet', 'Asset', 1, 1, 1, 0, 2),
+    (3, 'Liabilities And Equity', 'Balance Sheet', NULL, 0, 0, 1, NULL, 2),
+    (4, 'Liabilities', 'Balance Sheet', 'Liability', 3, 0, 1, 1, 1),
+    (5, 'Equity', 'Balance Sheet', 'Equity (Permanent)', 3, 0, 1, 1, 2),
+    (6, 'Retained Earnings', 'Balance Sheet', 'Equity (Permanent)', 5, 0, 1, 1, 1),
+    (8, 'Revenue', 'Income Statement', 'Sales', 0, 0, 1, 1, 1),
+    (9, 'Cost of Sales', 'Income Statement', 'Cost of Sales', 0, 0, 1, 0, 2),
+    (10, 'Beginning Inventory', 'Income Statement', 'Cost of Sales', 9, 1, 1, 0, 1),
+    (11, 'Purchases', 'Income Statement', 'Cost of Sales', 9, 1, 1, 0, 2),
+    (12, 'Ending Inventory', 'Income Statement', 'Cost of Sales', 9, 1, 1, 1, 3),
+    (13, 'Gross Profit', 'Income Statement', NULL, 0, 1, 1, NULL, 3),
+    (14, 'Operating Expenses', 'Income Statement', 'Operating Expense', 0, 0, 1, 0, 4),
+    (16, 'Operating Income', 'Income Statement', NULL, 0, 1, 1, NULL, 5),
+    (15, 'Other Income/Expense', 'Income Statement', 'Other Income/Expense', 0, 0, 1, 1, 6),
+    (17, 'Net Income', 'Income Statement', NULL, 0, 1, 1, NULL, 7);
+SET IDENTITY_INSERT [dbo].[FSCategories] OFF;
 GO
 
 -- daProgramInfo.GetInstanceName / BackupDatabase: the name SMO connects to.

@@ -574,7 +574,7 @@ namespace DataAccess
             string myStatementType = "";
             bool myMustRevert = false; // do we need to reverse the sign for the balance sheet or income statement
             // The type decides the parent category, the statement and whether the sign is
-            // reversed. Liability, both equity types and Sales are the reversed ones.
+            // reversed. Liability, both equity types, Sales and Other Income/Expense are the reversed ones.
             if (ledgerAccountType == "Asset")
             {
                 myParentCategory = 1;
@@ -618,6 +618,7 @@ namespace DataAccess
             {
                 myParentCategory = 15;
                 myStatementType = "Income Statement";
+                myMustRevert = true;
             }
             SqlConnection c = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
             try

@@ -56,5 +56,33 @@ namespace Sk1.Tests
             Assert.Equal(10m, journals.Select("Journal = 'JournalEntryDetails'").Single()["Balance"]);
             Assert.Equal(0m, journals.Select("Journal = 'CheckDetails'").Single()["Balance"]);
         }
+
+        [Fact]
+        public void TheStatementsShowTheCategoryTotalsAndTheProfitLines()
+        {
+            // The balance sheet reads ledger account 17 its own way; keep this test's accounts past it.
+            while (Convert.ToInt32(Db.Scalar("SELECT COALESCE(MAX(LedgerAccountID), 0) FROM ChartOfAccounts")) < 17) ChartOfAccountsTests.NewAccount("Asset");
+            int cash = ChartOfAccountsTests.NewAccount("Asset"), loan = ChartOfAccountsTests.NewAccount("Liability"), capital = ChartOfAccountsTests.NewAccount("Equity (Permanent)");
+            int sales = ChartOfAccountsTests.NewAccount("Sales"), cost = ChartOfAccountsTests.NewAccount("Cost of Sales");
+            int rent = ChartOfAccountsTests.NewAccount("Operating Expense"), interest = ChartOfAccountsTests.NewAccount("Other Income/Expense");
+            DateTime start = new DateTime(1972, 1, 1), end = new DateTime(1972, 12, 31);
+            JournalEntryTests.NewEntry(start.AddDays(4), "opening", JournalEntryTests.Lines(cash, "800", "", "", capital, "-500", "", "", loan, "-300", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(40), "sale", JournalEntryTests.Lines(cash, "1000", "", "", sales, "-1000", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(41), "its cost", JournalEntryTests.Lines(cost, "600", "", "", cash, "-600", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(60), "rent", JournalEntryTests.Lines(rent, "150", "", "", cash, "-150", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(90), "interest", JournalEntryTests.Lines(interest, "30", "", "", cash, "-30", "", ""));
+
+            DataTable income = null, balance = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                income = new daLedger().GetFinancialStatement("Income Statement", start, end);
+                balance = new daLedger().GetFinancialStatement("Balance Sheet", start, end);
+            }));
+            object Line(DataTable statement, string line) => statement.Rows.Cast<DataRow>().Single(r => r["Line"].ToString().Trim() == line)["Amount"];
+            Assert.Equal(new object[] { 1000m, 600m, 400m, 150m, 250m, -30m, 220m },
+                new[] { "Total Revenue", "Total Cost of Sales", "Total Gross Profit", "Total Operating Expenses", "Total Operating Income", "Total Other Income/Expense", "Net Income" }.Select(l => Line(income, l)));
+            Assert.Equal(new object[] { 1020m, 300m, 220m, 720m, 1020m },
+                new[] { "Total Assets", "Total Liabilities", "Net Income YTD", "Total Equity", "Total Liabilities And Equity" }.Select(l => Line(balance, l)));
+        }
     }
 }
