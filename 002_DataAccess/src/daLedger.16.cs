@@ -42,12 +42,9 @@ namespace DataAccess
                     }
                     myReader.Close();
 
-                    // The categories2 list is never cleared, so by this nesting, each pass of the
-                    // outer loop queries every level-2 category found so far again. Duplicate IDs
-                    // then carry into categories3 and into the ledger account list, and those
-                    // accounts' activity is counted more than once.
                     for (int i = 0; i < categories1.Count; i++)
                     {
+                        int firstChild = categories2.Count;
                         myCommand.Parameters["@ParentCategory"].Value = NullHandler.ToInt32(categories1[i]);
                         myReader = myCommand.ExecuteReader();
                         while (myReader.Read())
@@ -56,7 +53,7 @@ namespace DataAccess
                         }
                         myReader.Close();
 
-                        for (int j = 0; j < categories2.Count; j++)
+                        for (int j = firstChild; j < categories2.Count; j++)
                         {
                             myCommand.Parameters["@ParentCategory"].Value = NullHandler.ToInt32(categories2[j]);
                             myReader = myCommand.ExecuteReader();
@@ -178,6 +175,7 @@ namespace DataAccess
 
                 for (int i = 0; i < categories1.Count; i++)
                 {
+                    int firstChild = categories2.Count;
                     myCommand.Parameters["@ParentCategory"].Value = NullHandler.ToInt32(categories1[i]);
                     myReader = myCommand.ExecuteReader();
                     while (myReader.Read())
@@ -186,7 +184,7 @@ namespace DataAccess
                     }
                     myReader.Close();
 
-                    for (int j = 0; j < categories2.Count; j++)
+                    for (int j = firstChild; j < categories2.Count; j++)
                     {
                         myCommand.Parameters["@ParentCategory"].Value = NullHandler.ToInt32(categories2[j]);
                         myReader = myCommand.ExecuteReader();

@@ -72,5 +72,32 @@ namespace Sk1.Tests
                 LedgerAccountMapping.VehicleInventory = mapped;
             }
         }
+
+        [Fact]
+        public void InventoryIsSummedOnceFromEveryCategoryUnderTheInventoryBranch()
+        {
+            daLedger ledger = new daLedger();
+            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset"), lot = 0;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                // Two branches under category 2, the account three levels down the first.
+                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
+                ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
+                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Row"), "Balance Sheet", "Asset", lot, true, false, false, 1);
+                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Bay"), "Balance Sheet", "Asset", lot, true, false, false, 1);
+                ledger.GetChartOfAccountsRecord(inventory);
+                ledger.FSCategory = lot;
+                ledger.SaveAccount(inventory);
+            }));
+            DateTime bought = new DateTime(1974, 3, 10);
+            JournalEntryTests.NewEntry(bought, "stock", JournalEntryTests.Lines(inventory, "2500", "", "", cash, "-2500", "", ""));
+
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                Assert.Equal(0m, ledger.GetBeginningVehicleInventory(bought.AddDays(-1)));
+                Assert.Equal(2500m, ledger.GetBeginningVehicleInventory(bought));
+                Assert.Equal(-2500m, ledger.GetEndingVehicleInventory(bought.AddDays(20)));
+            }));
+        }
     }
 }
