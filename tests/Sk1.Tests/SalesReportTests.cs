@@ -22,7 +22,8 @@ namespace Sk1.Tests
                     "INSERT INTO ChartOfAccounts (LedgerAccountName, LedgerAccountSumType, FSCategory) VALUES (@p0, @p1, @p2); SELECT SCOPE_IDENTITY()", name + " " + tag, sumType, category));
                 salesAccount = add("Vehicle Sales", "Sales", 8);
                 inventoryAccount = add("Inventory", "Vehicle Inventory", 1);
-                costAccount = add("Cost of Sales", "Vehicle Costs", 10);
+                // Outside the cost of sales tree (seeded 9, 10-12): GetGrossProfit adds the vehicle cost of sales itself.
+                costAccount = add("Cost of Sales", "Vehicle Costs", 7);
                 warrantyAccount = add("Warranty Income", "Sales", 8);
                 reserveAccount = add("Reserve Income", "Sales", 8);
             }
