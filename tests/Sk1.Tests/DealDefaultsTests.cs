@@ -16,7 +16,7 @@ namespace Sk1.Tests
             daDealDefaults.HouseFinancedDaysToFirstPayment = 30;
             daDealDefaults.HouseFinancedCompoundingPeriod = "Exact Days";
             daDealDefaults.HouseFinancedPaymentsPerYear = 26;
-            daDealDefaults.HouseFinancedYearLengthInDays = 360;
+            daDealDefaults.HouseFinancedYearLengthInDays = 365;
             daDealDefaults.HouseFinancedPrepaidFinanceCharge = 75;
             daDealDefaults.BankFinancedDaysToFirstPayment = 45;
             daDealDefaults.SalesTaxFormulaID = formulaID;
@@ -43,12 +43,12 @@ namespace Sk1.Tests
                 yearLength = daDealDefaults.GetHouseFinancedYearLengthInDays();
             });
             Assert.Empty(shown);
-            Assert.Equal(new object[] { 30.0, "Exact Days", 26.0, 360.0, 75.0, 45.0 }, new object[] { daDealDefaults.HouseFinancedDaysToFirstPayment, daDealDefaults.HouseFinancedCompoundingPeriod,
+            Assert.Equal(new object[] { 30.0, "Exact Days", 26.0, 365.0, 75.0, 45.0 }, new object[] { daDealDefaults.HouseFinancedDaysToFirstPayment, daDealDefaults.HouseFinancedCompoundingPeriod,
                 daDealDefaults.HouseFinancedPaymentsPerYear, daDealDefaults.HouseFinancedYearLengthInDays, daDealDefaults.HouseFinancedPrepaidFinanceCharge, daDealDefaults.BankFinancedDaysToFirstPayment });
             Assert.Equal(new object[] { formulaID, 5.75m, 1.25m, true, "Ohio", "Formula " + formulaID, 25m, 300m, 100m }, new object[] { daDealDefaults.SalesTaxFormulaID, daDealDefaults.StateTaxPercentage,
                 daDealDefaults.LocalTaxPercentage, daDealDefaults.ZeroOutSalesTaxInQuickQuote, daDealDefaults.SalesTaxJurisdiction, daDealDefaults.SalesTaxFormulaDescription,
                 daDealDefaults.CommissionVehicleProfitPercentage, daDealDefaults.CommissionPack, daDealDefaults.CommissionFlat });
-            Assert.Equal(new object[] { "Ohio", "Formula " + formulaID, 360.0 }, new object[] { jurisdiction, description, yearLength });
+            Assert.Equal(new object[] { "Ohio", "Formula " + formulaID, 365.0 }, new object[] { jurisdiction, description, yearLength });
         }
 
         [Fact]

@@ -12,10 +12,11 @@ namespace Sk1.Tests
         [Fact]
         public void TheLedgerReportsAddUpAMonthOfEntries()
         {
+            // Net income takes in every house loan's interest, so the month lies before any loan.
             int cash = ChartOfAccountsTests.NewAccount("Asset"), sales = ChartOfAccountsTests.NewAccount("Sales"), cost = ChartOfAccountsTests.NewAccount("Cost of Sales");
             int rent = ChartOfAccountsTests.NewAccount("Operating Expense"), interest = ChartOfAccountsTests.NewAccount("Other Income/Expense");
-            DateTime start = new DateTime(2047, 3, 1), end = new DateTime(2047, 3, 31);
-            JournalEntryTests.NewEntry(new DateTime(2047, 2, 1), "earlier sale", JournalEntryTests.Lines(cash, "200", "", "", sales, "-200", "", ""));
+            DateTime start = new DateTime(1971, 3, 1), end = new DateTime(1971, 3, 31);
+            JournalEntryTests.NewEntry(new DateTime(1971, 2, 1), "earlier sale", JournalEntryTests.Lines(cash, "200", "", "", sales, "-200", "", ""));
             JournalEntryTests.NewEntry(start.AddDays(9), "sale", JournalEntryTests.Lines(cash, "1000", "car", 55, sales, "-1000", "", ""));
             JournalEntryTests.NewEntry(start.AddDays(14), "its cost", JournalEntryTests.Lines(cost, "600", "", "", cash, "-600", "", ""));
             JournalEntryTests.NewEntry(start.AddDays(19), "rent", JournalEntryTests.Lines(rent, "150", "", "", cash, "-150", "", ""));
