@@ -17,7 +17,7 @@ namespace Sk1.Tests
             // Dated in the past: SetInCostFlag looks at costs up to today.
             DateTime inDate = new DateTime(2019, 4, 1), monthEnd = new DateTime(2019, 4, 30);
             decimal packsBefore = new daVehicle().GetAllPacksBeforeDate(inDate.AddDays(1));
-            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack) VALUES (@p0, 0, @p1, 100); SELECT SCOPE_IDENTITY()", stock, inDate));
+            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack, Year) VALUES (@p0, 0, @p1, 100, 2018); SELECT SCOPE_IDENTITY()", stock, inDate));
             JournalEntryTests.NewEntry(inDate, "bought", JournalEntryTests.Lines(inventory, "5000", "", vehicle, cash, "-5000", "", ""));
             JournalEntryTests.NewEntry(inDate.AddDays(9), "repair", JournalEntryTests.Lines(inventory, "300", "", vehicle, cash, "-300", "", ""));
 
