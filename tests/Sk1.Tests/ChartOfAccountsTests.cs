@@ -3,26 +3,17 @@ using System.Collections;
 using System.Data;
 using DataAccess;
 using Xunit;
+using static Sk1.Tests.Make;
 
 namespace Sk1.Tests
 {
     public class ChartOfAccountsTests
     {
-        internal static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-        internal static int NewAccount(string type, string name = null)
-        {
-            name = name ?? Unique(type);
-            daLedger ledger = new daLedger();
-            Assert.Empty(MessageBoxes.Capture(() => ledger.AddNewLedgerAccount(name, type)));
-            return ledger.GetLedgerAccountID(name);
-        }
-
         [Fact]
         public void AnAccountIsAddedEditedResortedAndDeleted()
         {
             string name = Unique("Shop supplies");
-            int id = NewAccount("Operating Expense", name);
+            int id = Account("Operating Expense", name);
             daLedger ledger = new daLedger();
             Assert.Empty(MessageBoxes.Capture(() => ledger.GetChartOfAccountsRecord(id)));
             ledger.GetFSCategoryInfo(ledger.FSCategory);
@@ -55,7 +46,7 @@ namespace Sk1.Tests
         [Fact]
         public void AccountsWithPostingsAndCategoriesInUseAreKept()
         {
-            int used = NewAccount("Asset"), bank = BankReconciliationTests.NewCheckingAccount();
+            int used = Account("Asset"), bank = BankReconciliationTests.NewCheckingAccount();
             JournalEntryTests.NewEntry(new DateTime(2044, 1, 2), "keeps it", JournalEntryTests.Lines(used, "10", "", "", 704, "-10", "", ""));
             BankReconciliationTests.Check(bank, new DateTime(2044, 1, 2), 704, "0");
             daLedger ledger = new daLedger();
@@ -116,7 +107,7 @@ namespace Sk1.Tests
         [Fact]
         public void MergedAccountsMoveTheirPostingsAndYearEndBalancesToTheSurvivor()
         {
-            int survivor = NewAccount("Asset"), a = NewAccount("Asset"), b = NewAccount("Asset");
+            int survivor = Account("Asset"), a = Account("Asset"), b = Account("Asset");
             int entry = JournalEntryTests.NewEntry(new DateTime(2044, 2, 2), "to merge", JournalEntryTests.Lines(a, "10", "", "", b, "-10", "", ""));
             DateTime yearEnd = new DateTime(2043, 12, 31);
             Db.Execute("INSERT INTO YearEndBalances (LedgerAccountID, Date, Balance) VALUES (@p0, @p2, 5), (@p1, @p2, 7)", survivor, a, yearEnd);

@@ -13,8 +13,8 @@ namespace Sk1.Tests
         public void TheLedgerReportsAddUpAMonthOfEntries()
         {
             // Net income takes in every house loan's interest, so the month lies before any loan.
-            int cash = ChartOfAccountsTests.NewAccount("Asset"), sales = ChartOfAccountsTests.NewAccount("Sales"), cost = ChartOfAccountsTests.NewAccount("Cost of Sales");
-            int rent = ChartOfAccountsTests.NewAccount("Operating Expense"), interest = ChartOfAccountsTests.NewAccount("Other Income/Expense");
+            int cash = Make.Account("Asset"), sales = Make.Account("Sales"), cost = Make.Account("Cost of Sales");
+            int rent = Make.Account("Operating Expense"), interest = Make.Account("Other Income/Expense");
             DateTime start = new DateTime(1971, 3, 1), end = new DateTime(1971, 3, 31);
             JournalEntryTests.NewEntry(new DateTime(1971, 2, 1), "earlier sale", JournalEntryTests.Lines(cash, "200", "", "", sales, "-200", "", ""));
             JournalEntryTests.NewEntry(start.AddDays(9), "sale", JournalEntryTests.Lines(cash, "1000", "car", 55, sales, "-1000", "", ""));
@@ -51,7 +51,7 @@ namespace Sk1.Tests
         public void AnUnbalancedEntryShowsInItsJournal()
         {
             DateTime day = new DateTime(2048, 11, 1).AddDays(new Random().Next(28));
-            JournalEntryTests.NewEntry(day, "unbalanced", JournalEntryTests.Lines(ChartOfAccountsTests.NewAccount("Asset"), "100", "", "", ChartOfAccountsTests.NewAccount("Sales"), "-90", "", ""));
+            JournalEntryTests.NewEntry(day, "unbalanced", JournalEntryTests.Lines(Make.Account("Asset"), "100", "", "", Make.Account("Sales"), "-90", "", ""));
             DataTable journals = null;
             Assert.Empty(MessageBoxes.Capture(() => journals = new daLedger().FindOutOfBalanceJournal(day, day)));
             Assert.Equal(10m, journals.Select("Journal = 'JournalEntryDetails'").Single()["Balance"]);
@@ -62,10 +62,10 @@ namespace Sk1.Tests
         public void TheStatementsShowTheCategoryTotalsAndTheProfitLines()
         {
             // The balance sheet reads ledger account 17 its own way; keep this test's accounts past it.
-            while (Convert.ToInt32(Db.Scalar("SELECT COALESCE(MAX(LedgerAccountID), 0) FROM ChartOfAccounts")) < 17) ChartOfAccountsTests.NewAccount("Asset");
-            int cash = ChartOfAccountsTests.NewAccount("Asset"), loan = ChartOfAccountsTests.NewAccount("Liability"), capital = ChartOfAccountsTests.NewAccount("Equity (Permanent)");
-            int sales = ChartOfAccountsTests.NewAccount("Sales"), cost = ChartOfAccountsTests.NewAccount("Cost of Sales");
-            int rent = ChartOfAccountsTests.NewAccount("Operating Expense"), interest = ChartOfAccountsTests.NewAccount("Other Income/Expense");
+            while (Convert.ToInt32(Db.Scalar("SELECT COALESCE(MAX(LedgerAccountID), 0) FROM ChartOfAccounts")) < 17) Make.Account("Asset");
+            int cash = Make.Account("Asset"), loan = Make.Account("Liability"), capital = Make.Account("Equity (Permanent)");
+            int sales = Make.Account("Sales"), cost = Make.Account("Cost of Sales");
+            int rent = Make.Account("Operating Expense"), interest = Make.Account("Other Income/Expense");
             DateTime start = new DateTime(1972, 1, 1), end = new DateTime(1972, 12, 31);
             JournalEntryTests.NewEntry(start.AddDays(4), "opening", JournalEntryTests.Lines(cash, "800", "", "", capital, "-500", "", "", loan, "-300", "", ""));
             JournalEntryTests.NewEntry(start.AddDays(40), "sale", JournalEntryTests.Lines(cash, "1000", "", "", sales, "-1000", "", ""));

@@ -12,8 +12,8 @@ namespace Sk1.Tests
         [Fact]
         public void AVehiclesCostsAddUpAndItsPurchaseIsTheInCost()
         {
-            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset");
-            string stock = ChartOfAccountsTests.Unique("S").Substring(2);
+            int inventory = Make.Account("Asset"), cash = Make.Account("Asset");
+            string stock = Make.Unique("S").Substring(2);
             // Dated in the past: SetInCostFlag looks at costs up to today.
             DateTime inDate = new DateTime(2019, 4, 1), monthEnd = new DateTime(2019, 4, 30);
             decimal packsBefore = new daVehicle().GetAllPacksBeforeDate(inDate.AddDays(1));
@@ -49,8 +49,8 @@ namespace Sk1.Tests
         [Fact]
         public void CostsPostedAfterDeliveryArePostDated()
         {
-            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset");
-            string stock = ChartOfAccountsTests.Unique("P").Substring(2);
+            int inventory = Make.Account("Asset"), cash = Make.Account("Asset");
+            string stock = Make.Unique("P").Substring(2);
             DateTime delivered = new DateTime(2052, 6, 20), monthEnd = new DateTime(2052, 6, 30);
             int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack) VALUES (@p0, 1, @p1, 0); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
             Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", vehicle, delivered);
@@ -77,14 +77,14 @@ namespace Sk1.Tests
         public void InventoryIsSummedOnceFromEveryCategoryUnderTheInventoryBranch()
         {
             daLedger ledger = new daLedger();
-            int inventory = ChartOfAccountsTests.NewAccount("Asset"), cash = ChartOfAccountsTests.NewAccount("Asset"), lot = 0;
+            int inventory = Make.Account("Asset"), cash = Make.Account("Asset"), lot = 0;
             Assert.Empty(MessageBoxes.Capture(() =>
             {
                 // Two branches under category 2, the account three levels down the first.
-                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
-                ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
-                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Row"), "Balance Sheet", "Asset", lot, true, false, false, 1);
-                lot = ledger.SaveCategory(0, ChartOfAccountsTests.Unique("Bay"), "Balance Sheet", "Asset", lot, true, false, false, 1);
+                lot = ledger.SaveCategory(0, Make.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
+                ledger.SaveCategory(0, Make.Unique("Lot"), "Balance Sheet", "Asset", 2, true, false, false, 1);
+                lot = ledger.SaveCategory(0, Make.Unique("Row"), "Balance Sheet", "Asset", lot, true, false, false, 1);
+                lot = ledger.SaveCategory(0, Make.Unique("Bay"), "Balance Sheet", "Asset", lot, true, false, false, 1);
                 ledger.GetChartOfAccountsRecord(inventory);
                 ledger.FSCategory = lot;
                 ledger.SaveAccount(inventory);
