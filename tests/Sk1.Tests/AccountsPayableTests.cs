@@ -11,16 +11,6 @@ namespace Sk1.Tests
 {
     public class AccountsPayableTests
     {
-        // The bill grid: a blank last row (no Amount) is what an unfinished entry line leaves.
-        static DataTable Lines(int account, int control, params decimal[] amounts)
-        {
-            DataTable lines = new DataTable();
-            foreach (string c in new[] { "LedgerAccountID", "Amount", "ControlID", "Memo" }) lines.Columns.Add(c);
-            foreach (decimal a in amounts) lines.Rows.Add(account, a, control, "line " + a);
-            lines.Rows.Add(account, DBNull.Value, control, "");
-            return lines;
-        }
-
         [Fact]
         public void ABillWithThreeLinesReadsBackWholeAndIsOwedToItsVendor()
         {
@@ -34,7 +24,7 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                bill.SaveBill(0, vendor, "B-100", date, Lines(expense, 0, 1000m, 20.5m, 3.25m));
+                bill.SaveBill(0, vendor, "B-100", date, BillLines(expense, 0, 1000m, 20.5m, 3.25m));
                 read.GetBill(bill.BillID);
                 payables = new daLedger().GetPayables(date);
             });
@@ -62,9 +52,9 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                first.SaveBill(0, vendor, "T-1", date, Lines(expense, 0, 10m));
-                second.SaveBill(0, vendor, "T-2", date, Lines(expense, 0, 5m));
-                first.SaveBill(first.BillID, vendor, "T-1", date, Lines(expense, 0, 7m, 8m));
+                first.SaveBill(0, vendor, "T-1", date, BillLines(expense, 0, 10m));
+                second.SaveBill(0, vendor, "T-2", date, BillLines(expense, 0, 5m));
+                first.SaveBill(first.BillID, vendor, "T-1", date, BillLines(expense, 0, 7m, 8m));
                 read.GetBill(first.BillID);
             });
 
@@ -91,9 +81,9 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                bill.SaveBill(0, vendor, "G-1", date, Lines(expense, 0, 1000m));
+                bill.SaveBill(0, vendor, "G-1", date, BillLines(expense, 0, 1000m));
                 check.SaveCheck(0, bank, vendor, "5001", date, paid);
-                orphan.SaveBill(0, 999999, "G-2", date, Lines(expense, 0, 1m));
+                orphan.SaveBill(0, 999999, "G-2", date, BillLines(expense, 0, 1m));
                 paid.Rows[0]["ControlID"] = 999998;
                 stray.SaveCheck(0, bank, vendor, "5002", date, paid);
                 new daLedger().SyncAccountsPayable();

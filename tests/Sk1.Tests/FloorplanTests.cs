@@ -11,15 +11,6 @@ namespace Sk1.Tests
 {
     public class FloorplanTests
     {
-        static DataTable Lines(int account, int control, params decimal[] amounts)
-        {
-            DataTable lines = new DataTable();
-            foreach (string c in new[] { "LedgerAccountID", "Amount", "ControlID", "Memo" }) lines.Columns.Add(c);
-            foreach (decimal a in amounts) lines.Rows.Add(account, a, control, "advance " + a);
-            lines.Rows.Add(account, DBNull.Value, control, "");
-            return lines;
-        }
-
         [Fact]
         public void AFloorplanBillOnAVehicleReadsBackAndShowsOnTheFloorplanReport()
         {
@@ -37,8 +28,8 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                new daBill().SaveBill(0, lender, Unique("cost"), billDate, Lines(inventory, vehicle, 6000m));
-                bill.SaveBill(0, lender, "FP-1", billDate, Lines(floorplan, vehicle, 8000m, 150m));
+                new daBill().SaveBill(0, lender, Unique("cost"), billDate, BillLines(inventory, vehicle, 6000m));
+                bill.SaveBill(0, lender, "FP-1", billDate, BillLines(floorplan, vehicle, 8000m, 150m));
                 read.GetBill(bill.BillID);
                 details = new daLedger().GetFloorplanDetails(vehicle, endDate);
                 report = new daLedger().GetFloorplan(endDate);
@@ -67,9 +58,9 @@ namespace Sk1.Tests
 
             var shown = MessageBoxes.Capture(() =>
             {
-                first.SaveBill(0, lender, "FP-A", date, Lines(floorplan, 0, 10m));
-                second.SaveBill(0, lender, "FP-B", date, Lines(floorplan, 0, 5m));
-                first.SaveBill(first.BillID, lender, "FP-A", date, Lines(floorplan, 0, 7m, 8m));
+                first.SaveBill(0, lender, "FP-A", date, BillLines(floorplan, 0, 10m));
+                second.SaveBill(0, lender, "FP-B", date, BillLines(floorplan, 0, 5m));
+                first.SaveBill(first.BillID, lender, "FP-A", date, BillLines(floorplan, 0, 7m, 8m));
                 read.GetBill(first.BillID);
             });
 

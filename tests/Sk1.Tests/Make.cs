@@ -24,6 +24,16 @@ namespace Sk1.Tests
         internal static int Vendor(string name, string street = "1 Main St") =>
             new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = street, City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
 
+        // The bill grid: a blank last row (no Amount) is what an unfinished entry line leaves.
+        internal static DataTable BillLines(int account, int control, params decimal[] amounts)
+        {
+            DataTable lines = new DataTable();
+            foreach (string c in new[] { "LedgerAccountID", "Amount", "ControlID", "Memo" }) lines.Columns.Add(c);
+            foreach (decimal a in amounts) lines.Rows.Add(account, a, control, "line " + a);
+            lines.Rows.Add(account, DBNull.Value, control, "");
+            return lines;
+        }
+
         internal static decimal[] Amounts(DataTable details) => details.Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray();
     }
 }
