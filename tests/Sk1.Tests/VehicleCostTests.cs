@@ -52,7 +52,7 @@ namespace Sk1.Tests
             int inventory = Make.Account("Asset"), cash = Make.Account("Asset");
             string stock = Make.Unique("P").Substring(2);
             DateTime delivered = new DateTime(2052, 6, 20), monthEnd = new DateTime(2052, 6, 30);
-            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack) VALUES (@p0, 1, @p1, 0); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
+            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack, Year) VALUES (@p0, 1, @p1, 0, 2018); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
             Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", vehicle, delivered);
             JournalEntryTests.NewEntry(delivered.AddDays(-30), "bought", JournalEntryTests.Lines(inventory, "4000", "", vehicle, cash, "-4000", "", ""));
             JournalEntryTests.NewEntry(monthEnd.AddDays(3), "late bill", JournalEntryTests.Lines(inventory, "80", "late", vehicle, cash, "-80", "", ""));
