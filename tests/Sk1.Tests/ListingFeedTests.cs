@@ -60,7 +60,7 @@ namespace Sk1.Tests
             DataView onLot = null, inStock = null;
             var shown = MessageBoxes.Capture(() =>
             {
-                new daVehicle { StockNumber = "T" + tag, InDate = DateTime.Today.AddDays(-3), DeliveredStatus = 2, Make = "Kia", Model = "Rio", Vin = "", Mileage = "", Color = "", Style = "" }.Save(0);
+                new daVehicle { StockNumber = "T" + tag, InDate = DateTime.Today.AddDays(-3), DeliveredStatus = 2, Year = 2017, Make = "Kia", Model = "Rio", Vin = "", Mileage = "", Color = "", Style = "" }.Save(0);
                 onLot = new daVehicle().GetDealerInsiteList(0);
                 inStock = new daVehicle().GetAutotraderList();
             });

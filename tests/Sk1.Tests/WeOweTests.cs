@@ -43,10 +43,10 @@ namespace Sk1.Tests
             int first = 0, internalRO = 0, second = 0, previous = 0, next = 0;
             var shown = MessageBoxes.Capture(() =>
             {
-                first = ro.SaveRO(0, day, "W100", "Detail", 7, 40m, 10m, true);
-                internalRO = new daInternalRO().SaveRO(0, day, "I100", "Brakes", 7, 90m, 60m, false);
-                second = ro.SaveRO(0, day, "W101", "Tires", 7, 20m, 300m, true);
-                ro.SaveRO(second, day.AddDays(1), "W101", "Four tires", 7, 25m, 320m, true);
+                first = ro.SaveRO(0, day, "W100", "Detail", -7, 40m, 10m, true);
+                internalRO = new daInternalRO().SaveRO(0, day, "I100", "Brakes", -7, 90m, 60m, false);
+                second = ro.SaveRO(0, day, "W101", "Tires", -7, 20m, 300m, true);
+                ro.SaveRO(second, day.AddDays(1), "W101", "Four tires", -7, 25m, 320m, true);
                 previous = ro.GetPreviousRO(second);
                 next = ro.GetNextRO(first);
                 ro.GetRO(second);
@@ -55,7 +55,7 @@ namespace Sk1.Tests
             Assert.Empty(shown);
             Assert.Equal(first, previous);
             Assert.Equal(second, next);
-            Assert.Equal(new object[] { day.AddDays(1), "W101", "Four tires", 7, 25m, 320m },
+            Assert.Equal(new object[] { day.AddDays(1), "W101", "Four tires", -7, 25m, 320m },
                 new object[] { ro.RoDate, ro.RoNumber, ro.RoDescription, ro.VehicleID, ro.LaborAmount, ro.PartsAmount });
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM InternalROs WHERE RecordID = @p0", first)));
         }
