@@ -26,7 +26,7 @@ namespace Sk1.Tests
             int bank = Account("Asset", Unique("Bank"));
             string salesName = Unique("Sales");
             int sales = Account("Sales", salesName);
-            string stock = Guid.NewGuid().ToString("N").Substring(0, 10);
+            string stock = Guid.NewGuid().ToString("N").Substring(0, 8);
             int vehicle = new daVehicle { StockNumber = stock, Year = 2019, Make = "Kia", Model = "Rio", Vin = "" }.Save(0);
             DateTime date = new DateTime(2034, 2, 3);
             daDeposit first = new daDeposit(), second = new daDeposit(), read = new daDeposit();

@@ -20,7 +20,7 @@ namespace Sk1.Tests
             int inventory = LedgerAccountMapping.VehicleInventory = Account("Asset");
             string lenderName = Unique("Floor Bank");
             int lender = Vendor(lenderName);
-            string stock = Guid.NewGuid().ToString("N").Substring(0, 10);
+            string stock = Guid.NewGuid().ToString("N").Substring(0, 8);
             int vehicle = new daVehicle { StockNumber = stock, Year = 2020, Make = "Ford", Model = "F150", Vin = "1FTEW1EP5LFA00001" }.Save(0);
             DateTime billDate = new DateTime(2032, 1, 10), endDate = new DateTime(2032, 2, 9);
             daFloorplan bill = new daFloorplan(), read = new daFloorplan();

@@ -13,7 +13,7 @@ namespace Sk1.Tests
         public void AVehiclesCostsAddUpAndItsPurchaseIsTheInCost()
         {
             int inventory = Make.Account("Asset"), cash = Make.Account("Asset");
-            string stock = Make.Unique("S").Substring(2);
+            string stock = Make.Unique("S").Substring(2, 8);
             // Dated in the past: SetInCostFlag looks at costs up to today.
             DateTime inDate = new DateTime(2019, 4, 1), monthEnd = new DateTime(2019, 4, 30);
             decimal packsBefore = new daVehicle().GetAllPacksBeforeDate(inDate.AddDays(1));
@@ -50,7 +50,7 @@ namespace Sk1.Tests
         public void CostsPostedAfterDeliveryArePostDated()
         {
             int inventory = Make.Account("Asset"), cash = Make.Account("Asset");
-            string stock = Make.Unique("P").Substring(2);
+            string stock = Make.Unique("P").Substring(2, 8);
             DateTime delivered = new DateTime(2052, 6, 20), monthEnd = new DateTime(2052, 6, 30);
             int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack, Year) VALUES (@p0, 1, @p1, 0, 2018); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
             Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", vehicle, delivered);
