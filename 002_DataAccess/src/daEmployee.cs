@@ -169,12 +169,12 @@ namespace DataAccess
             {
                 sql = @"INSERT INTO Employees
                   (FirstName, MiddleName, LastName, SocialSecurityNumber, 
-                   Street, City, State, Zip, MainPhone, TerminationDate, FederalWithholdingPercentage,
+                   Street, City, State, Zip, MainPhone, SecondaryPhone, TerminationDate, FederalWithholdingPercentage,
                    StateWithholdingPercentage, LocalWithholdingPercentage, RetirementPrePercentage,
                    WageAttachmentPercentage, InsurancePre, InsurancePost, Advance)
                   VALUES
                   (@FirstName, @MiddleName, @LastName, @SocialSecurityNumber, 
-                   @Street, @City, @State, @Zip, @MainPhone, @TerminationDate, @FederalWithholdingPercentage,
+                   @Street, @City, @State, @Zip, @MainPhone, @SecondaryPhone, @TerminationDate, @FederalWithholdingPercentage,
                    @StateWithholdingPercentage, @LocalWithholdingPercentage, @RetirementPrePercentage,
                    @WageAttachmentPercentage, @InsurancePre, @InsurancePost, @Advance)                  
                   SET @EmployeeID = SCOPE_IDENTITY()";
@@ -199,6 +199,7 @@ namespace DataAccess
                     vendorCmd.Parameters.AddWithValue("@State", _state);
                     vendorCmd.Parameters.AddWithValue("@Zip", _zip);
                     vendorCmd.Parameters.AddWithValue("@MainPhone", _mainPhone);
+                    vendorCmd.Parameters.AddWithValue("@SecondaryPhone", _secondaryPhone);
                     vendorCmd.Parameters.AddWithValue("@TerminationDate", _terminationDate);
                     vendorCmd.Parameters.AddWithValue("@FederalWithholdingPercentage", _federalWithholdingPercentage);
                     vendorCmd.Parameters.AddWithValue("@StateWithholdingPercentage", _stateWithholdingPercentage);
@@ -237,6 +238,7 @@ namespace DataAccess
                   State = @State, 
                   Zip = @Zip,
                   MainPhone = @MainPhone, 
+                  SecondaryPhone = @SecondaryPhone,
                   TerminationDate = @TerminationDate, 
                   FederalWithholdingPercentage = @FederalWithholdingPercentage,
                   StateWithholdingPercentage = @StateWithholdingPercentage,
@@ -266,6 +268,7 @@ namespace DataAccess
                     vendorCmd.Parameters.AddWithValue("@State", _state);
                     vendorCmd.Parameters.AddWithValue("@Zip", _zip);
                     vendorCmd.Parameters.AddWithValue("@MainPhone", _mainPhone);
+                    vendorCmd.Parameters.AddWithValue("@SecondaryPhone", _secondaryPhone);
                     vendorCmd.Parameters.AddWithValue("@TerminationDate", _terminationDate);
                     vendorCmd.Parameters.AddWithValue("@FederalWithholdingPercentage", _federalWithholdingPercentage);
                     vendorCmd.Parameters.AddWithValue("@StateWithholdingPercentage", _stateWithholdingPercentage);

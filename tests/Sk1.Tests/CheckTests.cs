@@ -86,7 +86,7 @@ namespace Sk1.Tests
         public void ACheckToAnEmployeePrintsTheEmployeesNameAndAddress()
         {
             int bank = Account("Asset"), wages = Account("Operating Expense");
-            daEmployee employee = new daEmployee { FirstName = "Ann", MiddleName = "B", LastName = Unique("Cole"), Street = "5 Oak Rd", City = "Milford", State = "DE", Zip = "19963", SocialSecurityNumber = "", MainPhone = "", TerminationDate = UtilityCode.MaxDate };
+            daEmployee employee = new daEmployee { FirstName = "Ann", MiddleName = "B", LastName = Unique("Cole"), Street = "5 Oak Rd", City = "Milford", State = "DE", Zip = "19963", SocialSecurityNumber = "", MainPhone = "", SecondaryPhone = "", TerminationDate = UtilityCode.MaxDate };
             int employeeID = 0;
             daCheck check = new daCheck(), read = new daCheck();
             DataView print = null;

@@ -36,7 +36,7 @@ namespace Sk1.Tests
             LedgerAccountMapping.Save("Account25", 2500);
             LedgerAccountMapping.MapLedgerAccounts();
             string last = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            daEmployee employee = new daEmployee { LastName = last, FirstName = "Dan", MiddleName = "Q", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", TerminationDate = UtilityCode.MinDate };
+            daEmployee employee = new daEmployee { LastName = last, FirstName = "Dan", MiddleName = "Q", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", SecondaryPhone = "", TerminationDate = UtilityCode.MinDate };
             DateTime yearStart = UtilityCode.GetEndOfLastFiscalYear(DateTime.Today).AddDays(1), today = DateTime.Today;
             int employeeID = 0, bankID = new Random().Next(100, 999);
             daEarningsRecord first = Paycheck(1000m, 100m), second = Paycheck(1200m, 150m), rates = new daEarningsRecord(), saved = new daEarningsRecord(), stub = new daEarningsRecord();

@@ -46,5 +46,24 @@ namespace Sk1.Tests
             Assert.False(employee.Delete(gone));
             Assert.Equal("Dunn" + tag + ", Ann B", employee.GetEmployeeName(gone));
         }
+
+        [Fact]
+        public void TheSecondaryPhoneIsWrittenOnInsertAndOnUpdate()
+        {
+            daEmployee employee = new daEmployee { LastName = Make.Unique("Hale"), FirstName = "Bo", MiddleName = "", SocialSecurityNumber = "", Street = "", City = "",
+                State = "", Zip = "", MainPhone = "", SecondaryPhone = "9035550112", TerminationDate = new DateTime(9999, 12, 31) };
+            daEmployee read = new daEmployee();
+            string inserted = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                int id = employee.Save(0);
+                read.GetEmployeeInfo(id);
+                inserted = read.SecondaryPhone;
+                employee.SecondaryPhone = "9035550113";
+                employee.Save(id);
+                read.GetEmployeeInfo(id);
+            }));
+            Assert.Equal(new[] { "9035550112", "9035550113" }, new[] { inserted, read.SecondaryPhone });
+        }
     }
 }
