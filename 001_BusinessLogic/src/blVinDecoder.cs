@@ -215,8 +215,8 @@ namespace BusinessLogic
 				case "W":year=2028;break;
 				case "X":year=2029;break;
 				case "Y":year=2030;break;
-				// The codes repeat in a cycle, so "1" follows "Y" and stands for 2031 here.
-				case "1":year=2031;break;
+				// The codes repeat every 30 years; this table keeps the 2001 to 2030 cycle.
+				case "1":year=2001;break;
 			}
 			return year;
 

@@ -17,6 +17,12 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void YearCodeOneIs2001()
+        {
+            Assert.Equal(2001, new blVinDecoder().GetYear("1M8GDM9AX1P042788"));
+        }
+
+        [Fact]
         public void AValidVinGivesItsYearsMakesThenModelsAndSeriesFromTheCatalogue()
         {
             string u = Guid.NewGuid().ToString("N").Substring(0, 8);
