@@ -498,9 +498,9 @@ namespace DataAccess
         }
         /// <summary>
         /// Writes each row's Commission in three passes with one reused command. Pass one sets the
-        /// non-negative commission-expense detail, pass two the negative payable detail, and pass
-        /// three the deal. There is no transaction, so a failure part-way leaves earlier passes
-        /// written.
+        /// non-negative commission-expense detail, pass two the non-positive payable detail, and
+        /// pass three the deal. There is no transaction, so a failure part-way leaves earlier
+        /// passes written.
         /// </summary>
         public void UpdateCommissions(DataTable dt)
         {
@@ -529,13 +529,13 @@ namespace DataAccess
 
                 // Only CommandText changes between passes. The parameters added above are still
                 // attached and are given new values in each loop.
-                cmd.CommandText = "UPDATE VehicleSaleDetails SET Amount = @Commission WHERE VehicleID = @VehicleID AND LedgerAccountID = @LedgerAccountID AND Amount <0";
+                cmd.CommandText = "UPDATE VehicleSaleDetails SET Amount = @Commission WHERE VehicleID = @VehicleID AND LedgerAccountID = @LedgerAccountID AND Amount <=0";
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     // The payable side holds the negated commission. For example, a commission of
                     // 250 stores 250 on the expense line and -250 on the payable line; the Amount
-                    // < 0 filter picks out that line.
+                    // <= 0 filter picks out that line, still 0 if saved before the commission.
                     cmd.Parameters["@Commission"].Value = NullHandler.ToDecimal(dt.Rows[i]["Commission"]) * -1;
                     cmd.Parameters["@VehicleID"].Value = NullHandler.ToInt32(dt.Rows[i]["VehicleID"]);
                     cmd.Parameters["@LedgerAccountID"].Value = LedgerAccountMapping.CommissionsPayable;

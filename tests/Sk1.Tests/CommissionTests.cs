@@ -58,6 +58,27 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ACommissionEnteredAfterTheSaleReachesItsZeroPayableLine()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 5);
+            DataTable changes = new DataTable();
+            changes.Columns.Add("VehicleID", typeof(int));
+            changes.Columns.Add("Commission", typeof(decimal));
+            int vehicle = 0;
+            var shown = MessageBoxes.Capture(() =>
+            {
+                SalesReportTests.MapAccounts();
+                int salesman = new daEmployee { LastName = "Lane" + tag, FirstName = "Jo", MiddleName = "", SocialSecurityNumber = "", Street = "", City = "", State = "", Zip = "",
+                    MainPhone = "", SecondaryPhone = "", TerminationDate = new DateTime(9999, 12, 31) }.Save(0);
+                vehicle = SalesReportTests.Sell("L" + tag, new DateTime(2090, 1, 1).AddDays(new Random().Next(1800)), 1, 9000, 6000m, d => d.SalesmanID = salesman);
+                changes.Rows.Add(vehicle, 1337.50m);
+                new daDeal().UpdateCommissions(changes);
+            });
+            Assert.Empty(shown);
+            Assert.Equal(new[] { -1337.50m, 1337.50m }, Lines(vehicle).Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]));
+        }
+
+        [Fact]
         public void CommissionVariablesAreSavedAndReadBack()
         {
             var shown = MessageBoxes.Capture(() =>
