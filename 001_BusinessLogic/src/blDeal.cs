@@ -657,7 +657,7 @@ namespace BusinessLogic
                     // This uses the nominal rate. The no-insurance branch uses the effective rate.
                     NewPayment = CalculatePayment(newTotal, _paymentsPerYear, _loanTerm, dblPaymentsPerYear, _nominalRate, _financeType);
 
-                    if (_lifeInsuranceType == "NetPayoff")
+                    if (_lifeInsuranceType == "Net Payoff Life")
                     {
                         insurancePremium = Math.Round(newTotal * lifeFactor, 2);
                         totalPremium = insurancePremium;

@@ -34,6 +34,26 @@ namespace Sk1.Tests
                 new[] { deal.SalesTax, deal.EffectiveRate, deal.Payment, deal.LifeInsurancePremium, deal.DisabilityInsurancePremium, Math.Round(deal.AmountFinanced, 2), Math.Round(deal.FinanceCharge, 2) });
         }
 
+        private static blDeal NetPayoffLoan(double prepaidFinanceCharge)
+        {
+            blDeal deal = Loan(31, new DateTime(2030, 1, 15));
+            deal.LifeDisabilityCoverage = "10";
+            deal.LifeDisabilityFactorsSet = "";
+            deal.LifeInsuranceType = "Net Payoff Life";
+            deal.LifeInsuranceTerm = 12;
+            deal.PrepaidFinanceCharge = prepaidFinanceCharge;
+            return deal;
+        }
+
+        [Fact]
+        public void NetPayoffLifeIsChargedOnTheAmountFinancedNotOnThePayments()
+        {
+            blDeal deal = NetPayoffLoan(0);
+            Assert.Empty(MessageBoxes.Capture(() => deal.Calculate()));
+            // 0.0045926 (the net payoff factor at 1% a month over 12) × 10,046.14, not × 892.86 × 12 (49.21).
+            Assert.Equal(new[] { 46.14, 892.59, 10046.14 }, new[] { deal.LifeInsurancePremium, deal.Payment, Math.Round(deal.AmountFinanced, 2) });
+        }
+
         [Fact]
         public void PaymentsAreStandardLoanPaymentsAndOddDaysAddSimpleInterest()
         {
