@@ -701,10 +701,9 @@ namespace BusinessLogic
                 _payment = NewPayment;
                 _lifeInsurancePremium = insurancePremium;
                 _disabilityInsurancePremium = totalDisPremium;
-                // From here on the amount financed includes the prepaid finance charge and the
-                // premium total of the last pass. The finance charge below is measured against
-                // that larger figure.
-                _amountFinanced  = newTotal;
+                // From here on the amount financed includes the premium total of the last pass.
+                // The prepaid finance charge stays out of it, in the finance charge below.
+                _amountFinanced  = newTotal - _prepaidFinanceCharge;
             }
 
             // Finance charge is the total of payments less the amount financed. For example, 300 ×

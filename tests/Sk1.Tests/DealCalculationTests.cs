@@ -55,6 +55,15 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void WithCreditInsuranceThePrepaidFinanceChargeIsInTheFinanceChargeNotTheAmountFinanced()
+        {
+            blDeal deal = NetPayoffLoan(100);
+            Assert.Empty(MessageBoxes.Capture(() => deal.Calculate()));
+            // 12 × 901.52 = 10,818.24 repays 10,000 + 46.73 premium + 100 prepaid + 671.51 interest.
+            Assert.Equal(new[] { 10046.73, 771.51 }, new[] { Math.Round(deal.AmountFinanced, 2), Math.Round(deal.FinanceCharge, 2) });
+        }
+
+        [Fact]
         public void PaymentsAreStandardLoanPaymentsAndOddDaysAddSimpleInterest()
         {
             blDeal deal = new blDeal();
