@@ -428,7 +428,7 @@ CREATE TABLE [dbo].[FloorplanDetails] (
     [ControlID] int NULL,
     [Amount] money NULL,
     [Memo] nvarchar(255) NULL,
-    [InCostOverride] bit NULL DEFAULT 0
+    [InCostOverride] bit NULL DEFAULT 1
 );
 
 CREATE TABLE [dbo].[FloorplanHeader] (
@@ -921,6 +921,11 @@ INSERT INTO [dbo].[FSCategories] ([CategoryID], [CategoryName], [StatementType],
     (15, 'Other Income/Expense', 'Income Statement', 'Other Income/Expense', 0, 0, 1, 1, 6),
     (17, 'Net Income', 'Income Statement', NULL, 0, 1, 1, NULL, 7);
 SET IDENTITY_INSERT [dbo].[FSCategories] OFF;
+
+-- daLedger.SyncAccountsPayable moves bills, checks and lines with an unknown payee to vendor 1, the zero filler vendor.
+SET IDENTITY_INSERT [dbo].[Vendors] ON;
+INSERT INTO [dbo].[Vendors] ([VendorID], [VendorName]) VALUES (1, 'Zero Filler');
+SET IDENTITY_INSERT [dbo].[Vendors] OFF;
 GO
 
 -- daProgramInfo.GetInstanceName / BackupDatabase: the name SMO connects to.

@@ -480,13 +480,14 @@ namespace DataAccess
                 dataConnection.Open();
 
                 string sqlQuery = @"SELECT BankID FROM DepositHeader 
-                WHERE BankID = @BankID";
+                WHERE BankID = @BankID AND DepositNumber = @DepositNumber";
 
                 SqlCommand dataCommand = new SqlCommand(sqlQuery, dataConnection);
                 dataCommand.Parameters.AddWithValue("@BankID", bankID);
+                dataCommand.Parameters.AddWithValue("@DepositNumber", DepositNumber);
 
                 // ExecuteScalar returns the first column of the first row, or null when there are
-                // no rows. The result is true whenever this bank has any deposit header.
+                // no rows. The result is true when this bank already has a deposit with this number.
                 if (dataCommand.ExecuteScalar() != null)
                 {
                     numberFound = true;

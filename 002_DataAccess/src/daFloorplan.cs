@@ -160,8 +160,8 @@ namespace DataAccess
                             dtbl.Columns.Add("LedgerAccountID", typeof(int));
                             dtbl.Columns.Add("ControlID", typeof(int));
                             // This column exists only on the insert path. The update path builds
-                            // its table without it, so rewritten lines take whatever the database
-                            // supplies for InCostOverride.
+                            // its table without it, so rewritten lines take the schema's default
+                            // for InCostOverride, which is also 1.
                             dtbl.Columns.Add("InCostOverride", typeof(bool));
 
                             // Rows whose Amount is null or converts to an empty string are

@@ -479,7 +479,7 @@ namespace DataAccess
                     WHERE JournalEntryDetails.LedgerAccountID = @LedgerAccountID
                     AND JournalEntryHeader.ClearedDate BETWEEN @StartDate AND @EndDate
                     GROUP BY JournalEntryHeader.EntryID
-                    HAVING SUM(JournalEntryDetails.Amount) >0) AS tmp";
+                    HAVING SUM(JournalEntryDetails.Amount) <0) AS tmp";
 
               SqlCommand command = new SqlCommand(sqlCommand, sqlConnection);
               command.Parameters.AddWithValue("@LedgerAccountID", ledgerAccountID);
@@ -523,7 +523,7 @@ namespace DataAccess
                     HAVING SUM(DepositDetails.Amount) >0
                                         
                     UNION ALL
-                    SELECT SUM(bd.Amount) AS sumTotal FROM BankDebitDetails bd
+                    SELECT SUM(bd.Amount) *-1 AS sumTotal FROM BankDebitDetails bd
                     INNER JOIN BankDebitHeader bh ON bd.BankDebitID = bh.BankDebitID
                     WHERE bh.BankID = @LedgerAccountID
                     AND bh.ClearedDate BETWEEN @StartDate AND @EndDate

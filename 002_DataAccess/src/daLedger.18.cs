@@ -88,7 +88,7 @@ namespace DataAccess {
 
                         UNION ALL 
                         SELECT DEH.DepositID AS PrimeKey, DEH.DepositDate AS Date, 
-                        'Deposit' AS Trans, DEH.DepositNumber AS Number,
+                        'Deposit' AS Trans, CONVERT(varchar(50),DEH.DepositNumber) AS Number,
                         CUS.BuyerLastName AS Name, VEH.StockNumber AS Control,
                         DED.Memo AS Memo, DED.Amount *-1 FROM DepositHeader DEH
                         INNER JOIN DepositDetails DED ON DED.DepositID = DEH.DepositID

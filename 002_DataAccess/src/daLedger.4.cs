@@ -167,7 +167,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -333,7 +333,7 @@ namespace DataAccess
                         
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -343,7 +343,7 @@ namespace DataAccess
                         
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -437,7 +437,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -489,7 +489,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -549,7 +549,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -619,7 +619,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -715,7 +715,7 @@ namespace DataAccess
 
                         UNION ALL 
                         SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                        'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                        'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                         Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                         DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                         INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -795,7 +795,7 @@ namespace DataAccess
 
                             UNION ALL 
                             SELECT DepositHeader.DepositID AS thisKey, DepositHeader.DepositDate AS thisDate, 
-                            'Deposit' AS thisTransaction, DepositHeader.DepositNumber AS thisDocument,
+                            'Deposit' AS thisTransaction, CONVERT(varchar(50),DepositHeader.DepositNumber) AS thisDocument,
                             Customers.BuyerLastName AS thisName, DepositDetails.ControlID AS thisControl,
                             DepositDetails.Memo AS thisMemo, DepositDetails.Amount *-1 AS thisAmount FROM DepositHeader 
                             INNER JOIN DepositDetails ON DepositDetails.DepositID = DepositHeader.DepositID
@@ -904,9 +904,9 @@ namespace DataAccess
                                 strControl = oDaVehicle.GetStockNumber(Pelbeza.NullHandler.ToInt32(oTable2.Rows[i]["thisControl"]));
                                 break;
                             case "Vendor":
-                                // Under "Vendor", a control of zero is passed to the vendor-name
-                                // lookup. Any other value is shown as a vehicle stock number.
-                                if (Pelbeza.NullHandler.ToInt32(oTable2.Rows[i]["thisControl"]) == 0)
+                                // Under "Vendor", a nonzero control is passed to the vendor-name
+                                // lookup. A control of zero goes to the stock-number lookup.
+                                if (Pelbeza.NullHandler.ToInt32(oTable2.Rows[i]["thisControl"]) != 0)
                                     strControl = oDaVendor.GetVendorName(Pelbeza.NullHandler.ToInt32(oTable2.Rows[i]["thisControl"]));
                                 else
                                     strControl = oDaVehicle.GetStockNumber(Pelbeza.NullHandler.ToInt32(oTable2.Rows[i]["thisControl"]));

@@ -645,12 +645,12 @@ namespace DataAccess {
             try {
                 thisConnection.Open();
 
-                // Bill and deposit amounts are multiplied by -1, while check, bank debit and
+                // Deposit amounts are multiplied by -1, while bill, check, bank debit and
                 // journal entry amounts keep their sign. This puts all five sources on one sign
                 // convention before they are summed. A source with no rows gives a NULL SUM, and
                 // the outer SUM ignores it.
                 String strSQL = @"SELECT SUM(sumTotal) FROM
-                    (SELECT SUM(Amount) *-1 AS sumTotal FROM BillDetails
+                    (SELECT SUM(Amount) AS sumTotal FROM BillDetails
                     INNER JOIN BillHeader ON BillDetails.BillID = BillHeader.BillID
                     WHERE BillDetails.LedgerAccountID = @LedgerAccountID
                     AND BillDetails.ControlID = @ControlID

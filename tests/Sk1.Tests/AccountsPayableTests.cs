@@ -95,5 +95,18 @@ namespace Sk1.Tests
             Assert.Equal(1, Db.Scalar("SELECT ControlID FROM CheckDetails WHERE CheckID = @p0", stray.CheckID));
             Assert.Equal(vendor, Db.Scalar("SELECT VendorID FROM BillHeader WHERE BillID = @p0", bill.BillID));
         }
+
+        [Fact]
+        public void AnUnknownPayeeIsMovedToTheZeroFillerVendor()
+        {
+            daBill orphan = new daBill(), read = new daBill();
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                orphan.SaveBill(0, 999997, "Z-1", new DateTime(2031, 6, 1), BillLines(Account("Operating Expense"), 0, 1m));
+                new daLedger().SyncAccountsPayable();
+                read.GetBill(orphan.BillID);
+            }));
+            Assert.Equal("Zero Filler", read.VendorName);
+        }
     }
 }

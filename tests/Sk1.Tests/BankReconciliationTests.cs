@@ -108,5 +108,34 @@ namespace Sk1.Tests
             }));
             Assert.Equal(0m, ledger.GetClearedCheckbookBalance(bank, end));
         }
+
+        [Fact]
+        public void AClearedEntryIntoTheBankIsNoDebitAndOneOutOfItIs()
+        {
+            int bank = NewCheckingAccount();
+            DateTime day = new DateTime(2044, 3, 10);
+            int into = JournalEntryTests.NewEntry(day, Make.Unique("in"), JournalEntryTests.Lines(bank, "3000", "", "", 704, "-3000", "", ""));
+            int outOf = JournalEntryTests.NewEntry(day, Make.Unique("out"), JournalEntryTests.Lines(bank, "-200", "", "", 704, "200", "", ""));
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                new daEntry().UpdateClearedStatus(true, into, day);
+                new daEntry().UpdateClearedStatus(true, outOf, day);
+            }));
+            Assert.Equal(200m, new daLedger().GetClearedDebits(bank, day, day));
+        }
+
+        [Fact]
+        public void AClearedBankCreditAddsToTheCredits()
+        {
+            int bank = NewCheckingAccount();
+            DateTime day = new DateTime(2044, 4, 10);
+            daBankDebit credit = new daBankDebit();
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                credit.SaveBankDebit(0, bank, day, JournalEntryTests.Grid("LedgerAccountID,Amount,RefNumber,Memo,ControlID", 703, "-8.25", "", "interest", ""));
+                credit.UpdateClearedStatus(true, credit.BankDebitID, day);
+            }));
+            Assert.Equal(8.25m, new daLedger().GetClearedCredits(bank, day, day));
+        }
     }
 }

@@ -84,5 +84,14 @@ namespace Sk1.Tests
             Assert.Equal(checkingName, name);
             Assert.Equal(LedgerAccountMapping.DefaultChecking, late.GetBankID(late.DepositID));
         }
+
+        [Fact]
+        public void ADepositNumberIsTakenOnlyOnceItsBankHasIt()
+        {
+            int bank = Account("Asset", Unique("Bank")), sales = Account("Sales", Unique("Sales"));
+            Assert.Empty(MessageBoxes.Capture(() => new daDeposit().SaveDeposit(0, bank, new DateTime(2034, 4, 1), Lines(sales, 0, 1m))));
+            daDeposit deposit = new daDeposit();
+            Assert.Equal(new[] { true, false }, new[] { deposit.FindDepositNumber(bank, "1"), deposit.FindDepositNumber(bank, "2") });
+        }
     }
 }

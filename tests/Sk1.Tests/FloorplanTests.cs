@@ -72,5 +72,21 @@ namespace Sk1.Tests
             Assert.Equal(first.BillID, first.GetPreviousBillID(second.BillID));
             Assert.Equal(0, first.GetNextBillID(0));
         }
+
+        [Fact]
+        public void AnEditedFloorplanBillStaysInTheInCost()
+        {
+            int inventory = LedgerAccountMapping.VehicleInventory = Account("Asset");
+            int lender = Vendor(Unique("Floor Bank"));
+            int vehicle = new daVehicle { StockNumber = Guid.NewGuid().ToString("N").Substring(0, 8), Year = 2021, Make = "Ram", Model = "1500", Vin = "" }.Save(0);
+            DateTime date = new DateTime(2055, 3, 1);
+            daFloorplan bill = new daFloorplan();
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                bill.SaveBill(0, lender, "FP-C", date, BillLines(inventory, vehicle, 9200m));
+                bill.SaveBill(bill.BillID, lender, "FP-C", date, BillLines(inventory, vehicle, 9200m));
+            }));
+            Assert.Equal(9200m, new daLedger().GetInCostOverride(vehicle, date));
+        }
     }
 }

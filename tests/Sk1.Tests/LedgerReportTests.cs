@@ -85,5 +85,37 @@ namespace Sk1.Tests
             Assert.Equal(new object[] { 1020m, 300m, 220m, 720m, 1020m },
                 new[] { "Total Assets", "Total Liabilities", "Net Income YTD", "Total Equity", "Total Liabilities And Equity" }.Select(l => Line(balance, l)));
         }
+
+        [Fact]
+        public void ControlDetailListsABillNumberWithLettersBesideADeposit()
+        {
+            int account = Make.Account("Asset"), bank = Make.Account("Asset");
+            DateTime day = new DateTime(2057, 5, 6);
+            Assert.Empty(MessageBoxes.Capture(() => new daBill().SaveBill(0, Make.Vendor(Make.Unique("Parts")), "B-510", day, Make.BillLines(account, 0, 100m))));
+            BankReconciliationTests.Deposit(bank, day, account, "40");
+            DataTable control = null;
+            Assert.Empty(MessageBoxes.Capture(() => control = new daLedger().GetControlDetail(account, 0, 0, day, day, false)));
+            Assert.Equal(new object[] { "B-510", "1" }, new[] { control.Rows[1]["Number"], control.Rows[2]["Number"] });
+        }
+
+        [Fact]
+        public void ControlDetailNamesTheVendorOfAnAccountControlledByVendor()
+        {
+            int account = Make.Account("Liability"), cash = Make.Account("Asset");
+            string name = Make.Unique("NAPA Parts");
+            int vendor = Make.Vendor(name);
+            daLedger ledger = new daLedger();
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                ledger.GetChartOfAccountsRecord(account);
+                ledger.ControlledBy = "Vendor";
+                ledger.SaveAccount(account);
+            }));
+            DateTime day = new DateTime(2057, 6, 7);
+            JournalEntryTests.NewEntry(day, Make.Unique("owed"), JournalEntryTests.Lines(cash, "75", "", "", account, "-75", "", vendor));
+            DataTable control = null;
+            Assert.Empty(MessageBoxes.Capture(() => control = ledger.GetControlDetail(account, vendor, 0, day, day, false)));
+            Assert.Equal(name, control.Rows[1]["Control"]);
+        }
     }
 }

@@ -99,5 +99,44 @@ namespace Sk1.Tests
                 Assert.Equal(-2500m, ledger.GetEndingVehicleInventory(bought.AddDays(20)));
             }));
         }
+
+        [Fact]
+        public void APostDatedBillNumberWithLettersIsListed()
+        {
+            int inventory = Make.Account("Asset");
+            string stock = Make.Unique("B").Substring(2, 8);
+            DateTime delivered = new DateTime(2053, 6, 20), monthEnd = new DateTime(2053, 6, 30);
+            int vehicle = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, InDate, Pack, Year) VALUES (@p0, 1, @p1, 0, 2018); SELECT SCOPE_IDENTITY()", stock, delivered.AddDays(-30)));
+            Db.Execute("INSERT INTO VehicleSaleHeader (VehicleID, DeliveryDate) VALUES (@p0, @p1)", vehicle, delivered);
+            Assert.Empty(MessageBoxes.Capture(() => new daBill().SaveBill(0, Make.Vendor(Make.Unique("Body Shop")), "B-510", monthEnd.AddDays(2), Make.BillLines(inventory, vehicle, 90m))));
+
+            int mapped = LedgerAccountMapping.VehicleInventory;
+            LedgerAccountMapping.VehicleInventory = inventory;
+            try
+            {
+                DataTable postDated = null;
+                Assert.Empty(MessageBoxes.Capture(() => postDated = new daLedger().GetTableOfPostDatedCosts(monthEnd)));
+                Assert.Equal("B-510", postDated.Select("Control = '" + stock + "'").Single()["Number"]);
+            }
+            finally
+            {
+                LedgerAccountMapping.VehicleInventory = mapped;
+            }
+        }
+
+        [Fact]
+        public void AVehiclesOpeningBalanceAddsItsBillsLikeItsChecks()
+        {
+            int inventory = Make.Account("Asset"), bank = Make.Account("Asset");
+            int vehicle = new daVehicle { StockNumber = Make.Unique("O").Substring(2, 8), Year = 2017, Make = "Kia", Model = "Soul", Vin = "" }.Save(0);
+            DateTime day = new DateTime(2054, 2, 3);
+            DataTable paid = JournalEntryTests.Grid("AccountID,Amount,Memo,ControlID", inventory, "6000", "bought", vehicle);
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                new daCheck().SaveCheck(0, bank, 0, "7001", day, paid);
+                new daBill().SaveBill(0, Make.Vendor(Make.Unique("Tires")), "T-9", day, Make.BillLines(inventory, vehicle, 400m));
+            }));
+            Assert.Equal(6400m, new daLedger().GetBeginningAmountByControlAccount(inventory, vehicle, day.AddDays(1), day.AddDays(1), false));
+        }
     }
 }
