@@ -37,7 +37,7 @@ namespace Sk1.Tests
             });
             Assert.Empty(shown);
             Assert.False(vendor.GoodVendorID(dup));
-            Assert.Equal(3L, Convert.ToInt64(Db.Scalar(@"SELECT (SELECT COUNT(*) FROM BillHeader WHERE VendorID = @p0) + (SELECT COUNT(*) FROM CheckDetails WHERE ControlID = @p0)
+            Assert.Equal(3L, Convert.ToInt64(Db.Scalar(@"SELECT (SELECT COUNT(*) FROM BillHeader WHERE VendorID = @p0) + (SELECT COUNT(*) FROM CheckDetails WHERE ControlID = @p0 AND LedgerAccountID = 2000)
                 + (SELECT COUNT(*) FROM VehicleSaleDetails WHERE ControlID = @p0 AND LedgerAccountID = 6100)", keep)));
             Assert.Equal(2, vendor.GetNumTimes(keep));
             Assert.Equal(5300, vendor.GetDefaultLedgerAccount(keep));
