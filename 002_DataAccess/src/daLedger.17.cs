@@ -74,22 +74,17 @@ namespace DataAccess
                             // A count above zero means the trade vehicle is delivered with a
                             // delivery date before purgeDate.
                             count = Pelbeza.NullHandler.ToInt32(setupCommand.ExecuteScalar());
-                            if (count > 0)
+                            if (count > 0 || Pelbeza.NullHandler.ToInt32(row["Trade1VehicleID"]) == 0)
                             {
-                                //trade 1 vehicle has not been sold don't delete this vehicle
+                                //trade 1 vehicle has been sold or there is none
                                 tag1Found = true;
                             }
-                            else
+                            setupCommand.Parameters["@VehicleID"].Value = Pelbeza.NullHandler.ToInt32(row["Trade2VehicleID"]);
+                            count = Pelbeza.NullHandler.ToInt32(setupCommand.ExecuteScalar());
+                            if (count > 0 || Pelbeza.NullHandler.ToInt32(row["Trade2VehicleID"]) == 0)
                             {
-                                // The second trade is looked up only when the first trade's count
-                                // is zero.
-                                setupCommand.Parameters["@VehicleID"].Value = Pelbeza.NullHandler.ToInt32(row["Trade2VehicleID"]);
-                                count = Pelbeza.NullHandler.ToInt32(setupCommand.ExecuteScalar());
-                                if (count > 0)
-                                {
-                                    //trade 2 vehicle has not been sold don't delete this vehicle
-                                    tag2Found = true;
-                                }
+                                //trade 2 vehicle has been sold or there is none
+                                tag2Found = true;
                             }
 
                             if (tag1Found)

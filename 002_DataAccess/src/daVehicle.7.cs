@@ -243,8 +243,8 @@ namespace DataAccess
             return returnTable;
         }
         /// <summary>
-        /// Removes a house loan vehicle together with its inventory bill lines and their bills, its
-        /// loan payments, its sale records, its house loan journal lines and finally its Vehicles
+        /// Removes a house loan vehicle together with its inventory bill lines and the bills they
+        /// leave without lines, its loan payments, its sale records, its house loan journal lines and finally its Vehicles
         /// row. Any error is shown in a message box and the remaining steps are skipped.
         /// </summary>
         public void PurgeHouseLoan(int loanID)
@@ -295,7 +295,7 @@ namespace DataAccess
                 deleteCommand.Dispose();
 
 
-                sqlStatement = @"DELETE FROM BillHeader WHERE BillID = @BillID";
+                sqlStatement = @"DELETE FROM BillHeader WHERE BillID = @BillID AND NOT EXISTS (SELECT * FROM BillDetails WHERE BillID = @BillID)";
                 SqlCommand headerCommand = new SqlCommand(sqlStatement, thisConnection);
                 param = new SqlParameter("@BillID", SqlDbType.Int);
                 headerCommand.Parameters.Add(param);

@@ -46,7 +46,7 @@ namespace Sk1.Tests
 
         private static string Unique() { return "Loan" + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        private static int Pay(int loanID, DateTime date, decimal amount)
+        internal static int Pay(int loanID, DateTime date, decimal amount)
         {
             daHouseLoan loan = new daHouseLoan { LoanID = loanID, PaymentDate = date, PaymentMethod = "Cash", CheckNumber = "", PaymentAmount = amount };
             Assert.Empty(MessageBoxes.Capture(() => loan.SavePayment(0)));
