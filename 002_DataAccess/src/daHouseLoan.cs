@@ -953,9 +953,8 @@ namespace DataAccess
 
                             thisPrincipal = Math.Round(paymentAmount - thisInterest, 2, MidpointRounding.AwayFromZero);
 
-                            // When the balance is below one payment, the row is shown as a final
-                            // payment and the balance is set to 0 for display. The loop variable
-                            // loanBalance is not reduced on this branch.
+                            // When the balance is below one payment, the last row pays the balance
+                            // and its interest, and the schedule ends.
                             if (loanBalance >= paymentAmount)
                             {
                                 loanBalance -= thisPrincipal;
@@ -971,10 +970,11 @@ namespace DataAccess
                             {
                                 dr["Date"] = thisDate;
                                 dr["TransType"] = "Payment";
-                                dr["Payment"] = paymentAmount + (paymentAmount - loanBalance);
+                                dr["Payment"] = loanBalance + thisInterest;
                                 dr["Interest"] = thisInterest;
-                                dr["Principal"] = thisPrincipal + (paymentAmount - loanBalance);
+                                dr["Principal"] = loanBalance;
                                 dr["Balance"] = 0;
+                                loanBalance = 0;
                             }
                             dt.Rows.Add(dr);
 

@@ -92,6 +92,24 @@ namespace Sk1.Tests
             Assert.Equal(12, ((DataTable)paymentsOnly[1]).Rows.Count);
             Assert.Equal(1200.0, (double)paymentsOnly[0]);
         }
+
+        [Fact]
+        public void TheRevisedScheduleEndsWithOnePaymentOfTheBalanceAndItsInterest()
+        {
+            // Biweekly from today: the first payment, 30 days on, pays 11.84 interest (1,200.00 *
+            // 0.0003288 * 30) and 1,136.72 principal, leaving 63.28; the next date, 14 days later,
+            // is the last: 0.29 interest (63.28 * 0.0003288 * 14) on top of the 63.28.
+            DateTime start = DateTime.Today;
+            int loanID = SellVehicle(Unique(), 2, start);
+            Db.Execute("UPDATE Deals SET PaymentsPerYear = 26 WHERE DealID = @p0", loanID);
+            Pay(loanID, start.AddDays(30), 1148.56m);
+            ArrayList revised = null;
+            Assert.Empty(MessageBoxes.Capture(() => revised = new daHouseLoan().GetRevisedAmortSchedule(loanID, start.AddDays(30))));
+            DataTable rows = (DataTable)revised[0];
+            Assert.Equal(3, rows.Rows.Count);
+            Assert.Equal(new object[] { start.AddDays(44), 63.57, 0.29, 63.28, 0.0, 0.0 }, new object[] { rows.Rows[2]["Date"], Math.Round((double)rows.Rows[2]["Payment"], 2),
+                rows.Rows[2]["Interest"], Math.Round((double)rows.Rows[2]["Principal"], 2), Convert.ToDouble(rows.Rows[2]["Balance"]), Math.Round((double)revised[1], 2) });
+        }
             [Fact]
         public void PaymentsAreSavedReadEditedAndDeleted()
         {
