@@ -773,7 +773,7 @@ namespace DataAccess
         }
         /// <summary>
         /// Returns one row of year-to-date totals for the employee, from the day after the last
-        /// fiscal year end, relative to today, through thisPayDate inclusive. The dt argument must
+        /// fiscal year end before thisPayDate through thisPayDate inclusive. The dt argument must
         /// already have the columns assigned below, as built in GetPayStub. The row is not added to
         /// dt. With no pay in the range, every SUM is null and each total becomes whatever
         /// NullHandler gives for null.
@@ -802,9 +802,7 @@ namespace DataAccess
                 conn.Open();
                 SqlCommand cmd = new SqlCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@EmployeeID", employeeID);
-                // The start of the year is taken from today and not from thisPayDate. When
-                // thisPayDate falls in an earlier fiscal year, the range is empty.
-                cmd.Parameters.AddWithValue("@BegDate", UtilityCode.GetEndOfLastFiscalYear(DateTime.Today).AddDays(1));
+                cmd.Parameters.AddWithValue("@BegDate", UtilityCode.GetEndOfLastFiscalYear(thisPayDate).AddDays(1));
                 cmd.Parameters.AddWithValue("@EndDate", thisPayDate);
 
                 SqlDataReader dr = cmd.ExecuteReader();

@@ -92,5 +92,26 @@ namespace Sk1.Tests
             Assert.Equal(0, Count("PaycheckDetails", "PaycheckID = @p0", paycheckID));
             Assert.Equal(new[] { "5002" }, new[] { (string)Db.Scalar("SELECT MIN(CheckNumber) FROM PaycheckHeader WHERE EmployeeID = @p0 HAVING COUNT(*) = 1", employeeID) });
         }
+
+        [Fact]
+        public void PriorPaysOfALastYearPayDateRunFromThatYearsStart()
+        {
+            LedgerAccountMapping.Save("Account25", 2500);
+            LedgerAccountMapping.MapLedgerAccounts();
+            daEmployee employee = new daEmployee { LastName = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8), FirstName = "Eve", MiddleName = "", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", TerminationDate = UtilityCode.MinDate };
+            DateTime december = new DateTime(DateTime.Today.Year - 1, 12, 26);
+            int bankID = new Random().Next(100, 999);
+            DataTable payStub = null;
+            DataRow prior = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                int employeeID = employee.Save(0);
+                Paycheck(1000m, 100m).Save(0, employeeID, december.AddMonths(-6), bankID, "6001", Lines(1000m, 100m));
+                Paycheck(1500m, 150m).Save(0, employeeID, december, bankID, "6002", Lines(1500m, 150m));
+                payStub = new daEarningsRecord().GetPayStub(employeeID, december);
+                prior = new daEarningsRecord().GetPriorPays(employeeID, december, payStub);
+            }));
+            Assert.Equal(new object[] { 2500m, 2500m }, new[] { payStub.Rows[1]["Gross"], prior["Gross"] });
+        }
     }
 }
