@@ -359,7 +359,11 @@ public sealed partial class Session
             int position = init || !File.Exists(path) ? 1 : ReadSets(path).Count + 1;
             var head = Encoding.UTF8.GetBytes($"BackupName={Opt(BackupOptionKind.Name)}\nBackupDescription={Opt(BackupOptionKind.Description)}\nDatabaseName={Database.Name}\n" +
                 $"BackupStartDate={Conv.Fmt(start)}\nBackupFinishDate={Conv.Fmt(DateTime.Now)}\nPosition={position}\nUserName={User}\nServerName={Environment.MachineName}\n");
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(path))))
+            {
+                w.Message(true, 3201, $"Cannot open backup device '{path}'. Operating system error 3(The system cannot find the path specified.).");
+                throw new SqlError(3013, "BACKUP DATABASE is terminating abnormally.");
+            }
             using var f = new BinaryWriter(new FileStream(path, init ? FileMode.Create : FileMode.Append));
             f.Write(Magic); f.Write(head.Length); f.Write(head); f.Write((long)data.Length); f.Write(data);
             w.Message(false, 3014, $"BACKUP DATABASE successfully processed {data.Length / 8192 + 1} pages.", 0);

@@ -34,6 +34,17 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ABackupToAFolderThatDoesNotExistFailsAndWritesNothing()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "sk1bak" + Guid.NewGuid().ToString("N"));
+            daProgramInfo programInfo = new daProgramInfo();
+            var shown = MessageBoxes.Capture(() => programInfo.BackupDatabase(folder));
+            Assert.Contains("Cannot open backup device", Assert.Single(shown));
+            Assert.True(programInfo.BackupError);
+            Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
         public void AFileThatHoldsNoBackupIsLeftInPlace()
         {
             string folder = Path.Combine(Path.GetTempPath(), "sk1bak" + Guid.NewGuid().ToString("N"));
