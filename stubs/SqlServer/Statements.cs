@@ -262,6 +262,7 @@ public sealed partial class Session
                 : new Dictionary<string, SqlType>(StringComparer.OrdinalIgnoreCase);
             foreach (var a in args.Skip(2))
             {
+                if (a.Default) throw new SqlError(8178, $"The parameterized query '({args[1].Value}){sql}' expects the parameter '{a.Name}', which was not supplied.");
                 var t = decl.GetValueOrDefault(a.Name ?? "") ?? a.Type;
                 frame[a.Name] = new Var(t, Conv.To(a.Value, t)); a.Param = a.Name;
             }

@@ -40,7 +40,7 @@ namespace Sk1.Tests
         public void AgentsAreSavedListedAndUpdatedWithPhoneDigitsOnly()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
-            daAutoInsuranceAgent agent = new daAutoInsuranceAgent();
+            daAutoInsuranceAgent agent = Make.Blank(new daAutoInsuranceAgent());
             int first = 0, second = 0;
             var shown = MessageBoxes.Capture(() =>
             {

@@ -10,7 +10,7 @@ namespace Sk1.Tests
     {
         private static int NewBank(string name, bool indirect, double reserve)
         {
-            daBank bank = new daBank();
+            daBank bank = Make.Blank(new daBank());
             daBank.BankName = name;
             bank.City = "Austin";
             bank.PaymentsPerYear = 12;

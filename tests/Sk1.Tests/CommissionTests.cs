@@ -23,7 +23,7 @@ namespace Sk1.Tests
             var shown = MessageBoxes.Capture(() =>
             {
                 SalesReportTests.MapAccounts();
-                salesman = new daEmployee { LastName = "Reed" + tag, FirstName = "Kim", TerminationDate = new DateTime(9999, 12, 31) }.Save(0);
+                salesman = Make.Blank(new daEmployee { LastName = "Reed" + tag, FirstName = "Kim", TerminationDate = new DateTime(9999, 12, 31) }).Save(0);
                 paid = SalesReportTests.Sell("K" + tag, day, 1, 10000, 7000m, d => { d.SalesmanID = salesman; d.SalesCommission = 300; });
                 unpaid = SalesReportTests.Sell("N" + tag, day, 1, 8000, 6000m, d => { });
             });

@@ -23,7 +23,7 @@ namespace Sk1.Tests
 
         private static int Save(daCustomer customer)
         {
-            Assert.Empty(MessageBoxes.Capture(() => customer.Save(0)));
+            Assert.Empty(MessageBoxes.Capture(() => Make.Blank(customer).Save(0)));
             return customer.CustomerID;
         }
 

@@ -20,6 +20,7 @@ namespace Sk1.Tests
             daDealDefaults.HouseFinancedPrepaidFinanceCharge = 75;
             daDealDefaults.BankFinancedDaysToFirstPayment = 45;
             daDealDefaults.SalesTaxFormulaID = formulaID;
+            daDealDefaults.SalesTaxFormulaDescription = "Formula " + formulaID;
             daDealDefaults.StateTaxPercentage = 5.75m;
             daDealDefaults.LocalTaxPercentage = 1.25m;
             daDealDefaults.ZeroOutSalesTaxInQuickQuote = true;

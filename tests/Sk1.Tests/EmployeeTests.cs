@@ -12,7 +12,7 @@ namespace Sk1.Tests
         public void EmployeesAreSavedListedWhileEmployedRenamedAndKeptWhileTheySold()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
-            daEmployee employee = new daEmployee();
+            daEmployee employee = Make.Blank(new daEmployee());
             int current = 0, gone = 0;
             var shown = MessageBoxes.Capture(() =>
             {

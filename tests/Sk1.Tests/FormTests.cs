@@ -62,7 +62,7 @@ namespace Sk1.Tests
         [Fact]
         public void SaveInsertsANewHeaderAndCutsALongFormula()
         {
-            daForm form = new daForm { FormName = "Insert " + Guid.NewGuid(), FormImage = "a.bmp", NewFieldFontName = "Arial", RecordCreatedOn = DateTime.Today };
+            daForm form = Make.Blank(new daForm { FormName = "Insert " + Guid.NewGuid(), FormImage = "a.bmp", NewFieldFontName = "Arial", RecordCreatedOn = DateTime.Today });
             int formID = 0;
             daFormField field = new daFormField();
             var shown = MessageBoxes.Capture(() =>

@@ -19,12 +19,12 @@ namespace Sk1.Tests
         {
             LedgerAccountMapping.Save("Account15", 1500);
             LedgerAccountMapping.Save("Account16", 1600);
-            daCustomer customer = new daCustomer
+            daCustomer customer = Make.Blank(new daCustomer
             {
                 BuyerLastName = name, BuyerFirstName = "Ann", BuyerMiddleName = "Marie", BuyerGender = "Female", BuyerStreet = "1 Main St",
                 BuyerCity = "Dayton", BuyerState = "OH", BuyerZip = "45402", BuyerHomePhone = "9375551234",
                 BuyerDateOfBirth = new DateTime(1980, 5, 17), CoBuyerDateOfBirth = UtilityCode.MinDate, CoOwnerDateOfBirth = UtilityCode.MinDate
-            };
+            });
             daVehicle vehicle = new daVehicle { StockNumber = name.Substring(name.Length - 8), InDate = loanDate.AddDays(-40), Year = 2015, Make = "Ford", Model = "Focus", Vin = "1FADP3F2XFL123456" };
             int id = 0;
             Assert.Empty(MessageBoxes.Capture(() =>

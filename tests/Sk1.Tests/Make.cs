@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using DataAccess;
 using Xunit;
 
@@ -22,7 +23,14 @@ namespace Sk1.Tests
         }
 
         internal static int Vendor(string name, string street = "1 Main St") =>
-            new daVendor { VendorName = name, TaxIdentificationNumber = "", Street = street, City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
+            new daVendor { VendorType = "Vendor", VendorName = name, TaxIdentificationNumber = "", Street = street, City = "Dover", State = "DE", Zip = "19901", MainPhone = "", SecondaryPhone = "", Fax = "" }.Save(0);
+
+        // What a form sends for the boxes a test leaves alone: "" for each string property still null.
+        internal static T Blank<T>(T item)
+        {
+            foreach (var p in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.PropertyType == typeof(string) && p.CanWrite && p.GetValue(item) == null)) p.SetValue(item, "");
+            return item;
+        }
 
         // The bill grid: a blank last row (no Amount) is what an unfinished entry line leaves.
         internal static DataTable BillLines(int account, int control, params decimal[] amounts)

@@ -10,7 +10,7 @@ namespace Sk1.Tests
     {
         private static int NewSalesman(string lastName)
         {
-            return new daEmployee { LastName = lastName, FirstName = "Sam", TerminationDate = new DateTime(9999, 12, 31) }.Save(0);
+            return Make.Blank(new daEmployee { LastName = lastName, FirstName = "Sam", TerminationDate = new DateTime(9999, 12, 31) }).Save(0);
         }
 
         private static int NewVehicle(string stock)
@@ -30,7 +30,7 @@ namespace Sk1.Tests
                 vehicle = NewVehicle("Q" + tag);
                 ann = NewSalesman("Ann" + tag);
                 bob = NewSalesman("Bob" + tag);
-                quote = new daQuote { VehicleID = vehicle, SalesmanID = ann, CustomerName = "Zed Jones", SalesPrice = 12000, FeeSetID = 2, LoanTerm = 36, LoanDate = new DateTime(2024, 3, 1) };
+                quote = Make.Blank(new daQuote { VehicleID = vehicle, SalesmanID = ann, CustomerName = "Zed Jones", SalesPrice = 12000, FeeSetID = 2, LoanTerm = 36, LoanDate = new DateTime(2024, 3, 1) });
                 first = quote.SaveQuote(0);
                 quote.CustomerName = "Amy Long Customer Name";
                 quote.SalesmanID = bob;

@@ -45,11 +45,11 @@ namespace Sk1.Tests
             int entry = Convert.ToInt32(Db.Scalar("INSERT INTO JournalEntryHeader (EntryDate) VALUES (@p0); SELECT SCOPE_IDENTITY()", delivered.AddDays(-30)));
             Db.Execute("INSERT INTO JournalEntryDetails (EntryID, LedgerAccountID, ControlID, Amount) VALUES (@p0, @p1, @p2, @p3)", entry, inventoryAccount, vehicle, cost);
             DateTime none = UtilityCode.MinDate;
-            daCustomer customer = new daCustomer { BuyerLastName = "Buyer" + stock, BuyerFirstName = "Pat", BuyerMiddleName = "Lee", BuyerDateOfBirth = none, CoBuyerDateOfBirth = none, CoOwnerDateOfBirth = none };
+            daCustomer customer = Make.Blank(new daCustomer { BuyerLastName = "Buyer" + stock, BuyerFirstName = "Pat", BuyerMiddleName = "Lee", BuyerDateOfBirth = none, CoBuyerDateOfBirth = none, CoOwnerDateOfBirth = none });
             customer.Save(0);
-            daDeal deal = new daDeal { Trade1StockNumber = "", Trade2StockNumber = "", SalesPrice = price, DeliveryDate = delivered, DeliveredStatus = deliveredStatus,
+            daDeal deal = Make.Blank(new daDeal { Trade1StockNumber = "", Trade2StockNumber = "", SalesPrice = price, DeliveryDate = delivered, DeliveredStatus = deliveredStatus,
                 CustomerID = customer.CustomerID, SalesType = "Retail", SalesSource = "Walk-in",
-                LoanDate = none, PlateExpirationDate = none, AutoInsuranceEffectiveDate = none, AutoInsuranceExpirationDate = none };
+                LoanDate = none, PlateExpirationDate = none, AutoInsuranceEffectiveDate = none, AutoInsuranceExpirationDate = none });
             terms(deal);
             deal.Save(vehicle);
             return vehicle;
@@ -71,7 +71,7 @@ namespace Sk1.Tests
             {
                 MapAccounts();
                 daBank.BankName = "Lender " + tag;
-                bank = new daBank().Save(0);
+                bank = Make.Blank(new daBank()).Save(0);
                 cash = Sell("C" + tag, day, 1, 9000, 6000m, d => { });
                 financed = Sell("F" + tag, day, 1, 15000, 11000m, d => { d.FinanceType = 1; d.BankID = bank; d.AmountFinanced = 14000; d.ExtendedWarranty = 800; d.DealerReserve = 300; });
                 pending = Sell("P" + tag, day, 0, 7000, 5000m, d => { });

@@ -12,7 +12,7 @@ namespace Sk1.Tests
     {
         private static int NewVendor(string name, string type)
         {
-            daVendor vendor = new daVendor { VendorName = name, VendorType = type, City = "Waco" };
+            daVendor vendor = Make.Blank(new daVendor { VendorName = name, VendorType = type, City = "Waco" });
             return vendor.Save(0);
         }
 
