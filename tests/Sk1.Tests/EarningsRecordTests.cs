@@ -98,7 +98,7 @@ namespace Sk1.Tests
         {
             LedgerAccountMapping.Save("Account25", 2500);
             LedgerAccountMapping.MapLedgerAccounts();
-            daEmployee employee = new daEmployee { LastName = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8), FirstName = "Eve", MiddleName = "", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", TerminationDate = UtilityCode.MinDate };
+            daEmployee employee = new daEmployee { LastName = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8), FirstName = "Eve", MiddleName = "", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", SecondaryPhone = "", TerminationDate = UtilityCode.MinDate };
             DateTime december = new DateTime(DateTime.Today.Year - 1, 12, 26);
             int bankID = new Random().Next(100, 999);
             DataTable payStub = null;

@@ -14,8 +14,8 @@ namespace Sk1.Tests
 
         private static string Stock() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        private static int Count(string table, string where = "1 = 1", object id = null) =>
-            Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, id ?? 0));
+        private static int Count(string table, string where = "1 = 1", params object[] values) =>
+            Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, values));
 
         /// <summary>
         /// Sells vehicle (a new 1955 Ford when 0) through daDeal.Save to a new buyer named "Buyer" and
@@ -90,7 +90,7 @@ namespace Sk1.Tests
             }));
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, new[] { Count("Vehicles", "VehicleID = @p0", loan), Count("HouseLoanPayments", "LoanID = @p0", loan),
                 Count("VehicleSaleHeader", "VehicleID = @p0", loan), Count("VehicleSaleDetails", "VehicleID = @p0", loan),
-                Count("BillHeader", "BillID = @p0", bill.BillID), Count("JournalEntryDetails", "ControlID = @p0", loan) });
+                Count("BillHeader", "BillID = @p0", bill.BillID), Count("JournalEntryDetails", "ControlID = @p0 AND LedgerAccountID = @p1", loan, LedgerAccountMapping.HouseLoan) });
             Assert.Equal(new[] { 1, 1, 1 }, new[] { Count("Vehicles", "VehicleID = @p0", other), Count("HouseLoanPayments", "LoanID = @p0", other), Count("BillDetails", "BillID = @p0", otherBill.BillID) });
         }
 
