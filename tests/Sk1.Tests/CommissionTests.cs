@@ -68,8 +68,7 @@ namespace Sk1.Tests
             var shown = MessageBoxes.Capture(() =>
             {
                 SalesReportTests.MapAccounts();
-                int salesman = new daEmployee { LastName = "Lane" + tag, FirstName = "Jo", MiddleName = "", SocialSecurityNumber = "", Street = "", City = "", State = "", Zip = "",
-                    MainPhone = "", SecondaryPhone = "", TerminationDate = new DateTime(9999, 12, 31) }.Save(0);
+                int salesman = Make.Blank(new daEmployee { LastName = "Lane" + tag, FirstName = "Jo", TerminationDate = new DateTime(9999, 12, 31) }).Save(0);
                 vehicle = SalesReportTests.Sell("L" + tag, new DateTime(2090, 1, 1).AddDays(new Random().Next(1800)), 1, 9000, 6000m, d => d.SalesmanID = salesman);
                 changes.Rows.Add(vehicle, 1337.50m);
                 new daDeal().UpdateCommissions(changes);

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 using Pelbeza;
@@ -17,6 +18,11 @@ namespace Sk1.Tests
                 connection.Open();
                 return Command(sql, connection, values).ExecuteScalar();
             }
+        }
+
+        public static int Count(string table, string where = "1 = 1", params object[] values)
+        {
+            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, values));
         }
 
         public static int Execute(string sql, params object[] values)

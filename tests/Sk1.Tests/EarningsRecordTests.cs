@@ -9,11 +9,6 @@ namespace Sk1.Tests
 {
     public class EarningsRecordTests
     {
-        private static int Count(string table, string where, params object[] values)
-        {
-            return Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, values));
-        }
-
         private static daEarningsRecord Paycheck(decimal gross, decimal federal)
         {
             return new daEarningsRecord { Gross = gross, Commission = 50m, Federal = federal, EEOasdi = 62m, EEMedicare = 14.5m, State = 30m, Net = gross + 50m - federal - 106.5m };
@@ -68,7 +63,7 @@ namespace Sk1.Tests
             Assert.Equal(new object[] { 1100m, -100m }, new object[] {
                 Convert.ToDecimal(Db.Scalar("SELECT Amount FROM PaycheckDetails WHERE PaycheckID = @p0 AND LedgerAccountID = 2500", paycheckID)),
                 Convert.ToDecimal(Db.Scalar("SELECT Amount FROM PaycheckDetails WHERE PaycheckID = @p0 AND LedgerAccountID = 2700", paycheckID)) });
-            Assert.Equal(2, Count("PaycheckDetails", "PaycheckID = @p0", paycheckID));
+            Assert.Equal(2, Db.Count("PaycheckDetails", "PaycheckID = @p0", paycheckID));
 
             DataRow row = ((DataTable)summary[0]).Select("EmployeeName = '" + last + ", Dan Q'")[0];
             Assert.Equal(new object[] { 2400m, 250m, 153m }, new object[] { row["Gross"], row["Federal"], row["Fica"] });
@@ -88,8 +83,8 @@ namespace Sk1.Tests
                 new daEarningsRecord().SyncPayrollData();
             }));
             Assert.Empty(shown);
-            Assert.Equal(0, Count("EarningsRecords", "EarningsRecordID = @p0", first.EarningsRecordID));
-            Assert.Equal(0, Count("PaycheckDetails", "PaycheckID = @p0", paycheckID));
+            Assert.Equal(0, Db.Count("EarningsRecords", "EarningsRecordID = @p0", first.EarningsRecordID));
+            Assert.Equal(0, Db.Count("PaycheckDetails", "PaycheckID = @p0", paycheckID));
             Assert.Equal(new[] { "5002" }, new[] { (string)Db.Scalar("SELECT MIN(CheckNumber) FROM PaycheckHeader WHERE EmployeeID = @p0 HAVING COUNT(*) = 1", employeeID) });
         }
 

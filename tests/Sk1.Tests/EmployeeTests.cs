@@ -50,8 +50,7 @@ namespace Sk1.Tests
         [Fact]
         public void TheSecondaryPhoneIsWrittenOnInsertAndOnUpdate()
         {
-            daEmployee employee = new daEmployee { LastName = Make.Unique("Hale"), FirstName = "Bo", MiddleName = "", SocialSecurityNumber = "", Street = "", City = "",
-                State = "", Zip = "", MainPhone = "", SecondaryPhone = "9035550112", TerminationDate = new DateTime(9999, 12, 31) };
+            daEmployee employee = Make.Blank(new daEmployee { LastName = Make.Unique("Hale"), FirstName = "Bo", SecondaryPhone = "9035550112", TerminationDate = new DateTime(9999, 12, 31) });
             daEmployee read = new daEmployee();
             string inserted = null;
             Assert.Empty(MessageBoxes.Capture(() =>

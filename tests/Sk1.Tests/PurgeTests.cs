@@ -14,9 +14,6 @@ namespace Sk1.Tests
 
         private static string Stock() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        private static int Count(string table, string where = "1 = 1", params object[] values) =>
-            Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, values));
-
         /// <summary>
         /// Sells vehicle (a new 1955 Ford when 0) through daDeal.Save to a new buyer named "Buyer" and
         /// the vehicle's ID, with trades of the stock numbers given ("" for none). The deal's DealID
@@ -40,7 +37,7 @@ namespace Sk1.Tests
             return deal;
         }
 
-        private static bool[] Kept(params daDeal[] deals) => deals.Select(d => Count("Vehicles", "VehicleID = @p0", d.DealID) == 1).ToArray();
+        private static bool[] Kept(params daDeal[] deals) => deals.Select(d => Db.Count("Vehicles", "VehicleID = @p0", d.DealID) == 1).ToArray();
 
         [Fact]
         public void PurgeRemovesVehiclesDeliveredBeforeThePurgeDateOnly()
@@ -88,10 +85,10 @@ namespace Sk1.Tests
                 otherBill.SaveBill(0, vendor, "P-2", start.AddDays(-40), Make.BillLines(inventory, other, 950m));
                 new daVehicle().PurgeHouseLoan(loan);
             }));
-            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, new[] { Count("Vehicles", "VehicleID = @p0", loan), Count("HouseLoanPayments", "LoanID = @p0", loan),
-                Count("VehicleSaleHeader", "VehicleID = @p0", loan), Count("VehicleSaleDetails", "VehicleID = @p0", loan),
-                Count("BillHeader", "BillID = @p0", bill.BillID), Count("JournalEntryDetails", "ControlID = @p0 AND LedgerAccountID = @p1", loan, LedgerAccountMapping.HouseLoan) });
-            Assert.Equal(new[] { 1, 1, 1 }, new[] { Count("Vehicles", "VehicleID = @p0", other), Count("HouseLoanPayments", "LoanID = @p0", other), Count("BillDetails", "BillID = @p0", otherBill.BillID) });
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, new[] { Db.Count("Vehicles", "VehicleID = @p0", loan), Db.Count("HouseLoanPayments", "LoanID = @p0", loan),
+                Db.Count("VehicleSaleHeader", "VehicleID = @p0", loan), Db.Count("VehicleSaleDetails", "VehicleID = @p0", loan),
+                Db.Count("BillHeader", "BillID = @p0", bill.BillID), Db.Count("JournalEntryDetails", "ControlID = @p0 AND LedgerAccountID = @p1", loan, LedgerAccountMapping.HouseLoan) });
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { Db.Count("Vehicles", "VehicleID = @p0", other), Db.Count("HouseLoanPayments", "LoanID = @p0", other), Db.Count("BillDetails", "BillID = @p0", otherBill.BillID) });
         }
 
         [Fact]
@@ -119,10 +116,10 @@ namespace Sk1.Tests
             Sell(0, Sold);
             Sell(0, Sold, 1, Stock());
             string[] setup = { "States", "FSCategories", "LedgerAccountMapping", "ChartOfAccounts", "DealerInfo", "DealDefaults" };
-            int[] before = setup.Select(t => Count(t)).ToArray();
+            int[] before = setup.Select(t => Db.Count(t)).ToArray();
             Assert.Empty(MessageBoxes.Capture(() => new daProgramInfo().CleanSlate()));
-            Assert.Equal(new[] { 0, 0, 0 }, new[] { "Vehicles", "Deals", "Customers" }.Select(t => Count(t)));
-            Assert.Equal(before, setup.Select(t => Count(t)));
+            Assert.Equal(new[] { 0, 0, 0 }, new[] { "Vehicles", "Deals", "Customers" }.Select(t => Db.Count(t)));
+            Assert.Equal(before, setup.Select(t => Db.Count(t)));
         }
     }
 }
