@@ -329,9 +329,10 @@ namespace DataAccess
                     {
                         for (int i = 0; i < al.Count; i++)
                         {
-                            // If al contains companyID itself, its deals are repointed to
-                            // themselves and the target company is then deleted, leaving those
-                            // deals pointing at a missing id.
+                            // If al contains companyID itself, that entry is skipped so the
+                            // target company is never deleted.
+                            if (NullHandler.ToInt32(al[i]) == companyID)
+                                continue;
                             cmdCompany.Parameters["@OldID"].Value = NullHandler.ToInt32(al[i]);
 
                             // Deals must be repointed before the company row is deleted, so that
