@@ -135,7 +135,8 @@ namespace DataAccess
                             }
                         }
 
-                        using (SqlBulkCopy sqlBulkCopy = new SqlBulkCopy(UtilityCode.GetConnectionString()))
+                        using (SqlBulkCopy sqlBulkCopy = new SqlBulkCopy(myConnection,
+                            SqlBulkCopyOptions.Default, myTransaction))
                         {
                             sqlBulkCopy.DestinationTableName = "dbo.BankDebitDetails";
                             // The mappings match columns by name, so the order of the columns in
@@ -167,20 +168,27 @@ namespace DataAccess
                             catch (Exception ex)
                             {
                                 MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }
-                        // The header insert is committed only if building the detail table did not
-                        // throw.
+                        // The header insert is committed only if building and copying the detail
+                        // table did not throw.
                         myTransaction.Commit();
                     }
                     catch
                     {
                         MessageBox.Show("Transaction failed");
+                        myTransaction.Rollback();
+                        _bankDebitID = 0;
                     }
                 }
                 catch
                 {
                     MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    myConnection.Close();
                 }
             }
             else
@@ -268,21 +276,26 @@ namespace DataAccess
                             }
                             catch
                             {
-
+                                throw;
                             }
                         }
                         // Commit runs here only if no exception escaped the steps above. Failures
-                        // inside WriteToServer are caught in the block just before it.
+                        // inside WriteToServer are caught in the block just before it and thrown again.
                         myTransaction.Commit();
                     }
                     catch
                     {
                         MessageBox.Show("Transaction failed");
+                        myTransaction.Rollback();
                     }
                 }
                 catch
                 {
                     MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    myConnection.Close();
                 }
             }
         }
@@ -313,6 +326,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
         }
 
@@ -350,6 +367,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                myConnection.Close();
+            }
         }
 
         /// <summary>
@@ -380,6 +401,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
 
+            }
+            finally
+            {
+                myConnection.Close();
             }
             return found;
         }
@@ -417,6 +442,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                myConnection.Close();
+            }
             return bankDebitDate;
         }
 
@@ -449,11 +478,15 @@ namespace DataAccess
                 SqlCommand myCommand = new SqlCommand(sql, myConnection);
                 myCommand.Parameters.AddWithValue("@BankID", bankID);
                 myCommand.Parameters.AddWithValue("@CurrentID", currentID);
-                bankDebitID = NullHandler.ToInt16(myCommand.ExecuteScalar());
+                bankDebitID = NullHandler.ToInt32(myCommand.ExecuteScalar());
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
             return bankDebitID;
         }
@@ -478,11 +511,15 @@ namespace DataAccess
                     myCommand.Parameters.AddWithValue("@BankID", bankID);
                     // This parameter is sent, but the query does not refer to it.
                     myCommand.Parameters.AddWithValue("@BankDebitDate", bankDebitDate);
-                    bankDebitID = NullHandler.ToInt16(myCommand.ExecuteScalar());
+                    bankDebitID = NullHandler.ToInt32(myCommand.ExecuteScalar());
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                }
+                finally
+                {
+                    myConnection.Close();
                 }
             }
             return bankDebitID;
