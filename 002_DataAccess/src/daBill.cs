@@ -199,21 +199,24 @@ namespace DataAccess
                             {
                                 bulkCopy.WriteToServer(currentBillDetails);
                             }
-                            catch (System.Exception e)
-                            {
-                                MessageBox.Show(e.Message);
-                            }
+                            catch { throw; }
                         }
                         tran.Commit();
                     }
                     catch (System.Exception e)
                     {
                         MessageBox.Show(e.Message);
+                        tran.Rollback();
+                        _billID = 0;
                     }
                 }
                 catch
                 {
                     MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    tempConnection.Close();
                 }
             }
             //If an existing bill is being edited
@@ -301,18 +304,24 @@ namespace DataAccess
                             {
                                 bulkCopy.WriteToServer(currentBillDetails);
                             }
-                            catch { }
+                            catch { throw; }
                         }
                         tran.Commit();
                     }
                     catch
                     {
                         MessageBox.Show("Transaction failed");
+                        tran.Rollback();
                     }
                 }
                 catch
                 {
                     MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    // Closing also rolls back a transaction that was not committed.
+                    tempConnection.Close();
                 }
             }
         }
@@ -350,6 +359,10 @@ namespace DataAccess
             {
                 MessageBox.Show(e.Message);
             }
+            finally
+            {
+                tempConnection.Close();
+            }
             // On a connection or query error the message is shown and false is returned.
             return exists;
         }
@@ -382,12 +395,16 @@ namespace DataAccess
                 SqlCommand tempCommand = new SqlCommand(query, tempConnection);
                 tempCommand.Parameters.AddWithValue("@BillID", billID);
 
-                previousBillID = Pelbeza.NullHandler.ToInt16(tempCommand.ExecuteScalar());
+                previousBillID = Pelbeza.NullHandler.ToInt32(tempCommand.ExecuteScalar());
 
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message);
+            }
+            finally
+            {
+                tempConnection.Close();
             }
             // Stays 0 when the call fails, and the caller receives 0 in that case.
             return previousBillID;
@@ -414,11 +431,15 @@ namespace DataAccess
                     SqlCommand tempCommand = new SqlCommand(query, tempConnection);
                     tempCommand.Parameters.AddWithValue("@BillID", billID);
 
-                    nextBillID = Pelbeza.NullHandler.ToInt16(tempCommand.ExecuteScalar());
+                    nextBillID = Pelbeza.NullHandler.ToInt32(tempCommand.ExecuteScalar());
                 }
                 catch (System.Exception e)
                 {
                     MessageBox.Show(e.Message);
+                }
+                finally
+                {
+                    tempConnection.Close();
                 }
             }
             return nextBillID;
