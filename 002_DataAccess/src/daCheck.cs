@@ -139,7 +139,8 @@ namespace DataAccess
                                 LEFT JOIN Vendors ve ON ch.VendorID = ve.VendorID
                                 LEFT JOIN Employees em ON ch.VendorID = em.EmployeeID
                                 WHERE BankID = @BankID
-                                AND CAST(ch.CheckNumber AS INTEGER) BETWEEN @FromNumber AND @ToNumber ORDER BY CAST(ch.CheckNumber AS INTEGER)";
+                                AND CASE WHEN ISNUMERIC(ch.CheckNumber) = 1 THEN CAST(ch.CheckNumber AS INTEGER) END BETWEEN @FromNumber AND @ToNumber
+                                ORDER BY CASE WHEN ISNUMERIC(ch.CheckNumber) = 1 THEN CAST(ch.CheckNumber AS INTEGER) END";
                 SqlCommand myCommand = new SqlCommand(sqlString, myConnection);
                 myCommand.Parameters.AddWithValue("@BankID", checkingAccountID);
                 myCommand.Parameters.AddWithValue("@FromNumber", fromCheckNumber);
@@ -218,6 +219,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                myConnection.Close();
+            }
         }
 
         public void MarkAll(DateTime startDate, DateTime endDate, bool status)
@@ -253,6 +258,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
         }
 
@@ -332,7 +341,7 @@ namespace DataAccess
                                 dtDetails.Rows.Add(row);
                             }
                         }
-                        using (SqlBulkCopy s = new SqlBulkCopy(UtilityCode.GetConnectionString()))
+                        using (SqlBulkCopy s = new SqlBulkCopy(myConnection, SqlBulkCopyOptions.Default, transactionObject))
                         {
                             s.DestinationTableName = "dbo.CheckDetails";
                             // The column mappings are by name, so the order of columns in
@@ -354,6 +363,7 @@ namespace DataAccess
                             catch (System.Exception ex)
                             {
                                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }                        
                         
@@ -362,11 +372,17 @@ namespace DataAccess
                     catch
                     {
                         System.Windows.Forms.MessageBox.Show("Transaction failed");
+                        transactionObject.Rollback();
+                        _checkID = 0;
                     }
                 }
                 catch
                 {
                     System.Windows.Forms.MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    myConnection.Close();
                 }
             }
             else
@@ -449,6 +465,7 @@ namespace DataAccess
                             catch (System.Exception ex)
                             {
                                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }
 
@@ -457,11 +474,16 @@ namespace DataAccess
                     catch
                     {
                         System.Windows.Forms.MessageBox.Show("Transaction failed");
+                        transactionObject.Rollback();
                     }
                 }
                 catch
                 {
                     System.Windows.Forms.MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    myConnection.Close();
                 }
             }
                 
@@ -494,6 +516,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
             return exists;
         }
@@ -538,6 +564,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                myConnection.Close();
+            }
             return values;
         }
 
@@ -579,6 +609,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
             // Three beeps signal that at least one number was skipped. In the example above, 1008
             // is greater than 1005 + 1.
@@ -634,6 +668,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                myConnection.Close();
+            }
             return checkID;
         }
 
@@ -674,6 +712,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConnection.Close();
             }
             return checkID;
         }
