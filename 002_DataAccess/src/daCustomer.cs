@@ -549,6 +549,10 @@ namespace DataAccess
                     // that nothing was saved.
                     MessageBox.Show(exc.Message);
                 }
+                finally
+                {
+                    conn.Close();
+                }
             }
             else //thisID > 0 we have an update 
             {
@@ -649,6 +653,10 @@ namespace DataAccess
                 {
                     MessageBox.Show(exc.Message);
                 }
+                finally
+                {
+                    conn.Close();
+                }
             }// We're doing an update 
         }
         
@@ -733,6 +741,10 @@ namespace DataAccess
             {
                 MessageBox.Show(exc.Message);
             }
+            finally
+            {
+                conn.Close();
+            }
         }
         
         public DataTable GetCustomers()
@@ -773,6 +785,10 @@ namespace DataAccess
             {
                 MessageBox.Show(exc.Message);
             }
+            finally
+            {
+                conn.Close();
+            }
             return dt;
         }
         
@@ -811,6 +827,10 @@ namespace DataAccess
             {
                 MessageBox.Show(exc.Message);
             }
+            finally
+            {
+                conn.Close();
+            }
             return goodName;
         }
 
@@ -833,6 +853,10 @@ namespace DataAccess
                 catch (Exception exc)
                 {
                     MessageBox.Show(exc.Message);
+                }
+                finally
+                {
+                    conn.Close();
                 }
             }
             return phone;
@@ -1020,11 +1044,11 @@ namespace DataAccess
                     if (tempDate != UtilityCode.MinDate)
                     {
                         dr = dt.NewRow();
-                        // Only "Birthdays" gets the month/day form. Any other non-"Sales" option
-                        // still runs the birthday query but shows the full short date.
+                        // Only "Birthdays" gets this year's birthday (29 Feb gives 28 Feb in other years).
+                        // Any other non-"Sales" option still runs the birthday query but shows the full short date.
                         if (optionString == "Birthdays")
                         {
-                            dr["Date"] = tempDate.Month.ToString() + "/" + tempDate.Day.ToString();
+                            dr["Date"] = tempDate.AddYears(DateTime.Now.Year - tempDate.Year);
                         }
                         else
                         {
@@ -1049,6 +1073,10 @@ namespace DataAccess
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                conn.Close();
             }
             // The table and count are added even after an error, so a failure yields a partial or
             // empty table rather than an exception.
@@ -1138,6 +1166,10 @@ namespace DataAccess
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                conn.Close();
             }
             return dt.DefaultView;
         }
@@ -1250,6 +1282,10 @@ namespace DataAccess
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                conn.Close();
             }
             return dt.DefaultView;
         }
