@@ -202,7 +202,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// The query reads the single defaults row's formula through the join. ExecuteScalar
+        /// The query reads the formula with the given formula ID. ExecuteScalar
         /// returns the first column of the first row, or null when there is no match, which
         /// MyToString turns into the initial empty result.
         /// </summary>
@@ -211,7 +211,7 @@ namespace DataAccess
             string jurisdiction = "";
             string queryString = @"SELECT sf.Jurisdiction
                             FROM SalesTaxFormulas sf
-                            INNER JOIN DealDefaults dd ON dd.SalesTaxFormulaID = sf.FormulaID";
+                            WHERE sf.FormulaID = @FormulaID";
 
             SqlConnection sqlConnection = new SqlConnection(UtilityCode.GetConnectionString());
 
@@ -219,6 +219,7 @@ namespace DataAccess
             {
                 sqlConnection.Open();
                 SqlCommand sqlCommand = new SqlCommand(queryString, sqlConnection);
+                sqlCommand.Parameters.AddWithValue("@FormulaID", formulaID);
                 jurisdiction = NullHandler.MyToString(sqlCommand.ExecuteScalar());
             }
             catch (System.Exception err)
@@ -242,7 +243,7 @@ namespace DataAccess
             string description = "";
             string queryString = @"SELECT sf.Description
                             FROM SalesTaxFormulas sf
-                            INNER JOIN DealDefaults dd ON dd.SalesTaxFormulaID = sf.FormulaID";
+                            WHERE sf.FormulaID = @FormulaID";
 
             SqlConnection sqlConnection = new SqlConnection(UtilityCode.GetConnectionString());
 
@@ -250,6 +251,7 @@ namespace DataAccess
             {
                 sqlConnection.Open();
                 SqlCommand sqlCommand = new SqlCommand(queryString, sqlConnection);
+                sqlCommand.Parameters.AddWithValue("@FormulaID", formulaID);
                 description = NullHandler.MyToString(sqlCommand.ExecuteScalar());
             }
             catch (System.Exception err)
