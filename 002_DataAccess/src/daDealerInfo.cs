@@ -204,6 +204,10 @@ namespace DataAccess
             {
                 MessageBox.Show(err.Message);
             }
+            finally
+            {
+                sqlConnection.Close();
+            }
             return dealerName;
         }
 
@@ -222,6 +226,10 @@ namespace DataAccess
             {
                 MessageBox.Show(err.Message);
             }
+            finally
+            {
+                sqlConnection.Close();
+            }
             return dealerStreet;
         }
 
@@ -239,6 +247,10 @@ namespace DataAccess
             catch (System.Exception err)
             {
                 MessageBox.Show(err.Message);
+            }
+            finally
+            {
+                sqlConnection.Close();
             }
             return dealerState;
         }
@@ -271,6 +283,10 @@ namespace DataAccess
             {
                 MessageBox.Show(err.Message);
             }
+            finally
+            {
+                sqlConnection.Close();
+            }
             // Any field left empty still keeps its separators. If all three are empty, the result
             // is ", ".
             return dealerCity + ", " + dealerState + " " + dealerZip; 
@@ -291,6 +307,10 @@ namespace DataAccess
             {
                 MessageBox.Show(err.Message);
             }
+            finally
+            {
+                sqlConnection.Close();
+            }
             return dealerPhone;
         }
 
@@ -308,6 +328,10 @@ namespace DataAccess
             catch (System.Exception err)
             {
                 MessageBox.Show(err.Message);
+            }
+            finally
+            {
+                sqlConnection.Close();
             }
             return dealerWebSite;
         }
@@ -330,6 +354,10 @@ namespace DataAccess
             catch (System.Exception err)
             {
                 MessageBox.Show(err.Message);
+            }
+            finally
+            {
+                sqlConnection.Close();
             }
             return dealerCode;
         }
