@@ -143,6 +143,7 @@ namespace DataAccess
                             catch (Exception ex)
                             {
                                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }
 
@@ -152,12 +153,17 @@ namespace DataAccess
                     }
                     catch
                     {
+                        trn.Rollback();
                         System.Windows.Forms.MessageBox.Show("Transaction failed");
                     }
                 }
                 catch
                 {
                     System.Windows.Forms.MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    cnn.Close();
                 }
             }
             else
@@ -244,6 +250,7 @@ namespace DataAccess
                             }
                             catch
                             {
+                                throw;
                             }
                         }
 
@@ -251,12 +258,17 @@ namespace DataAccess
                     }
                     catch
                     {
+                        trn.Rollback();
                         System.Windows.Forms.MessageBox.Show("Transaction failed");
                     }
                 }
                 catch
                 {
                     System.Windows.Forms.MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    cnn.Close();
                 }
             }
         }
@@ -314,10 +326,15 @@ namespace DataAccess
                             matched = true;
                     }
                 }
+                dr.Close();
                         }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                cnn.Close();
             }
 
             return thisID;
@@ -347,11 +364,15 @@ namespace DataAccess
                     cmd.Parameters.AddWithValue("@EntryDate", thisDate);
                     // ExecuteScalar reads only the first column of the first row, which is the
                     // lowest date and then the lowest ID.
-                    thisID = Pelbeza.NullHandler.ToInt16(cmd.ExecuteScalar());
+                    thisID = Pelbeza.NullHandler.ToInt32(cmd.ExecuteScalar());
                 }
                 catch (Exception ex)
                 {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
+                }
+                finally
+                {
+                    cnn.Close();
                 }
             }
 
@@ -384,9 +405,11 @@ namespace DataAccess
 
                 trn.Commit();
             }
-            catch 
+            catch (Exception ex)
             {
-                trn.Rollback();
+                if (trn != null)
+                    trn.Rollback();
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
             finally 
             {
@@ -483,6 +506,10 @@ namespace DataAccess
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                cnn.Close();
+            }
         }
 
         /// <summary>
@@ -518,6 +545,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                cnn.Close();
             }
         }
     }
