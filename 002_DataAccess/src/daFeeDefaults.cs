@@ -449,10 +449,11 @@ namespace DataAccess
                     + _dealerFee5Amount + _dealerFee6Amount
                     + _dealerFee7Amount + _dealerFee8Amount
                     + _dealerFee9Amount + _dealerFee10Amount;
-
-                // The reader is closed here, inside the branch for a found row.
-                rsDefaults.Close();
             }
+
+            // The reader and connection are closed here, whether or not a row was found.
+            rsDefaults.Close();
+            cn.Close();
         }
 
         /// <summary>
@@ -690,6 +691,7 @@ namespace DataAccess
                 + NullHandler.ToDecimal(rsDefaults["DealerFee10Amount"]);
 
             rsDefaults.Close();
+            cn.Close();
 
             return totalFees;
         }
