@@ -206,17 +206,13 @@ namespace DataAccess
                                 SqlBulkCopyColumnMapping cmap6 = new SqlBulkCopyColumnMapping("InCostOverride", "InCostOverride");
                                 bc.ColumnMappings.Add(cmap6);
 
-                                // A bulk-copy failure is caught here and reported, and execution
-                                // then continues to Commit. As a result, the header can be
-                                // committed without its lines.
+                                // A bulk-copy failure is passed on to the catch below, which
+                                // reports it and rolls the header back together with its lines.
                                 try
                                 {
                                     bc.WriteToServer(dtbl);
                                 }
-                                catch (Exception ex)
-                                {
-                                    MessageBox.Show(ex.Message);
-                                }
+                                catch { throw; }
                             }
 
                             stnFloorplanTran.Commit();
@@ -226,6 +222,8 @@ namespace DataAccess
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
+                            stnFloorplanTran.Rollback();
+                            _floorplanID = 0;
                         }
                     }
                     catch
@@ -312,13 +310,13 @@ namespace DataAccess
                                 SqlBulkCopyColumnMapping cmap5 = new SqlBulkCopyColumnMapping("Memo", "Memo");
                                 bc.ColumnMappings.Add(cmap5);
 
-                                // Bulk-copy errors on this path are swallowed without any message,
-                                // and Commit still runs afterwards.
+                                // Bulk-copy errors on this path are passed on to the outer catch,
+                                // so Commit is skipped.
                                 try
                                 {
                                     bc.WriteToServer(dtbl);
                                 }
-                                catch { }
+                                catch { throw; }
                             }
 
                             stnFloorplanTran.Commit();
@@ -326,6 +324,7 @@ namespace DataAccess
                         catch
                         {
                             MessageBox.Show("Transaction failed");
+                            stnFloorplanTran.Rollback();
                         }
                     }
                     catch
@@ -415,9 +414,8 @@ namespace DataAccess
                     cmdFloorplan.Parameters.AddWithValue("@BillID", floorplanID);
                     
 
-                    // The result is converted through ToInt16, which puts the id range that
-                    // survives conversion in NullHandler's hands.
-                    ret = NullHandler.ToInt16(cmdFloorplan.ExecuteScalar());
+                    // The result is converted through ToInt32, matching the int bill id.
+                    ret = NullHandler.ToInt32(cmdFloorplan.ExecuteScalar());
 
                 }
                 catch (Exception ex)
@@ -452,7 +450,7 @@ namespace DataAccess
                         SqlCommand cmdFloorplan = new SqlCommand(sql, cnnFloorplan);
                         cmdFloorplan.Parameters.AddWithValue("@BillID", floorplanID);
 
-                        ret = NullHandler.ToInt16(cmdFloorplan.ExecuteScalar());
+                        ret = NullHandler.ToInt32(cmdFloorplan.ExecuteScalar());
 
                     }
                     catch (Exception ex)
