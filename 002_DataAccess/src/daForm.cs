@@ -536,21 +536,21 @@ namespace DataAccess
                     p.Direction = ParameterDirection.Output;
                     cmd.Parameters.Add(p);
 
-                    cmd.Parameters.AddWithValue("@FormName", _formName);
-                    cmd.Parameters.AddWithValue("@FormImage", _formImage);
+                    cmd.Parameters.AddWithValue("@FormName", _formName ?? "");
+                    cmd.Parameters.AddWithValue("@FormImage", _formImage ?? "");
                     cmd.Parameters.AddWithValue("@AdjustLeft", _adjustLeft);
                     cmd.Parameters.AddWithValue("@AdjustRight", _adjustRight);
-                    cmd.Parameters.AddWithValue("@FormQuestion1", _formQuestion1);
-                    cmd.Parameters.AddWithValue("@FormQuestion2", _formQuestion2);
-                    cmd.Parameters.AddWithValue("@FormQuestion3", _formQuestion3);
-                    cmd.Parameters.AddWithValue("@FormQuestion4", _formQuestion4);
-                    cmd.Parameters.AddWithValue("@FormQuestion5", _formQuestion5);
-                    cmd.Parameters.AddWithValue("@FormQuestion6", _formQuestion6);
-                    cmd.Parameters.AddWithValue("@FormQuestion7", _formQuestion7);
-                    cmd.Parameters.AddWithValue("@FormQuestion8", _formQuestion8);
-                    cmd.Parameters.AddWithValue("@FormQuestion9", _formQuestion9);
-                    cmd.Parameters.AddWithValue("@FormQuestion10", _formQuestion10);
-                    cmd.Parameters.AddWithValue("@NewFieldFontName", _newFieldFontName);
+                    cmd.Parameters.AddWithValue("@FormQuestion1", _formQuestion1 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion2", _formQuestion2 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion3", _formQuestion3 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion4", _formQuestion4 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion5", _formQuestion5 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion6", _formQuestion6 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion7", _formQuestion7 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion8", _formQuestion8 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion9", _formQuestion9 ?? "");
+                    cmd.Parameters.AddWithValue("@FormQuestion10", _formQuestion10 ?? "");
+                    cmd.Parameters.AddWithValue("@NewFieldFontName", _newFieldFontName ?? "");
                     cmd.Parameters.AddWithValue("@NewFieldFontSize", _newFieldFontSize);
                     cmd.Parameters.AddWithValue("@NewFieldFontWeight", _newFieldFontWeight);
                     cmd.Parameters.AddWithValue("@RecordCreatedOn", _recordCreatedOn);
@@ -585,7 +585,7 @@ namespace DataAccess
                     cmd = new SqlCommand(updString, sqlConnection);
 
                     // In the update path, null strings are sent as empty strings. The insert path
-                    // above passes the fields as they are.
+                    // above does the same.
                     cmd.Parameters.AddWithValue("@FormName", _formName ?? "");
                     cmd.Parameters.AddWithValue("@FormImage", _formImage ?? "");
                     cmd.Parameters.AddWithValue("@FormQuestion1", _formQuestion1 ?? "");
