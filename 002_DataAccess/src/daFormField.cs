@@ -293,7 +293,7 @@ namespace DataAccess
 
               SqlCommand cmdInsert = new SqlCommand(strSQL, this.GetConnection());
               cmdInsert.Parameters.AddWithValue("@FormID" , thisFormID);
-              cmdInsert.Parameters.AddWithValue("@FieldNameOf" , _fieldNameOf);
+              cmdInsert.Parameters.AddWithValue("@FieldNameOf" , thisFieldNameOf ?? "");
               // On insert, a formula longer than 255 characters keeps only its first 255. For
               // example, a 300-character formula is cut to 255.
               if(_fieldFormula.Length > 255){
@@ -305,11 +305,11 @@ namespace DataAccess
               cmdInsert.Parameters.AddWithValue("@FieldLeft" , _fieldLeft);
               cmdInsert.Parameters.AddWithValue("@FieldTop" , _fieldTop);
               cmdInsert.Parameters.AddWithValue("@FieldWidth" , _fieldWidth);
-              cmdInsert.Parameters.AddWithValue("@FieldFontName" , _fontName);
+              cmdInsert.Parameters.AddWithValue("@FieldFontName" , _fontName ?? "");
               cmdInsert.Parameters.AddWithValue("@FieldFontSize" , _fontSize);
               cmdInsert.Parameters.AddWithValue("@FieldFontBold" , _fontBold);
-              cmdInsert.Parameters.AddWithValue("@FieldTextAlign" , _fieldTextAlign);
-              cmdInsert.Parameters.AddWithValue("@FieldFormat" , _fieldFormat);
+              cmdInsert.Parameters.AddWithValue("@FieldTextAlign" , _fieldTextAlign ?? "");
+              cmdInsert.Parameters.AddWithValue("@FieldFormat" , _fieldFormat ?? "");
               returnInt = cmdInsert.ExecuteNonQuery();
             }else{
               returnInt = (decimal)0;
@@ -365,6 +365,7 @@ namespace DataAccess
         public void DeleteUnusedFieldList( Int32 thisFormID, string FieldNameOfCommaSeparated){
         
           ArrayList fieldNames = SplitFieldNameList(FieldNameOfCommaSeparated);
+          if (fieldNames.Count == 0) return;
           StringBuilder inList = new StringBuilder();
           for (int i = 0; i < fieldNames.Count; i++)
           {
