@@ -46,6 +46,10 @@ namespace DataAccess
             {
 
             }
+            finally
+            {
+                connection.Close();
+            }
             return dataTable;
         }
 
@@ -77,6 +81,10 @@ namespace DataAccess
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                connection.Close();
             }
             return dataTable;
         }
@@ -113,6 +121,10 @@ namespace DataAccess
             {
                 MessageBox.Show(exc.Message);
             }
+            finally
+            {
+                connection.Close();
+            }
             return dataTable;
         }
         //*************************************************************************************
@@ -148,6 +160,10 @@ namespace DataAccess
             {
                 MessageBox.Show(exc.Message);
             }
+            finally
+            {
+                connection.Close();
+            }
             return distinctRows;
         }
 
@@ -182,6 +198,10 @@ namespace DataAccess
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                connection.Close();
             }
             return distinctRows;
         }
