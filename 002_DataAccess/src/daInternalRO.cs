@@ -242,13 +242,16 @@ namespace DataAccess
                 connection.Open();
                 SqlCommand cmd = new SqlCommand(sqlString, connection);
                 cmd.Parameters.AddWithValue("@RecordID", recordID);
-                // ToInt16 narrows the ID to the 16-bit range, so record IDs above 32767 do not
-                // fit; GetNextID has the same limit.
-                previousID = NullHandler.ToInt16(cmd.ExecuteScalar());
+                // ToInt32 keeps the full range of the ID; GetNextID does the same.
+                previousID = NullHandler.ToInt32(cmd.ExecuteScalar());
             }
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+            }
+            finally
+            {
+                connection.Close();
             }
             return previousID;
 
@@ -275,11 +278,15 @@ namespace DataAccess
                     connection.Open();
                     SqlCommand cmd = new SqlCommand(sqlString, connection);
                     cmd.Parameters.AddWithValue("@RecordID", recordID);
-                    nextID = NullHandler.ToInt16(cmd.ExecuteScalar());
+                    nextID = NullHandler.ToInt32(cmd.ExecuteScalar());
                 }
                 catch (Exception exc)
                 {
                     MessageBox.Show(exc.Message);
+                }
+                finally
+                {
+                    connection.Close();
                 }
             }
 
