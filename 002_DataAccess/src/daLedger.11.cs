@@ -99,8 +99,8 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Removes the ledger account only when nothing posted against it adds up to a nonzero
-        /// total. Returns true only when the delete statement runs; errors are shown and return
+        /// Removes the ledger account only when nothing is posted against it. Returns true only
+        /// when the delete statement runs; errors are shown and return
         /// false.
         /// </summary>
         public bool Delete(int ledgerAccountID)
@@ -112,7 +112,7 @@ namespace DataAccess
                 cnn.Open();
                 //First determine if any transactions for this 
                 //ledger account are present
-                string strQuery = @"SELECT SUM(sumTotal) FROM
+                string strQuery = @"SELECT COUNT(sumTotal) FROM
                 (SELECT SUM(Amount) AS sumTotal FROM BillDetails
                 WHERE BillDetails.LedgerAccountID = @LedgerAccountID
 
@@ -151,13 +151,13 @@ namespace DataAccess
                 SqlCommand cmd = new SqlCommand(strQuery, cnn);
                 cmd.Parameters.AddWithValue("@LedgerAccountID", ledgerAccountID);
                 // Header tables contribute 1 per row that uses the account as its bank, so any
-                // check, debit or deposit drawn on it makes the total nonzero. Detail tables
+                // check, debit or deposit drawn on it makes the count nonzero. Detail tables
                 // contribute their summed amounts, which are NULL when no row matches and are then
-                // ignored by the outer SUM.
+                // ignored by the outer COUNT.
                 decimal decValue = NullHandler.ToDecimal(cmd.ExecuteScalar());
-                // Deletion depends on the combined total being zero, not on the absence of rows.
-                // Detail amounts that net to zero, such as 500 and -500 on the same account, let
-                // the account be deleted while those rows still reference it.
+                // Deletion depends on the absence of rows, not on the combined total. Detail
+                // amounts that net to zero, such as 500 and -500 on the same account, still
+                // count and keep the account.
                 if (decValue == 0)
                 {
                     strQuery = @"DELETE FROM ChartOfAccounts WHERE LedgerAccountID = @LedgerAccountID";
