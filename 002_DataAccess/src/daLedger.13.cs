@@ -776,10 +776,10 @@ namespace DataAccess
             }
             catch (Exception ex)
             {
-                // The exception is swallowed after the message. The balancing pass below still
-                // runs on the partial table, and the saved indexes may point at wrong rows or at
-                // rows that do not exist.
+                // The exception is swallowed after the message, and the partial table is returned
+                // without running the balancing pass below.
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                return statement;
             }
             finally
             {
@@ -815,37 +815,46 @@ namespace DataAccess
             else // For income statement recalculate profit lines
             {
                 // Any statement type other than "Balance Sheet" is treated as an income statement,
-                // and all of its saved row indexes are expected to be set.
+                // and a row whose index was never set (still 0) counts as zero and is not rewritten.
                 decimal totalRevenue = NullHandler.ToDecimal(statement.Rows[ie_TotalRevenueRow]["Amount"]);
                 // totalExpenses is read before the sign flip below, so the recalculations use the
                 // unflipped value.
-                decimal totalExpenses = NullHandler.ToDecimal(statement.Rows[ie_TotalExpensesRow]["Amount"]);
-                if (ie_TotalExpense == true)
+                decimal totalExpenses = ie_TotalExpensesRow == 0 ? 0 : NullHandler.ToDecimal(statement.Rows[ie_TotalExpensesRow]["Amount"]);
+                if (ie_TotalExpense == true && ie_TotalExpensesRow != 0)
                 {
                     statement.Rows[ie_TotalExpensesRow]["Amount"] = totalExpenses * -1;
                 }
                 decimal grossProfit = NullHandler.ToDecimal(statement.Rows[ie_GrossProfitRow]["Amount"]);
                 decimal operatingIncome = NullHandler.ToDecimal(statement.Rows[ie_OperatingIncomeRow]["Amount"]);
                 decimal netIncome = NullHandler.ToDecimal(statement.Rows[ie_NetIncomeRow]["Amount"]);
-                decimal operatingExpenses = NullHandler.ToDecimal(statement.Rows[ie_OperatingExpensesRow]["Amount"]);
-                decimal otherIncome = NullHandler.ToDecimal(statement.Rows[ie_OtherIncomeRow]["Amount"]);
+                decimal operatingExpenses = ie_OperatingExpensesRow == 0 ? 0 : NullHandler.ToDecimal(statement.Rows[ie_OperatingExpensesRow]["Amount"]);
+                decimal otherIncome = ie_OtherIncomeRow == 0 ? 0 : NullHandler.ToDecimal(statement.Rows[ie_OtherIncomeRow]["Amount"]);
 
                 // Gross profit is rewritten to revenue minus expenses. For example, revenue 10000
                 // and expenses 6000 give a gross profit of 4000, whatever the row held before.
                 adjustment = totalRevenue - totalExpenses - grossProfit;
-                statement.Rows[ie_GrossProfitRow]["Amount"] = grossProfit + adjustment;
-                decimal grossProfitTotal = NullHandler.ToDecimal(statement.Rows[ie_GrossProfitRow]["Amount"]);
+                if (ie_GrossProfitRow != 0)
+                {
+                    statement.Rows[ie_GrossProfitRow]["Amount"] = grossProfit + adjustment;
+                }
+                decimal grossProfitTotal = grossProfit + adjustment;
 
                 // Operating income becomes gross profit minus operating expenses. For example,
                 // 4000 - 1500 gives 2500.
                 adjustment = grossProfitTotal - operatingExpenses - operatingIncome;
-                statement.Rows[ie_OperatingIncomeRow]["Amount"] = operatingIncome + adjustment;
+                if (ie_OperatingIncomeRow != 0)
+                {
+                    statement.Rows[ie_OperatingIncomeRow]["Amount"] = operatingIncome + adjustment;
+                }
 
                 // Net income becomes gross profit minus operating expenses plus other income. For
                 // example, 4000 - 1500 + 300 gives 2800. It is computed from gross profit, not
                 // from the operating income row.
                 adjustment = grossProfitTotal - operatingExpenses + otherIncome - netIncome;
-                statement.Rows[ie_NetIncomeRow]["Amount"] = netIncome + adjustment;
+                if (ie_NetIncomeRow != 0)
+                {
+                    statement.Rows[ie_NetIncomeRow]["Amount"] = netIncome + adjustment;
+                }
             }
 
             // Return results
