@@ -103,8 +103,8 @@ namespace DataAccess
             // Define the data table's columns
             dt.Columns.Add("EnteredDate", typeof(System.DateTime));
             dt.Columns.Add("RegisterType", typeof(string));
-            // TransID is an Int16 column, so IDs above 32767 cannot be stored in it.
-            dt.Columns.Add("TransID", typeof(Int16));
+            // TransID is an Int32 column, matching the database IDs.
+            dt.Columns.Add("TransID", typeof(Int32));
             dt.Columns.Add("TransDate", typeof(DateTime));            
             dt.Columns.Add("Number", typeof(string));
             dt.Columns.Add("Name", typeof(string));
@@ -364,8 +364,7 @@ namespace DataAccess
                     // Populate the data from the query read into the data row
                     dr["EnteredDate"] = NullHandler.ToDateMin(sdr["EnteredDate"]);
                     dr["RegisterType"] = sdr["RegisterType"].ToString();
-                    // This value goes into an Int16 column, so an ID outside the Int16 range will
-                    // fail to store and the catch block will report it.
+                    // This value goes into an Int32 column.
                     dr["TransID"] = NullHandler.ToInt32(sdr["TransID"]);
                     dr["TransDate"] = NullHandler.ToDateMin(sdr["TransDate"]);
                     // A NULL Number, as for bank debits and journal entries, becomes an empty
