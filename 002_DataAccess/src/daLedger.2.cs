@@ -633,10 +633,23 @@ namespace DataAccess
                         cmd.CommandText = "DELETE FROM ChartOfAccounts WHERE LedgerAccountID = @OldID";
                         cmd.ExecuteNonQuery();
 
-                        // MergeYearEndBalances opens its own connection and transaction. Its
-                        // changes are committed on their own and are not undone if this outer
-                        // transaction later rolls back.
-                        MergeYearEndBalances(newLedgerAccountID, NullHandler.ToInt32(al[i]));
+                        // The year-end balances are merged inside this same transaction, so they
+                        // are undone together with the other changes if any step fails.
+                        cmd.CommandText = @"INSERT INTO YearEndBalances (LedgerAccountID, Date, Balance)
+                                    SELECT DISTINCT @NewID, d.Date, 0 FROM YearEndBalances d
+                                    WHERE d.LedgerAccountID = @OldID AND NOT EXISTS
+                                    (SELECT 1 FROM YearEndBalances s WHERE s.LedgerAccountID = @NewID AND s.Date = d.Date)";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = @"UPDATE s SET Balance = s.Balance + d.DyingBalance
+                                    FROM YearEndBalances s INNER JOIN
+                                    (SELECT Date, ISNULL(SUM(Balance), 0) AS DyingBalance FROM YearEndBalances
+                                    WHERE LedgerAccountID = @OldID GROUP BY Date) d ON s.Date = d.Date
+                                    WHERE s.LedgerAccountID = @NewID";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = "DELETE FROM YearEndBalances WHERE LedgerAccountID = @OldID";
+                        cmd.ExecuteNonQuery();
                     }
 
                     transaction.Commit();
