@@ -50,6 +50,7 @@ namespace DataAccess
                 cmd1.Parameters.AddWithValue("@Ending", Ending);
                 cmd1.ExecuteNonQuery();
             }
+            conn1.Close();
         }
         /// <summary>
         /// Replaces TempLedgerAccountDetail with tb's rows. Column 0 is not stored, and columns 1
@@ -101,6 +102,7 @@ namespace DataAccess
 
                 cmd1.ExecuteNonQuery();
             }
+            conn1.Close();
         }
 
         /// <summary>
@@ -473,8 +475,8 @@ namespace DataAccess
                     strSQL = @"SELECT TOP 1 CategoryID FROM FSCategories ORDER BY CategoryID DESC";
                     cmd1.CommandText = strSQL;
                     // The next ID is computed as the highest existing CategoryID plus 1. Example:
-                    // a highest ID of 22 gives 23. This value then becomes the account's
-                    // FSCategory.
+                    // a highest ID of 22 gives 23. The identity assigned by the insert then
+                    // replaces it as the account's FSCategory.
                     foundCategoryID = Pelbeza.NullHandler.ToInt32(cmd1.ExecuteScalar()) + 1;
                     strSQL = @"INSERT INTO FSCategories
                             (CategoryName, StatementType, 
@@ -484,9 +486,10 @@ namespace DataAccess
                              VALUES
                              (@CategoryName, @StatementType, @LedgerAccountType,
                               @ParentCategory,
-                              @Collapse, @IsProtected, @ReverseSign, 1)";
+                              @Collapse, @IsProtected, @ReverseSign, 1)
+                             SET @CategoryID = SCOPE_IDENTITY()";
                     cmd1.CommandText = strSQL;
-                    cmd1.Parameters.AddWithValue("@CategoryID", foundCategoryID);
+                    cmd1.Parameters.AddWithValue("@CategoryID", foundCategoryID).Direction = ParameterDirection.Output;
                     cmd1.Parameters.AddWithValue("@StatementType", thisStatementType);
                     cmd1.Parameters.AddWithValue("@ParentCategory", newCategoryID);
                     cmd1.Parameters.AddWithValue("@LedgerAccountType", _ledgerAccountType);
@@ -494,6 +497,7 @@ namespace DataAccess
                     cmd1.Parameters.AddWithValue("@IsProtected", false);
                     cmd1.Parameters.AddWithValue("@ReverseSign", mustRevert);
                     cmd1.ExecuteNonQuery();
+                    foundCategoryID = (int)cmd1.Parameters["@CategoryID"].Value;
                 }
                 // else that category already exists
 
@@ -505,6 +509,7 @@ namespace DataAccess
                                     @SumType, @FSCategory, @ControlledBy, @PostByAjeOnly, 
                                     @SortOrder, @IsProtected)";
                 cmd1.CommandText = strSQL;
+                cmd1.Parameters.Clear();
                 cmd1.Parameters.AddWithValue("@LedgerAccountName", _ledgerAccountName);
                 cmd1.Parameters.AddWithValue("@LedgerAccountDescription", _ledgerAccountDescription);
                 cmd1.Parameters.AddWithValue("@AccountType", _ledgerAccountType);
