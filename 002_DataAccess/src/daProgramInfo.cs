@@ -506,6 +506,7 @@ namespace DataAccess
                             catch (Exception ex)
                             {
                                 MessageBox.Show(ex.Message);
+                                return false;
                             }
                         }
 
