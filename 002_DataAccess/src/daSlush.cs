@@ -133,6 +133,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                cnn.Close();
+            }
         }
         /// <summary>
         /// Loads the entry with the largest RecordID below thisID into this instance and returns
@@ -222,6 +226,10 @@ namespace DataAccess
                 {
                     MessageBox.Show(ex.Message);
                 }
+                finally
+                {
+                    cnn.Close();
+                }
             }
             return functionReturnValue;
         }
@@ -249,6 +257,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                cnn.Close();
             }
         }
     }
