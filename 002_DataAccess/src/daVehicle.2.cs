@@ -57,10 +57,10 @@ namespace DataAccess
                 sqlComm.Parameters.AddWithValue("@StockNumber", _stockNumber);
 
                 // An in-date in 1981 or earlier, including DateTime.MinValue, is stored as NULL.
-                // Any later date is sent as a culture-dependent short date string.
+                // Any later date is sent as a date value, without its time of day.
                 if (_inDate.Year > 1981)
                 {
-                    sqlComm.Parameters.AddWithValue("@InDate", _inDate.ToShortDateString());
+                    sqlComm.Parameters.AddWithValue("@InDate", _inDate.Date);
                 }
                 else
                 {
@@ -295,7 +295,7 @@ namespace DataAccess
 
                 if (_inDate.Year > 1981)
                 {
-                    sqlComm.Parameters.AddWithValue("@InDate", _inDate.ToShortDateString());
+                    sqlComm.Parameters.AddWithValue("@InDate", _inDate.Date);
                 }
                 else
                 {
@@ -732,6 +732,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                conn.Close();
+            }
             return dT;
         }
         public DataTable GetStockNumberList()
@@ -797,14 +801,14 @@ namespace DataAccess
             DataTable dT = new DataTable();
             //first we need to create our custom datatable
             dT.Columns.Add("VehicleID", typeof(string));
-            // Year, Mileage and DaysInInventory are typed as short. A value above 32767 does not
+            // Year and DaysInInventory are typed as short, and Mileage as int. A value above 32767 in a short column does not
             // fit, and the catch reports it as a message while the rows loaded so far are kept.
             dT.Columns.Add("Year", typeof(short));
             dT.Columns.Add("Make", typeof(string));
             dT.Columns.Add("Model", typeof(string));
             dT.Columns.Add("Style", typeof(string));
             dT.Columns.Add("Color", typeof(string));
-            dT.Columns.Add("Mileage", typeof(short));
+            dT.Columns.Add("Mileage", typeof(int));
             dT.Columns.Add("DaysInInventory", typeof(short));
             dT.Columns.Add("AskingPrice", typeof(decimal));
             dT.Columns.Add("Vin", typeof(string));
@@ -837,7 +841,7 @@ namespace DataAccess
                     dR["Color"] = rd["Color"].ToString();
                     if (rd["Mileage"].ToString() != "")
                     {
-                        dR["Mileage"] = NullHandler.ToInt16(rd["Mileage"]);
+                        dR["Mileage"] = NullHandler.ToInt32(rd["Mileage"]);
                     }
                     if (rd["DaysInInventory"].ToString() != "")
                     {
@@ -856,6 +860,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                conn.Close();
             }
             return dT;
         }
