@@ -341,9 +341,9 @@ namespace DataAccess
                         dr = vehiclesAvailableTable.NewRow();
                         dr["VehicleID"] = NullHandler.ToInt32(reader["VehicleID"]);
                         dr["StockNumber"] = reader["StockNumber"].ToString();
-                        // Year and Mileage are assigned as strings. The DataRow converts Year to
-                        // the int column type when the row is set.
-                        dr["Year"] = reader["Year"].ToString();
+                        // Mileage is assigned as a string. Year is read as an int through
+                        // NullHandler.
+                        dr["Year"] = NullHandler.ToInt32(reader["Year"]);
                         dr["Make"] = reader["Make"].ToString();
                         dr["Model"] = reader["Model"].ToString();
                         dr["Style"] = reader["Style"].ToString();
@@ -657,6 +657,11 @@ namespace DataAccess
                 MessageBox.Show(ex.Message);
             }
 
+            finally
+            {
+                thisConnection2.Close();
+            }
+
             return stockNumbersTable;
         }
 
@@ -751,6 +756,11 @@ namespace DataAccess
                 MessageBox.Show(ex.Message);
             }
 
+            finally
+            {
+                thisConnection2.Close();
+            }
+
             return stockNumbersTable;
         }
 
@@ -793,6 +803,11 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+
+            finally
+            {
+                thisConnection2.Close();
             }
 
             return stockNumbersTable;
