@@ -184,13 +184,14 @@ namespace DataAccess
                     try
                     {
                         // A failed bulk copy is shown here and does not reach the outer catch. The
-                        // method then goes on to post opening balances against vehicles that may
-                        // not have been inserted.
+                        // method then returns false without posting any opening balances.
                         bulkCopy.WriteToServer(dt);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
+                        cn.Close();
+                        return blnSuccess;
                     }
                 }
             }
@@ -542,6 +543,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                cn.Close();
             }
         }
 
