@@ -250,15 +250,17 @@ namespace DataAccess
         public void PurgeHouseLoan(int loanID)
         {
             SqlConnection thisConnection = new SqlConnection(UtilityCode.GetConnectionString());
+            SqlTransaction thisTransaction = null;
 
             try
             {
                 thisConnection.Open();
+                thisTransaction = thisConnection.BeginTransaction();
 
                 ArrayList recordList = new ArrayList();
                 ArrayList billList = new ArrayList();
                 string sqlStatement = "SELECT * FROM BillDetails";
-                SqlCommand thisCommand = new SqlCommand(sqlStatement, thisConnection);
+                SqlCommand thisCommand = new SqlCommand(sqlStatement, thisConnection, thisTransaction);
                 SqlDataReader thisReader = thisCommand.ExecuteReader();
 
                 while (thisReader.Read())
@@ -283,7 +285,7 @@ namespace DataAccess
                 // header, and the vehicle row last. This way no child row is left pointing at a
                 // removed parent.
                 sqlStatement = @"DELETE FROM BillDetails WHERE RecordID = @RecordID";
-                SqlCommand deleteCommand = new SqlCommand(sqlStatement, thisConnection);
+                SqlCommand deleteCommand = new SqlCommand(sqlStatement, thisConnection, thisTransaction);
                 SqlParameter param = new SqlParameter("@RecordID", SqlDbType.Int);
                 deleteCommand.Parameters.Add(param);
 
@@ -296,7 +298,7 @@ namespace DataAccess
 
 
                 sqlStatement = @"DELETE FROM BillHeader WHERE BillID = @BillID AND NOT EXISTS (SELECT * FROM BillDetails WHERE BillID = @BillID)";
-                SqlCommand headerCommand = new SqlCommand(sqlStatement, thisConnection);
+                SqlCommand headerCommand = new SqlCommand(sqlStatement, thisConnection, thisTransaction);
                 param = new SqlParameter("@BillID", SqlDbType.Int);
                 headerCommand.Parameters.Add(param);
 
@@ -308,7 +310,7 @@ namespace DataAccess
                 headerCommand.Dispose();
 
                 sqlStatement = @"DELETE FROM HouseLoanPayments WHERE LoanID = @LoanID";
-                SqlCommand generalCommand = new SqlCommand(sqlStatement, thisConnection);
+                SqlCommand generalCommand = new SqlCommand(sqlStatement, thisConnection, thisTransaction);
                 generalCommand.Parameters.AddWithValue("@LoanID", loanID);
                 generalCommand.ExecuteNonQuery();
 
@@ -341,9 +343,15 @@ namespace DataAccess
                 generalCommand.ExecuteNonQuery();
 
                 generalCommand.Dispose();
+                thisTransaction.Commit();
             }
             catch (Exception exc)
             {
+                if (thisTransaction != null)
+                {
+                    try { thisTransaction.Rollback(); }
+                    catch (Exception) { }
+                }
                 MessageBox.Show(exc.Message);
             }
             finally
