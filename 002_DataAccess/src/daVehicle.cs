@@ -369,6 +369,8 @@ namespace DataAccess
             // Load reads the whole result into memory before returning.
             dt.Load(myReader);
 
+            myConnection.Close();
+
             return dt;
         }
 
