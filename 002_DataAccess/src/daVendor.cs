@@ -186,6 +186,10 @@ namespace DataAccess
                 {
                     MessageBox.Show(ex.Message);
                 }
+                finally
+                {
+                    myConn.Close();
+                }
             }
             else
             {
@@ -218,6 +222,10 @@ namespace DataAccess
                 catch(Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                }
+                finally
+                {
+                    myConn.Close();
                 }
             }
 
@@ -326,8 +334,10 @@ namespace DataAccess
                         myComm.CommandText = "UPDATE VehicleSaleDetails SET ControlID = @NewID WHERE ControlID = @OldID AND LedgerAccountID = @SalesCommissionID";
                         myComm.ExecuteNonQuery();
 
-                        // The delete must come after every reference has been moved. The old ID
-                        // still shows up in BillDetails, which this loop does not update.
+                        myComm.CommandText = "UPDATE BillDetails SET ControlID = @NewID WHERE ControlID = @OldID AND LedgerAccountID = @AccountsPayableID";
+                        myComm.ExecuteNonQuery();
+
+                        // The delete must come after every reference has been moved.
                         myComm.CommandText = "DELETE FROM Vendors WHERE VendorID = @OldID";
                         myComm.ExecuteNonQuery();
                     }
@@ -396,6 +406,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConn.Close();
             }
 
             return returnDataTable;
@@ -536,6 +550,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                myConn.Close();
             }
 
             returnTable.DefaultView.Sort = "SortID";
