@@ -185,6 +185,10 @@ namespace DataAccess
                 {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
+            finally
+                {
+                cn.Close();
+                }
             }
 
         /// <summary>
@@ -402,6 +406,10 @@ namespace DataAccess
                     {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
                     }
+                finally
+                    {
+                    cn.Close();
+                    }
                 }
             return nextID;
             }
@@ -502,7 +510,7 @@ namespace DataAccess
                     cmd.Parameters.AddWithValue("@VehicleID", vehicleID);
                     cmd.Parameters.AddWithValue("@LaborAmount", laborAmount);
                     cmd.Parameters.AddWithValue("@PartsAmount", partsAmount);
-                    cmd.Parameters.AddWithValue("@WeOwe", true);
+                    cmd.Parameters.AddWithValue("@WeOwe", weOwe);
                     cmd.ExecuteNonQuery();
                     roID = Pelbeza.NullHandler.ToInt32(recordID);
                     }
@@ -553,11 +561,15 @@ namespace DataAccess
                 cmd.Parameters.AddWithValue("@RecordID", recordID);
 
                 // ExecuteScalar returns null when no row matches.
-                previousRO = Pelbeza.NullHandler.ToInt16(cmd.ExecuteScalar());
+                previousRO = Pelbeza.NullHandler.ToInt32(cmd.ExecuteScalar());
                 }
             catch (Exception ex)
                 {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                }
+            finally
+                {
+                cn.Close();
                 }
             return previousRO;
             }
@@ -587,12 +599,16 @@ namespace DataAccess
                     SqlCommand cmd = new SqlCommand(sqlCmd, cn);
                     cmd.Parameters.AddWithValue("@RecordID", recordID);
 
-                    nextRO = Pelbeza.NullHandler.ToInt16(cmd.ExecuteScalar());
+                    nextRO = Pelbeza.NullHandler.ToInt32(cmd.ExecuteScalar());
 
                     }
                 catch (Exception ex)
                     {
                     System.Windows.Forms.MessageBox.Show(ex.Message);
+                    }
+                finally
+                    {
+                    cn.Close();
                     }
                 }
 
