@@ -59,11 +59,11 @@ namespace Pelbeza
  
             foreach(DataRowView myDataRow in thisView)                              // Go through DataSet
             {
-                myDataRow[columnName] = UtilityCode.RemoveApostrophesFromString(myDataRow[columnName].ToString());
-                if ((!string.IsNullOrEmpty(myDataRow[columnName].ToString())) && (tempDataTable.Rows.Find(myDataRow[columnName]) == null))
+                object thisValue = myDataRow[columnName] is string ? (object)UtilityCode.RemoveApostrophesFromString(myDataRow[columnName].ToString()) : myDataRow[columnName];
+                if ((!string.IsNullOrEmpty(thisValue.ToString())) && (tempDataTable.Rows.Find(thisValue) == null))
                 {
                     blankRow = tempDataTable.NewRow();
-                    blankRow[columnName] = myDataRow[columnName];
+                    blankRow[columnName] = thisValue;
                     tempDataTable.Rows.Add(blankRow);
                 }
             }
