@@ -163,7 +163,17 @@ namespace WindowsControlLibrary
                         // "123125" becomes "12/31/25", which is then parsed and shown with the
                         // short date pattern.
                         newDateString = DateBox.MyLeft(tempString, 2) + "/" + tempString.Substring(2, 2) + "/" + tempString.Substring(4);
-                        textBox1.Text = DateTime.Parse(newDateString).ToShortDateString();
+                        DateTime parsedDate;
+                        if (DateTime.TryParse(newDateString, out parsedDate))
+                        {
+                            textBox1.Text = parsedDate.ToShortDateString();
+                        }
+                        else
+                        {
+                            Console.Beep();
+                            textBox1.Text = DateTime.Today.ToString("MM/dd/yy");
+                            e.Cancel = true;
+                        }
                     }
                     else
                     {
