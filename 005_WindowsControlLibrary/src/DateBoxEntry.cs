@@ -176,7 +176,17 @@ namespace WindowsControlLibrary
                         // reformats it with the short date pattern. This relies on the current
                         // culture reading the month first.
                         newDateString = DateBoxEntry.MyLeft(tempString, 2) + "/" + tempString.Substring(2, 2) + "/" + tempString.Substring(4);
-                        textBox1.Text = DateTime.Parse(newDateString).ToShortDateString();
+                        DateTime parsedDate;
+                        if (DateTime.TryParse(newDateString, out parsedDate))
+                        {
+                            textBox1.Text = parsedDate.ToShortDateString();
+                        }
+                        else
+                        {
+                            Console.Beep();
+                            textBox1.Text = DateTime.Today.ToString("MM/dd/yy");
+                            invalid = true;
+                        }
                     }
                     else
                     {
