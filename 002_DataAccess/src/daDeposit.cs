@@ -258,6 +258,7 @@ namespace DataAccess
                             catch (Exception ex)
                             {
                                 MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }
                         transaction.Commit();
@@ -270,6 +271,10 @@ namespace DataAccess
                 catch
                 {
                     MessageBox.Show("Connection failed");                    
+                }
+                finally
+                {
+                    dataConnection.Close();
                 }
             }
             else //Update existing deposit
@@ -360,6 +365,7 @@ namespace DataAccess
                             catch (Exception ex)
                             {
                                 MessageBox.Show(ex.Message);
+                                throw;
                             }
                         }
                         transaction.Commit();
@@ -372,6 +378,10 @@ namespace DataAccess
                 catch
                 {
                     MessageBox.Show("Connection failed");
+                }
+                finally
+                {
+                    dataConnection.Close();
                 }
             }
         }
@@ -418,6 +428,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                dataConnection.Close();
+            }
         }
 
         /// <summary>
@@ -462,6 +476,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                dataConnection.Close();
+            }
         }
 
         /// <summary>
@@ -496,6 +514,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                dataConnection.Close();
             }
 
             return numberFound;
@@ -537,6 +559,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                dataConnection.Close();
             }
             return lastDeposit;
         }
@@ -602,6 +628,10 @@ namespace DataAccess
             {
                 MessageBox.Show(ex.Message);
             }
+            finally
+            {
+                dataConnection.Close();
+            }
             return depositID;
         }
 
@@ -657,6 +687,10 @@ namespace DataAccess
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                }
+                finally
+                {
+                    dataConnection.Close();
                 }
             }
             return depositID;
@@ -767,6 +801,10 @@ namespace DataAccess
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                dataConnection.Close();
             }
         }
 
