@@ -353,7 +353,7 @@ namespace DataAccess
                     }
                     catch (Exception myError)
                     {
-                        MessageBox.Show(myError.Message);
+                        throw;
                     }
                 }
                                
