@@ -113,7 +113,7 @@ namespace DataAccess
                 {
                     // Only rows stamped with the marker date in the first loop are deleted. The
                     // marker here must match the one written there exactly, or nothing is purged.
-                    if (Pelbeza.NullHandler.ToDateMin(row["Tag"].ToString()) == Pelbeza.NullHandler.ToDateMin("12-31-2000"))
+                    if (Pelbeza.NullHandler.ToDateMin(row["Tag"]) == Pelbeza.NullHandler.ToDateMin("12-31-2000"))
                     {
                         setupCommand.Parameters["@VehicleID"].Value = Pelbeza.NullHandler.ToInt32(row["VehicleID"]);
                         setupCommand.ExecuteNonQuery();
@@ -272,7 +272,7 @@ namespace DataAccess
 
                 //Close the books for earlier periods that might have been skipped
                 daLedger history = new daLedger();
-                DateTime monthEnd = DateTime.Parse("12/31/2001");
+                DateTime monthEnd = new DateTime(2001, 12, 31);
                 int histYear;
 
                 // The loop starts at year 2001 and stops before the current year. If today falls
