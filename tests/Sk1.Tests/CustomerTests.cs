@@ -123,6 +123,21 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ALeapDayBirthdayIsListedOnThisYearsLastDayOfFebruary()
+        {
+            string last = "Leap" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            daCustomer leap = NewCustomer(last, "Lee", "P", "Male");
+            leap.BuyerDateOfBirth = new DateTime(1980, 2, 29);
+            int customerID = Save(leap);
+            int vehicleID = Convert.ToInt32(Db.Scalar("INSERT INTO Vehicles (StockNumber, DeliveredStatus, Year, Model) VALUES (@p0, 1, 2016, 'Fit'); SELECT SCOPE_IDENTITY()", last));
+            Db.Execute("INSERT INTO Deals (DealID, CustomerID, SalesType) VALUES (@p0, @p1, 'Retail')", vehicleID, customerID);
+            ArrayList birthdays = null;
+            Assert.Empty(MessageBoxes.Capture(() => birthdays = new daCustomer().GetCustomerContacts(UtilityCode.MinDate, UtilityCode.MinDate, 2, 2, "Birthdays")));
+            DataRow birthday = ((DataTable)birthdays[0]).Rows.Cast<DataRow>().Single(r => (string)r["StockNumber"] == last);
+            Assert.Equal(new DateTime(DateTime.Now.Year, 3, 1).AddDays(-1), birthday["Date"]);
+        }
+
+        [Fact]
         public void ACompanyGoesByItsNameAloneAndCountiesAreListedPerState()
         {
             string name = "Co" + Guid.NewGuid().ToString("N").Substring(0, 8);

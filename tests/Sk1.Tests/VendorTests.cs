@@ -56,5 +56,21 @@ namespace Sk1.Tests
             Assert.True(vendor.Delete(warranty));
             Assert.False(vendor.GoodCompanyName("Warranty Co " + tag));
         }
+
+        [Fact]
+        public void AMergeMovesTheSuppliersBillDetailLinesOnAccountsPayable()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            LedgerAccountMapping.AccountsPayable = 2000;
+            int keep = 0, dup = 0;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                keep = NewVendor("Body Shop " + tag, "Vendor");
+                dup = NewVendor("Body Shop Inc " + tag, "Vendor");
+                Db.Execute("INSERT INTO BillDetails (BillID, LedgerAccountID, ControlID, Amount) VALUES (0, 2000, @p0, 40)", dup);
+                new daVendor().MergeVendors(keep, new ArrayList { dup });
+            }));
+            Assert.Equal(1, Db.Count("BillDetails", "ControlID = @p0 AND LedgerAccountID = 2000", keep));
+        }
     }
 }

@@ -59,5 +59,25 @@ namespace Sk1.Tests
                 new object[] { ro.RoDate, ro.RoNumber, ro.RoDescription, ro.VehicleID, ro.LaborAmount, ro.PartsAmount });
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM InternalROs WHERE RecordID = @p0", first)));
         }
+
+        [Fact]
+        public void AnOwedRepairOrderSavedAsNotOwedBecomesInternalAndIDsAbove32767Browse()
+        {
+            Db.Execute("DBCC CHECKIDENT ('InternalROs', RESEED, 40000)");
+            daWeOwe ro = new daWeOwe();
+            DateTime day = new DateTime(2023, 7, 5);
+            int first = 0, second = 0, next = 0, newestOwed = 0, newestInternal = 0;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                first = ro.SaveRO(0, day, "W300", "Wax", -8, 30m, 5m, true);
+                second = ro.SaveRO(0, day, "W301", "Dent", -8, 60m, 0m, true);
+                next = ro.GetNextRO(first);
+                ro.SaveRO(second, day, "W301", "Dent", -8, 60m, 0m, false);
+                newestOwed = ro.GetPreviousRO(0);
+                newestInternal = new daInternalRO().GetPreviousID(0);
+            }));
+            Assert.True(first > 32767);
+            Assert.Equal(new[] { second, first, second }, new[] { next, newestOwed, newestInternal });
+        }
     }
 }
