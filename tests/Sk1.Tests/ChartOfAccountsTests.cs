@@ -105,6 +105,19 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void AnAccountWithAnEntryAndItsReversalIsKept()
+        {
+            int account = Account("Asset"), cash = Account("Asset");
+            JournalEntryTests.NewEntry(new DateTime(2044, 1, 3), "entry", JournalEntryTests.Lines(account, "500", "", "", cash, "-500", "", ""));
+            JournalEntryTests.NewEntry(new DateTime(2044, 1, 4), "reversal", JournalEntryTests.Lines(account, "-500", "", "", cash, "500", "", ""));
+            daLedger ledger = new daLedger();
+            bool deleted = true;
+            Assert.Empty(MessageBoxes.Capture(() => deleted = ledger.Delete(account)));
+            Assert.False(deleted);
+            Assert.True(ledger.GoodAccountID(account));
+        }
+
+        [Fact]
         public void MergedAccountsMoveTheirPostingsAndYearEndBalancesToTheSurvivor()
         {
             int survivor = Account("Asset"), a = Account("Asset"), b = Account("Asset");

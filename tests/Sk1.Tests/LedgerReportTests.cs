@@ -87,6 +87,29 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void AYearWithNoGrossProfitKeepsTheRevenueLineAndTheProfitsUnderIt()
+        {
+            // The sales account sits right under Revenue, so its amount shows on the Revenue line.
+            int cash = Make.Account("Asset"), sales = Make.Account("Sales"), cost = Make.Account("Cost of Sales"), rent = Make.Account("Operating Expense");
+            daLedger ledger = new daLedger();
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                ledger.GetChartOfAccountsRecord(sales);
+                ledger.FSCategory = 8;
+                ledger.SaveAccount(sales);
+            }));
+            DateTime start = new DateTime(1965, 1, 1), end = new DateTime(1965, 12, 31);
+            JournalEntryTests.NewEntry(start.AddDays(40), "sale", JournalEntryTests.Lines(cash, "1000", "", "", sales, "-1000", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(41), "its cost", JournalEntryTests.Lines(cost, "1000", "", "", cash, "-1000", "", ""));
+            JournalEntryTests.NewEntry(start.AddDays(60), "rent", JournalEntryTests.Lines(rent, "150", "", "", cash, "-150", "", ""));
+
+            DataTable income = null;
+            Assert.Empty(MessageBoxes.Capture(() => income = ledger.GetFinancialStatement("Income Statement", start, end)));
+            object Line(string line) => income.Rows.Cast<DataRow>().Single(r => r["Line"].ToString().Trim() == line)["Amount"];
+            Assert.Equal(new object[] { 1000m, -150m, -150m }, new[] { "Revenue", "Total Operating Income", "Net Income" }.Select(Line));
+        }
+
+        [Fact]
         public void ControlDetailListsABillNumberWithLettersBesideADeposit()
         {
             int account = Make.Account("Asset"), bank = Make.Account("Asset");

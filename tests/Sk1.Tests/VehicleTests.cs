@@ -143,6 +143,21 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ADayFirstClientSavesTheInDateItWasGivenAndHighMileageLoads()
+        {
+            int id = 0;
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try { id = Save(NewVehicle("G" + Unique(), new DateTime(2031, 3, 4), 0m)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal(new DateTime(2031, 3, 4), Db.Scalar("SELECT InDate FROM Vehicles WHERE VehicleID = @p0", id));
+
+            DataTable priced = null;
+            Assert.Empty(MessageBoxes.Capture(() => priced = new daVehicle().GetVehiclesWithAskingPrice()));
+            Assert.Equal(42000, priced.Select("VehicleID = '" + id + "'").Single()["Mileage"]);
+        }
+
+        [Fact]
         public void EachStockNumberListShowsTheStatusesItIsFor()
         {
             string stock = "L" + Unique().Substring(0, 6);
