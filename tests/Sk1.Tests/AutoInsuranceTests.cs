@@ -60,5 +60,20 @@ namespace Sk1.Tests
             Assert.Equal("Plano", agent.City);
             Assert.Equal("9035550101", agent.Phone);
         }
+
+        [Fact]
+        public void MergingAListThatHoldsTheKeptCompanyKeepsIt()
+        {
+            string name = Make.Unique("Keep");
+            daAutoInsuranceCompany company = new daAutoInsuranceCompany();
+            var shown = MessageBoxes.Capture(() =>
+            {
+                company.AutoInsuranceCompanyName = name; int keep = company.Save(0);
+                company.AutoInsuranceCompanyName = name + "x"; int dup = company.Save(0);
+                company.MergeCompanies(keep, new ArrayList { keep, dup });
+                Assert.Equal(name, company.GetCompanyName(keep));
+            });
+            Assert.Empty(shown);
+        }
     }
 }

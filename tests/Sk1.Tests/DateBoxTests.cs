@@ -74,6 +74,23 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void BothBoxesResetADayTheMonthLacksToToday()
+        {
+            foreach (Control dateBox in new Control[] { new DateBox(), new DateBoxEntry() })
+            {
+                using (Form form = new Form())
+                {
+                    TextBox text = Inner(form, dateBox);
+                    bool valid = true;
+                    text.Text = "043125";
+                    Assert.Empty(MessageBoxes.Capture(() => valid = form.ValidateChildren()));
+                    Assert.False(valid);
+                    Assert.Equal(DateTime.Today.ToString("MM/dd/yy"), text.Text);
+                }
+            }
+        }
+
+        [Fact]
         public void PlusAndMinusStepTheDateAndOnlyDateKeysType()
         {
             using (Form form = new Form())

@@ -53,6 +53,16 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void TheJurisdictionIsThatOfTheFormulaAskedFor()
+        {
+            int formulaID = 5000000 + new Random().Next(1, 1000000);
+            Db.Execute("INSERT INTO SalesTaxFormulas (FormulaID, Jurisdiction, Description) VALUES (@p0, 'Idaho', 'Boise')", formulaID);
+            string jurisdiction = null;
+            Assert.Empty(MessageBoxes.Capture(() => jurisdiction = daDealDefaults.GetSalesTaxJurisdiction(formulaID)));
+            Assert.Equal("Idaho", jurisdiction);
+        }
+
+        [Fact]
         public void AFeeSetIsEditedFoundByNameListedAndTotalled()
         {
             int setID = 3000000 + new Random().Next(1, 1000000);

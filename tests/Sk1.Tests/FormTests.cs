@@ -77,6 +77,20 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ANewFieldWithoutFontAlignOrFormatIsInserted()
+        {
+            int formID = 0;
+            daFormField field = new daFormField { FieldNameOf = "Plain", FieldFormula = "Deals.Price" };
+            var shown = MessageBoxes.Capture(() =>
+            {
+                formID = Make.Blank(new daForm { FormName = Make.Unique("Plain"), RecordCreatedOn = DateTime.Today }).Save(0);
+                Assert.Equal(1m, field.Save(formID, "Plain"));
+            });
+            Assert.Empty(shown);
+            Assert.Equal("Deals.Price", Assert.Single(new daFormField().GetFieldArray(formID).Cast<daFormField>()).FieldFormula);
+        }
+
+        [Fact]
         public void PrinterSettingsAreKeptPerComputerWithDefaultsWithoutARow()
         {
             daProgramInfo programInfo = new daProgramInfo();
