@@ -86,6 +86,27 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void ALineTheDetailsTableRefusesLeavesTheDepositAsItWas()
+        {
+            int bank = Account("Asset", Unique("Bank")), sales = Account("Sales", Unique("Sales"));
+            daDeposit kept = new daDeposit(), refused = new daDeposit(), read = new daDeposit();
+            DataTable longReference = Lines(sales, 0, 6m);
+            longReference.Rows[0]["RefNumber"] = new string('7', 60);
+
+            var shown = MessageBoxes.Capture(() =>
+            {
+                kept.SaveDeposit(0, bank, new DateTime(2034, 5, 1), Lines(sales, 0, 4m, 5m));
+                kept.SaveDeposit(kept.DepositID, bank, new DateTime(2034, 5, 1), longReference);
+                refused.SaveDeposit(0, bank, new DateTime(2034, 5, 2), longReference);
+                read.GetDeposit(kept.DepositID);
+            });
+
+            Assert.NotEmpty(shown);
+            Assert.Equal(new[] { 4m, 5m }, Amounts(read.DepositDetails));
+            Assert.Equal(1, Db.Scalar("SELECT COUNT(*) FROM DepositHeader WHERE BankID = @p0", bank));
+        }
+
+        [Fact]
         public void ADepositNumberIsTakenOnlyOnceItsBankHasIt()
         {
             int bank = Account("Asset", Unique("Bank")), sales = Account("Sales", Unique("Sales"));
