@@ -108,5 +108,34 @@ namespace Sk1.Tests
             }));
             Assert.Equal("Zero Filler", read.VendorName);
         }
+
+        [Fact]
+        public void ABillWithALineTheDatabaseRefusesIsNotSavedWithoutIt()
+        {
+            string number = Unique("R");
+            DataTable lines = BillLines(Account("Operating Expense"), 0, 12m, 30m);
+            lines.Rows[1]["Memo"] = new string('m', 300);
+            daBill bill = new daBill();
+            Assert.NotEmpty(MessageBoxes.Capture(() => bill.SaveBill(0, Vendor(Unique("Paint Co")), number, new DateTime(2031, 7, 1), lines)));
+            Assert.Equal(0, Db.Count("BillHeader", "BillNumber = @p0", number));
+            Assert.Equal(0, bill.BillID);
+        }
+
+        [Fact]
+        public void BillsAreSteppedPastID32767()
+        {
+            if (Convert.ToInt32(Db.Scalar("SELECT ISNULL(MAX(BillID), 0) FROM BillHeader")) < 40000) Db.Execute("DBCC CHECKIDENT ('BillHeader', RESEED, 40000)");
+            int expense = Account("Operating Expense"), vendor = Vendor(Unique("Big Co"));
+            daBill first = new daBill(), second = new daBill();
+            int next = 0, previous = 0;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                first.SaveBill(0, vendor, "N-1", new DateTime(2031, 8, 1), BillLines(expense, 0, 1m));
+                second.SaveBill(0, vendor, "N-2", new DateTime(2031, 8, 1), BillLines(expense, 0, 2m));
+                next = first.GetNextBillID(first.BillID);
+                previous = second.GetPreviousBillID(second.BillID);
+            }));
+            Assert.Equal(new[] { second.BillID, first.BillID }, new[] { next, previous });
+        }
     }
 }

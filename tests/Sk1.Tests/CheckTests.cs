@@ -105,5 +105,19 @@ namespace Sk1.Tests
             Assert.Equal(new object[] { "Ann " + employee.LastName, "Milford, DE 19963", "Eight Hundred Twelve and 04/100" },
                 new[] { row["VendorName"], row["VendorCityStateZip"], row["CheckTotalInWords"] });
         }
+
+        [Fact]
+        public void ChecksArePrintedWhenTheBankAlsoHasANonNumericCheckNumber()
+        {
+            int bank = Account("Asset"), expense = Account("Operating Expense"), vendor = Vendor(Unique("Oil"));
+            DataView print = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                new daCheck().SaveCheck(0, bank, vendor, "EFT", new DateTime(2033, 9, 1), Lines(expense, 5m));
+                new daCheck().SaveCheck(0, bank, vendor, "500", new DateTime(2033, 9, 1), Lines(expense, 6m));
+                print = new daCheck().GetChecksToPrint(bank, 500, 500);
+            }));
+            Assert.Equal("500", print.Cast<DataRowView>().Single()["CheckNumber"]);
+        }
     }
 }

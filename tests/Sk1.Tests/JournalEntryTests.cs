@@ -74,5 +74,14 @@ namespace Sk1.Tests
             Assert.Equal(b, entry.GetNextEntryID(a, day));
             Assert.Equal(0, entry.GetNextEntryID(c, day.AddDays(1)));
         }
+
+        [Fact]
+        public void AnEditWithALineTheDatabaseRefusesKeepsTheOldLines()
+        {
+            string description = Make.Unique("JE");
+            int id = NewEntry(new DateTime(2031, 3, 7), description, Lines(901, "10", "", "", 902, "-10", "", ""));
+            Assert.NotEmpty(MessageBoxes.Capture(() => new daEntry().SaveEntry(id, new DateTime(2031, 3, 7), description, Lines(901, "20", new string('m', 300), "", 902, "-20", "", ""))));
+            Assert.Equal(new[] { 10m, -10m }, Db.Table("SELECT Amount FROM JournalEntryDetails WHERE EntryID = @p0 ORDER BY Amount DESC", id).Rows.Cast<DataRow>().Select(r => (decimal)r["Amount"]).ToArray());
+        }
     }
 }
