@@ -82,7 +82,7 @@ CREATE TABLE [dbo].[Bitmaps] (
     [FileName] nvarchar(255) NULL
 );
 
--- SqlCommandBuilder updates it (daLedger.15): needs the primary key
+-- SqlCommandBuilder updates it (daLedger.StatementCategories): needs the primary key
 CREATE TABLE [dbo].[ChartOfAccounts] (
     [LedgerAccountID] int IDENTITY(1,1) PRIMARY KEY,
     [LedgerAccountName] nvarchar(100) NULL,
@@ -351,7 +351,7 @@ CREATE TABLE [dbo].[EarningsRecords] (
 );
 
 -- checks and commission lines tell employees from vendors by the ID: a payee of 10000 or above
--- (daCheck, daLedger.SyncCommissions) or above 10000 (daLedger.3/.4/.18) is an employee
+-- (daCheck, daLedger.SyncCommissions) or above 10000 (daLedger.LedgerAccountDetail, .ControlDetail and .PostDatedCostsAndInCost) is an employee
 CREATE TABLE [dbo].[Employees] (
     [EmployeeID] int IDENTITY(10001,1) PRIMARY KEY,
     [Advance] money NULL,
@@ -481,7 +481,7 @@ CREATE TABLE [dbo].[FormFilesHeader] (
     [OldFormID] int NULL
 );
 
--- SqlCommandBuilder updates it (daLedger.15): needs the primary key
+-- SqlCommandBuilder updates it (daLedger.StatementCategories): needs the primary key
 CREATE TABLE [dbo].[FSCategories] (
     [CategoryID] int IDENTITY(1,1) PRIMARY KEY,
     [CategoryName] nvarchar(100) NULL,
@@ -707,7 +707,7 @@ CREATE TABLE [dbo].[States] (
     [Abbreviation] nvarchar(2) NOT NULL PRIMARY KEY
 );
 
--- bulk-copied by position (daLedger.2)
+-- bulk-copied by position (daLedger.BalancesAndAccountMerge)
 CREATE TABLE [dbo].[TempAccountsPayable] (
     [VendorID] int NULL,
     [Vendor] nvarchar(255) NULL,
@@ -715,7 +715,7 @@ CREATE TABLE [dbo].[TempAccountsPayable] (
     [PurgeFlag] bit NULL
 );
 
--- bulk-copied by position (daLedger.2)
+-- bulk-copied by position (daLedger.BalancesAndAccountMerge)
 CREATE TABLE [dbo].[TempAccountsReceivable] (
     [VehicleID] int NULL,
     [StockNumber] nvarchar(50) NULL,
@@ -755,14 +755,14 @@ CREATE TABLE [dbo].[TempTrialBalance] (
     [Ending] nvarchar(255) NULL
 );
 
--- bulk-copied by position (daLedger.10)
+-- bulk-copied by position (daLedger.CheckbookAndPostDatedCosts)
 CREATE TABLE [dbo].[TempVehicleCostOfSales] (
     [ControlID] int NULL,
     [DeliveryDate] datetime NULL,
     [Amount] money NULL
 );
 
--- bulk-copied by position (daLedger.2)
+-- bulk-copied by position (daLedger.BalancesAndAccountMerge)
 CREATE TABLE [dbo].[TempVehicleReceivables] (
     [VehicleID] int NULL,
     [StockNumber] nvarchar(50) NULL,
@@ -847,7 +847,7 @@ CREATE TABLE [dbo].[WeOwes] (
     [InCostOverride] bit NULL DEFAULT 0
 );
 
--- bulk-copied by position (daLedger.16): LedgerAccountID, Date, Balance come first
+-- bulk-copied by position (daLedger.InventoryAndClose): LedgerAccountID, Date, Balance come first
 CREATE TABLE [dbo].[YearEndBalances] (
     [LedgerAccountID] int NULL,
     [Date] datetime NULL,
@@ -899,7 +899,7 @@ INSERT INTO [dbo].[States] ([Abbreviation]) VALUES
     ('SC'), ('SD'), ('TN'), ('TX'), ('UT'), ('VA'), ('VT'), ('WA'), ('WI'), ('WV'),
     ('WY');
 
--- The standard statement categories the code names by ID (daLedger.13/.15/.16 walk them, AddNewLedgerAccount
+-- The standard statement categories the code names by ID (daLedger.FinancialStatement, .StatementCategories and .InventoryAndClose walk them, AddNewLedgerAccount
 -- hangs new categories under 1, 4, 5, 8, 9, 14, 15); new categories continue after the highest ID.
 SET IDENTITY_INSERT [dbo].[FSCategories] ON;
 INSERT INTO [dbo].[FSCategories] ([CategoryID], [CategoryName], [StatementType], [LedgerAccountType], [ParentCategory], [Collapse], [IsProtected], [ReverseSign], [SortOrder]) VALUES
