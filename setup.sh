@@ -15,7 +15,7 @@ dotnet build stubs/SqlServer/SqlServer.csproj
 port=${SK1_PORT:-14330}
 [ "$port" = 14330 ] || sed -i "s/127.0.0.1,[0-9]*;/127.0.0.1,$port;/" tests/Sk1.Tests/bin/Debug/net48/Sk1.Tests.dll.config
 data=$(mktemp -d)
-dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll "$port" "$data" 002_DataAccess/Sk1.sql > "$data/server.log" 2>&1 &
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll "$port" "$data" DataAccess/Sk1.sql > "$data/server.log" 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null || true; rm -rf "$data"' EXIT
 for i in $(seq 1 100); do grep -q listening "$data/server.log" && break; kill -0 $server || { cat "$data/server.log"; exit 1; }; sleep 0.2; done
