@@ -703,7 +703,7 @@ namespace DataAccess
                 SqlCommand myCommand =
                     new SqlCommand(strSQL, myConnection);
                 myCommand.Parameters.AddWithValue("@BankID", thisBankID);
-                int thisCount = (int)NullHandler.ToInt32(myCommand.ExecuteScalar());
+                int thisCount = NullHandler.ToInt32(myCommand.ExecuteScalar());
                 if (thisCount == 0)
                 {
                     strSQL =

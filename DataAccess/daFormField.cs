@@ -227,7 +227,7 @@ namespace DataAccess
         /// </summary>
         public Decimal Save(Int32 thisFormID, string thisFieldNameOf)
         {
-          Decimal returnInt = (decimal) 0;
+          Decimal returnInt = 0;
           string strSQL = "SELECT * from FormFilesDetail WHERE  FormID = @thisFormID AND FieldNameOf = @thisFieldNameOf"; 
           SqlCommand cmd = new SqlCommand(strSQL, this.GetConnection());
           cmd.Parameters.AddWithValue("@thisFormID" , thisFormID);
@@ -312,7 +312,7 @@ namespace DataAccess
               cmdInsert.Parameters.AddWithValue("@FieldFormat" , _fieldFormat ?? "");
               returnInt = cmdInsert.ExecuteNonQuery();
             }else{
-              returnInt = (decimal)0;
+              returnInt = 0;
             }
           }
           this.CloseConnection();

@@ -59,7 +59,7 @@ namespace Pelbeza
  
             foreach(DataRowView myDataRow in thisView)                              // Go through DataSet
             {
-                object thisValue = myDataRow[columnName] is string ? (object)UtilityCode.RemoveApostrophesFromString(myDataRow[columnName].ToString()) : myDataRow[columnName];
+                object thisValue = myDataRow[columnName] is string ? UtilityCode.RemoveApostrophesFromString(myDataRow[columnName].ToString()) : myDataRow[columnName];
                 if ((!string.IsNullOrEmpty(thisValue.ToString())) && (tempDataTable.Rows.Find(thisValue) == null))
                 {
                     blankRow = tempDataTable.NewRow();
