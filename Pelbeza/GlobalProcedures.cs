@@ -80,9 +80,8 @@ namespace Pelbeza
           
         public static string MakeIntoValidText(string ThisText)
         {
-            string ValidString = ThisText.Replace("'", "`");        // SQL cannot handle single apostrophe
             //SQL injections, hackers use symbols to change order of statements.
-            return ValidString;
+            return ThisText.Replace("'", "`");        // SQL cannot handle single apostrophe
         }
 
         public static string GetProgramInfoField(string thisField)

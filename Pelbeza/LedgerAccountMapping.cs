@@ -556,8 +556,7 @@ namespace Pelbeza
 
         public static string ParseControlName(string thisString)
         {
-            string controlName = thisString.Substring(2);
-            return controlName;
+            return thisString.Substring(2);
         }
 
         public static void Save(string controlName, int ledgerAccountID)
