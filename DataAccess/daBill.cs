@@ -503,8 +503,6 @@ namespace DataAccess
                 _billDetails.Columns.Add("LedgerAccountID", typeof(int));
                 _billDetails.Columns.Add("ControlID", typeof(int));
 
-                daVehicle tempDa = new daVehicle();
-
                 // CloseConnection again ties the connection's lifetime to this reader.
                 SqlDataReader dr = tempCommand.ExecuteReader(CommandBehavior.CloseConnection);
                 while (dr.Read())

@@ -455,8 +455,6 @@ namespace DataAccess
             dt.Columns.Add("Other", typeof(decimal));
             dt.Columns.Add("Net", typeof(decimal));
 
-            daEmployee daEmployee = new daEmployee();
-
             // Gross in the summary includes commission. COALESCE keeps a null Commission sum from
             // turning the whole total null. Employees are grouped by name parts, so two employees
             // with identical names are merged into one row.

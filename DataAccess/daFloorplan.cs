@@ -531,7 +531,6 @@ namespace DataAccess
                     _floorplanDetails.Columns.Add("LedgerAccountID", typeof(int));
                     _floorplanDetails.Columns.Add("ControlID", typeof(int));
 
-                    daVehicle dxV = new daVehicle();
                     SqlDataReader dr =
                         cmdFloorplan.ExecuteReader(
                         CommandBehavior.CloseConnection);

@@ -3064,8 +3064,6 @@ namespace DataAccess
             dt.Columns.Add("BuyerStreet", typeof(string));
             dt.Columns.Add("BuyerCityStateZip", typeof(string));
 
-            daCustomer da = new daCustomer();
-
             SqlConnection con = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
 
             try

@@ -158,7 +158,6 @@ namespace DataAccess
         public decimal GetOperatingIncome(DateTime startDate, DateTime endDate)
         {
             decimal myNetIncome = 0;
-            daHouseLoan daHouseLoan = new daHouseLoan();
             int thisLedgerAccountID;
             SqlConnection c = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
             try
