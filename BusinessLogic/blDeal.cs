@@ -562,7 +562,7 @@ namespace BusinessLogic
             _amountFinanced = GetAmountFinancedBeforeCreditInsurance();
 
             //default the bank compounding period to something
-            if (_financeType == 2)
+            if (_financeType == (byte)DataAccess.FinanceType.HouseLoanCustomer)
             {
                 _bankCompoundingPeriod = "Exact Days";
             }

@@ -341,7 +341,7 @@ namespace DataAccess
                 // With finance type 2 the amount due on delivery goes to the house loan and only
                 // the cash down, less discount and VSI, goes to due on delivery. For example cash
                 // down 1000, discount 200 and VSI 100 give 700.
-                if (_financeType == 2)
+                if (_financeType == (byte)DataAccess.FinanceType.HouseLoanCustomer)
                 {
                     acctNumber = Pelbeza.NullHandler.MyToString(LedgerAccountMapping.HouseLoan);
                     dt.Rows.Add(dealID, acctNumber, _dueOnDelivery, dealID, "", false);
