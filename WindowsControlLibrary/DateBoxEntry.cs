@@ -357,11 +357,11 @@ namespace WindowsControlLibrary
                     textBox1.SelectionLength = textBox1.Text.Length;
                 }
             }
-            else if (e.KeyValue >= 48 && e.KeyValue <= 57)
+            else if (e.KeyValue >= (int)Keys.D0 && e.KeyValue <= (int)Keys.D9)
             {
                 _validKey = true;
             }
-            else if (e.KeyValue >= 96 && e.KeyValue <= 105)
+            else if (e.KeyValue >= (int)Keys.NumPad0 && e.KeyValue <= (int)Keys.NumPad9)
             {
                 _validKey = true;
             }
