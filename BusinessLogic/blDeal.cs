@@ -572,7 +572,7 @@ namespace BusinessLogic
             }
 
             //declare some variables
-            double dblPaymentsPerYear, dblPeriodicRate, pvApp, NewPayment, insurancePremium, totalPremium, totalDisPremium, lastTotal;            
+            double oddDaysFactor, dblPeriodicRate, pvApp, NewPayment, insurancePremium, totalPremium, totalDisPremium, lastTotal;            
             // AnalyzeOddDays writes the UnitPeriods and OddDays properties. It must run before the
             // next line reads _unitPeriods and _oddDays.
             DateTime dtFirstPaymentDate = _loanDate.AddDays(_daysToFirstPayment);
@@ -580,10 +580,10 @@ namespace BusinessLogic
             // Whole periods plus odd days as a fraction of one period. For example, 0 periods and
             // 15 odd days on a 365-day year with 12 payments give 15 / 30.4167 ≈ 0.493. This value
             // is passed on as the odd-days factor.
-            dblPaymentsPerYear = _unitPeriods + _oddDays / (_yearLengthInDays / _paymentsPerYear);
+            oddDaysFactor = _unitPeriods + _oddDays / (_yearLengthInDays / _paymentsPerYear);
 
             //calculate effective rate
-            _effectiveRate = GetEffectiveRate(_nominalRate, _paymentsPerYear, _prepaidFinanceCharge, dblPaymentsPerYear, _loanTerm, _yearLengthInDays, _oddDays, _unitPeriods, _financeType);
+            _effectiveRate = GetEffectiveRate(_nominalRate, _paymentsPerYear, _prepaidFinanceCharge, oddDaysFactor, _loanTerm, _yearLengthInDays, _oddDays, _unitPeriods, _financeType);
 
             //periodic rate
             if (_paymentsPerYear != 0)
@@ -604,7 +604,7 @@ namespace BusinessLogic
             }
             else
             {
-                pvApp = UtilityCode.GetPresentValue(dblPeriodicRate, _loanTerm, dblPaymentsPerYear);
+                pvApp = UtilityCode.GetPresentValue(dblPeriodicRate, _loanTerm, oddDaysFactor);
             }
 
             //set lifefactor
@@ -637,7 +637,7 @@ namespace BusinessLogic
             //now determine the payment
             if (lifeFactor == 0 && disabilityFactor == 0)
             {
-                _payment = CalculatePayment(_amountFinanced, _paymentsPerYear, _loanTerm, dblPaymentsPerYear, _effectiveRate, _financeType);
+                _payment = CalculatePayment(_amountFinanced, _paymentsPerYear, _loanTerm, oddDaysFactor, _effectiveRate, _financeType);
             }
             else
             {
@@ -655,7 +655,7 @@ namespace BusinessLogic
                     // the amount financed plus the prepaid finance charge.
                     newTotal = _amountFinanced + _prepaidFinanceCharge + totalPremium;
                     // This uses the nominal rate. The no-insurance branch uses the effective rate.
-                    NewPayment = CalculatePayment(newTotal, _paymentsPerYear, _loanTerm, dblPaymentsPerYear, _nominalRate, _financeType);
+                    NewPayment = CalculatePayment(newTotal, _paymentsPerYear, _loanTerm, oddDaysFactor, _nominalRate, _financeType);
 
                     if (_lifeInsuranceType == "Net Payoff Life")
                     {
@@ -721,44 +721,44 @@ namespace BusinessLogic
 
             double taxAmount;
             // State and local percents are added before scaling. For example, 6 + 1.5 gives 0.075.
-            double intTaxPercentage = (_stateTaxPercentage + _localTaxPercentage) / 100;
+            double taxRate = (_stateTaxPercentage + _localTaxPercentage) / 100;
 
             switch (_salesTaxFormula)
             {
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - Trade Allow - INSURANCE
                 case 11:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - Trade Allow - GAP
                 case 12:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - NO TRANSACTION
                 case 13:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D - Trade Allow - INSURANCE
                 case 14:
 
-                    taxAmount = ((_salesPrice - _rebate) + _extendedWarranty + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = ((_salesPrice - _rebate) + _extendedWarranty + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - Trade Allow - GAP H&D
                 case 15:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D - Trade Allow - GAP H&D
                 case 16:
 
-                    taxAmount = ((_salesPrice - _rebate) + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = ((_salesPrice - _rebate) + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales - Amount Paid Off Trade - Cash Rebate
@@ -766,7 +766,7 @@ namespace BusinessLogic
 
                     // Only this formula rounds the tax, and it rounds to whole currency units, not
                     // cents.
-                    taxAmount = (_salesPrice + _dealerFee8 + _dealerFee9 + _dealerFee10 - _rebate - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice + _dealerFee8 + _dealerFee9 + _dealerFee10 - _rebate - _tradeAllowance) * taxRate;
                     taxAmount = Math.Round(taxAmount, 0);
                     break;
 
@@ -775,37 +775,37 @@ namespace BusinessLogic
 
                     // Formulas 18, 19 and 23 also tax dealer fee 1. Formulas 21 and 22 tax fees 1
                     // and 4. The other formulas tax only dealer fees 8 to 10.
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP + Title - NO TRANSACTION
                 case 19:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - NO TRANSACTION
                 case 20:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP + Title +ACCW - Trade Allow - (GAP H&D ACCW)
                 case 21:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee4 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee4 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP + Title +ACCW - (GAP H&D ACCW)
                 case 22:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee4 + _dealerFee8 + _dealerFee9 + _dealerFee10) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee4 + _dealerFee8 + _dealerFee9 + _dealerFee10) * taxRate;
                     break;
 
                 //Sales + Service Contract + Dealer Add-ons + Acc H&D + GAP - Trade Allow - GAP H&D ACCW
                 case 23:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee1 + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
 
                 //keep the sales tax already set on the deal
@@ -819,7 +819,7 @@ namespace BusinessLogic
                 //Per State Code
                 default:
 
-                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * intTaxPercentage;
+                    taxAmount = (_salesPrice - _rebate + _extendedWarranty + _gapInsurancePremium + _dealerFee8 + _dealerFee9 + _dealerFee10 - _tradeAllowance) * taxRate;
                     break;
             }
 
@@ -842,7 +842,7 @@ namespace BusinessLogic
         {
 
             double EffectiveRate;
-            double tempIPR;
+            double onePlusRate;
             double OddFactor = 0;
 
             // Without a prepaid charge, the amount lent and the amount repaid on are the same, so
@@ -853,23 +853,23 @@ namespace BusinessLogic
             }
             else
             {
-                double maxrunsIPR2, RPeriods1;
+                double firstPeriodDiscount, RPeriods1;
                 double amtFinanced = _amountFinanced + _prepaidFinanceCharge;
                 double TPayment;
-                double totICM = (nominalRate / 100) / paymentsPerYear;
+                double periodicRate = (nominalRate / 100) / paymentsPerYear;
 
                 //Original monthly payment
                 TPayment = CalculatePayment(amtFinanced, paymentsPerYear, loanTerm, oddDaysFactor, nominalRate, financeType);
 
-                double PerRateNOW, PerPlusbpNOW, totalintIPR, POrig, PVFactor;
+                double PerRateNOW, PerPlusbpNOW, adjustedRate, POrig, PVFactor;
 
                 //calculate Internal Rate of Return with the Newton method                
                 for (int j = 1; j <= 3; j++)
                 {
 
-                    PerRateNOW = totICM;
+                    PerRateNOW = periodicRate;
                     PerPlusbpNOW = PerRateNOW;
-                    tempIPR = 1 + PerRateNOW;
+                    onePlusRate = 1 + PerRateNOW;
                     if (paymentsPerYear != 0)
                     {
                         if (yearLengthInDays / paymentsPerYear != 0)
@@ -886,23 +886,23 @@ namespace BusinessLogic
 
                     if (OddFactor != 0)
                     {
-                        if (Math.Pow(tempIPR, unitPeriods) != 0)
+                        if (Math.Pow(onePlusRate, unitPeriods) != 0)
                         {
-                            maxrunsIPR2 = (1 / Math.Pow(tempIPR, unitPeriods)) / OddFactor;
+                            firstPeriodDiscount = (1 / Math.Pow(onePlusRate, unitPeriods)) / OddFactor;
                         }
                         else
                         {
-                            maxrunsIPR2 = 0;
+                            firstPeriodDiscount = 0;
                         }
                     }
                     else
                     {
-                        maxrunsIPR2 = 0;
+                        firstPeriodDiscount = 0;
                     }
 
-                    if (Math.Pow(tempIPR, loanTerm) != 0)
+                    if (Math.Pow(onePlusRate, loanTerm) != 0)
                     {
-                        RPeriods1 = 1 - (1 / Math.Pow(tempIPR, loanTerm));
+                        RPeriods1 = 1 - (1 / Math.Pow(onePlusRate, loanTerm));
                     }
                     else
                     {
@@ -913,7 +913,7 @@ namespace BusinessLogic
                         // This is the present value of the payment stream at the current rate,
                         // discounted for whole periods and odd days and rounded to 6 places so the
                         // difference below stays stable.
-                        POrig = Math.Round((tempIPR * maxrunsIPR2 * RPeriods1 * TPayment / PerRateNOW), 6);
+                        POrig = Math.Round((onePlusRate * firstPeriodDiscount * RPeriods1 * TPayment / PerRateNOW), 6);
                     }
                     else
                     {
@@ -923,7 +923,7 @@ namespace BusinessLogic
                     //Again
                     PerRateNOW = PerRateNOW + 0.0001;
 
-                    tempIPR = 1 + PerRateNOW;
+                    onePlusRate = 1 + PerRateNOW;
                     if (paymentsPerYear != 0)
                     {
                         if (yearLengthInDays / paymentsPerYear != 0)
@@ -942,24 +942,24 @@ namespace BusinessLogic
 
                     if (OddFactor != 0)
                     {
-                        if (Math.Pow(tempIPR, unitPeriods) != 0)
+                        if (Math.Pow(onePlusRate, unitPeriods) != 0)
                         {
-                            maxrunsIPR2 = (1 / Math.Pow(tempIPR, unitPeriods)) / OddFactor;
+                            firstPeriodDiscount = (1 / Math.Pow(onePlusRate, unitPeriods)) / OddFactor;
                         }
                         else
                         {
-                            maxrunsIPR2 = 0;
+                            firstPeriodDiscount = 0;
                         }
                     }
                     else
                     {
-                        maxrunsIPR2 = 0;
+                        firstPeriodDiscount = 0;
                     }
 
 
-                    if (Math.Pow(tempIPR, loanTerm) != 0)
+                    if (Math.Pow(onePlusRate, loanTerm) != 0)
                     {
-                        RPeriods1 = 1 - (1 / Math.Pow(tempIPR, loanTerm));
+                        RPeriods1 = 1 - (1 / Math.Pow(onePlusRate, loanTerm));
                     }
                     else
                     {
@@ -967,7 +967,7 @@ namespace BusinessLogic
                     }
                     if (PerRateNOW != 0)
                     {
-                        PVFactor = Math.Round((tempIPR * maxrunsIPR2 * RPeriods1 * TPayment / (PerRateNOW)), 6);
+                        PVFactor = Math.Round((onePlusRate * firstPeriodDiscount * RPeriods1 * TPayment / (PerRateNOW)), 6);
                     }
                     else
                     {
@@ -978,19 +978,19 @@ namespace BusinessLogic
                     if (PVFactor - POrig != 0)
                     {
                         // Linear step: rate + (target − PV) / (PV slope over 0.0001) × 0.0001.
-                        totalintIPR = PerPlusbpNOW + (((_amountFinanced - POrig) / (PVFactor - POrig)) * 0.0001);
+                        adjustedRate = PerPlusbpNOW + (((_amountFinanced - POrig) / (PVFactor - POrig)) * 0.0001);
                     }
                     else
                     {
-                        totalintIPR = PerPlusbpNOW;
+                        adjustedRate = PerPlusbpNOW;
                     }
 
-                    totICM = totalintIPR;
+                    periodicRate = adjustedRate;
                 }
 
                 // The periodic rate is scaled back to an annual percent. For example, 0.006 × 12 ×
                 // 100 = 7.2.
-                EffectiveRate = paymentsPerYear * 100 * totICM;
+                EffectiveRate = paymentsPerYear * 100 * periodicRate;
             }
 
             return EffectiveRate;
@@ -1043,23 +1043,23 @@ namespace BusinessLogic
         public void AnalyzeOddDays(DateTime dateOfFirstPayment, DateTime loanDate, double yearLengthInDays, double paymentsPerYear)
         {
             int i = 1;
-            DateTime monthlypayment;
+            DateTime paymentDate;
             double IntdueDay = loanDate.Day;
-            bool test = false;
-            monthlypayment = dateOfFirstPayment;
+            bool paymentDateError = false;
+            paymentDate = dateOfFirstPayment;
 
             //initial exception analysis
             //-------------------------------------------------------------
 
             //iterate to find out whether we're before the first payment date
-            while (monthlypayment > loanDate)
+            while (paymentDate > loanDate)
             {
 
                 //determine: is the first payment before or after the loan date?
-                monthlypayment = dateOfFirstPayment.AddMonths((int)(UnitPeriods - 1) * i);
+                paymentDate = dateOfFirstPayment.AddMonths((int)(UnitPeriods - 1) * i);
 
                 //if it is...
-                if (loanDate <= monthlypayment)
+                if (loanDate <= paymentDate)
                 {
                     UnitPeriods = UnitPeriods - 1;
                     continue;
@@ -1079,7 +1079,7 @@ namespace BusinessLogic
                         if (IntdueDay >= 28 && IntdueDay <= 31)
                         {
                             //flag the error
-                            test = true;
+                            paymentDateError = true;
                         }
 
                         // Inside the switch, continue moves on to the next pass of the while loop,
@@ -1093,7 +1093,7 @@ namespace BusinessLogic
                         if (IntdueDay >= 29 && IntdueDay <= 31)
                         {
                             //flag the error
-                            test = true;
+                            paymentDateError = true;
                         }
 
                         continue;
@@ -1125,13 +1125,13 @@ namespace BusinessLogic
                 //if yes subtract the appropriate no of payments
                 if (IntdueDay == 31)
                 {
-                    test = true;
+                    paymentDateError = true;
                 }
             }
 
             //if we have an error in the intdueday parameter, please take
             //the appropriate measures
-            if (test == true)
+            if (paymentDateError == true)
             {
                 UnitPeriods = UnitPeriods - 1;
                 //do not continue day calculation since we found out
@@ -1141,16 +1141,16 @@ namespace BusinessLogic
             {
                 //if the payment date is ok, calculate ODD days
                 //we add payment periods to the loan date (typically, 12 months)
-                monthlypayment = dateOfFirstPayment.AddMonths((int)UnitPeriods * i);
+                paymentDate = dateOfFirstPayment.AddMonths((int)UnitPeriods * i);
 
                 //add or substract the false days (if true odd days are > 0)
-                OddDays = UtilityCode.GetDaysBetweenDates(loanDate, monthlypayment);
+                OddDays = UtilityCode.GetDaysBetweenDates(loanDate, paymentDate);
 
                 // When the stepped date falls in another month than the loan date, the count is
                 // corrected by the gap between the two days of the month.
-                if (monthlypayment.Month != loanDate.Month)
+                if (paymentDate.Month != loanDate.Month)
                 {
-                    OddDays = OddDays + (dateOfFirstPayment.Day) - (monthlypayment.Day);
+                    OddDays = OddDays + (dateOfFirstPayment.Day) - (paymentDate.Day);
                 }
             }
 

@@ -77,9 +77,9 @@ namespace BusinessLogic
 			{
 				// Positions 14 to 17 (indexes 13 to 16) must all be digits. Characters past the
 				// seventeenth are never examined.
-				string nineth4 = thisVin.Substring(startposition, 4);
+				string lastFour = thisVin.Substring(startposition, 4);
 
-				foreach (char c1 in nineth4)
+				foreach (char c1 in lastFour)
 				{
 					if (!char.IsNumber(c1))
 						passed = false;
