@@ -70,7 +70,7 @@ namespace DataAccess
         public ArrayList GetFixedLengthList(int len1,
             int len2)
         {
-            ArrayList thisPhysArray = new ArrayList();
+            ArrayList thisList = new ArrayList();
 
             string strSQL = "SELECT [AgentID],[AgentName] FROM AutoInsuranceAgents";
 
@@ -86,7 +86,7 @@ namespace DataAccess
 
                 while (thisReader.Read())
                 {
-                    thisPhysArray.Add(UtilityCode.GetFixedLengthString(
+                    thisList.Add(UtilityCode.GetFixedLengthString(
                         thisReader["AgentID"].ToString(), len1) + " | " +
                         UtilityCode.GetFixedLengthString(
                         thisReader["AgentName"].ToString(), len2));
@@ -100,7 +100,7 @@ namespace DataAccess
                 MessageBox.Show(Ex.Message);
             }
 
-            return thisPhysArray;
+            return thisList;
         }
 
         /// <summary>

@@ -232,10 +232,10 @@ namespace DataAccess
           SqlCommand cmd = new SqlCommand(strSQL, this.GetConnection());
           cmd.Parameters.AddWithValue("@thisFormID" , thisFormID);
           cmd.Parameters.AddWithValue("@thisFieldNameOf" , thisFieldNameOf ?? "");
-          SqlDataReader prodtable = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+          SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
           // The reader is only used to check whether a row exists. The connection is closed before
           // a second command opens a new one.
-          bool fieldExists = prodtable.HasRows;
+          bool fieldExists = reader.HasRows;
           this.CloseConnection();
 
           if (fieldExists)

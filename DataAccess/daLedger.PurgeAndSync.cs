@@ -397,9 +397,9 @@ namespace DataAccess
                 //get connection
                 con.Open();
 
-                SqlCommand CGGetData = new SqlCommand(sql, con);
-                CGGetData.Parameters.AddWithValue("@DealID", thisID);
-                data = CGGetData.ExecuteReader();
+                SqlCommand cmd = new SqlCommand(sql, con);
+                cmd.Parameters.AddWithValue("@DealID", thisID);
+                data = cmd.ExecuteReader();
                 // Deals is keyed by DealID, so at most one row is expected. If several come back,
                 // the last one read wins.
                 while (data.Read())
@@ -418,13 +418,13 @@ namespace DataAccess
                 "AND VD.LedgerAccountID = @LedgerAccountID\r\n" +
                 "AND VD.ControlID <>0\r\n" +
                 "AND (VD.ControlID = @Trade1 OR VD.ControlID = @Trade2)";
-                CGGetData = new SqlCommand(sql, con);
-                CGGetData.Parameters.AddWithValue("@VehicleID", thisID);
-                CGGetData.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.VehicleInventory);
-                CGGetData.Parameters.AddWithValue("@Trade1", trade1ID);
-                CGGetData.Parameters.AddWithValue("@Trade2", trade2ID);
+                cmd = new SqlCommand(sql, con);
+                cmd.Parameters.AddWithValue("@VehicleID", thisID);
+                cmd.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.VehicleInventory);
+                cmd.Parameters.AddWithValue("@Trade1", trade1ID);
+                cmd.Parameters.AddWithValue("@Trade2", trade2ID);
 
-                allowanceACV = Pelbeza.NullHandler.ToDecimal(CGGetData.ExecuteScalar());
+                allowanceACV = Pelbeza.NullHandler.ToDecimal(cmd.ExecuteScalar());
 
                 //Get Cost of Vehicle
                 daLedger ledge = new daLedger();
@@ -445,13 +445,13 @@ namespace DataAccess
                 decimal salesDiscount = 0;
                 sql = "SELECT Amount FROM VehicleSaleDetails WHERE LedgerAccountID = @LedgerAccountID\r\n" +
                 "AND VehicleID = @VehicleID";
-                CGGetData = new SqlCommand(sql, con);
-                CGGetData.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.SalesDiscount);
-                CGGetData.Parameters.AddWithValue("@VehicleID", thisID);
+                cmd = new SqlCommand(sql, con);
+                cmd.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.SalesDiscount);
+                cmd.Parameters.AddWithValue("@VehicleID", thisID);
 
                 // ExecuteScalar takes only the first matching row, so just one sales-discount line
                 // contributes.
-                salesDiscount = Pelbeza.NullHandler.ToDecimal(CGGetData.ExecuteScalar());
+                salesDiscount = Pelbeza.NullHandler.ToDecimal(cmd.ExecuteScalar());
 
 
                 //Calculate Gross Profit
@@ -465,13 +465,13 @@ namespace DataAccess
 "LEFT JOIN Deals DEA ON VSH.VehicleID = DEA.DealID\r\n" +
 "WHERE VSH.VehicleID = @VehicleID";
 
-                CGGetData = new SqlCommand(sql, con);
-                CGGetData.Parameters.AddWithValue("@TotalTradesACV", allowanceACV);
-                CGGetData.Parameters.AddWithValue("@SalesDiscount", salesDiscount);
-                CGGetData.Parameters.AddWithValue("@TotalCost", vehicleCost);
-                CGGetData.Parameters.AddWithValue("@VehicleID", thisID);
+                cmd = new SqlCommand(sql, con);
+                cmd.Parameters.AddWithValue("@TotalTradesACV", allowanceACV);
+                cmd.Parameters.AddWithValue("@SalesDiscount", salesDiscount);
+                cmd.Parameters.AddWithValue("@TotalCost", vehicleCost);
+                cmd.Parameters.AddWithValue("@VehicleID", thisID);
 
-                grossProfit = Pelbeza.NullHandler.ToDecimal(CGGetData.ExecuteScalar());
+                grossProfit = Pelbeza.NullHandler.ToDecimal(cmd.ExecuteScalar());
             }
             catch (Exception ex)
             {

@@ -47,14 +47,14 @@ namespace DataAccess
         public static void SaveLoadingTime(string des, long loadingTime)
         {
             //Update Query
-            string InsertQ = "UPDATE ProgressBarSettings \r\n                            SET LoadingTime = @LoadingTime \r\n                            WHERE Description = @Description";
+            string UpdateQ = "UPDATE ProgressBarSettings \r\n                            SET LoadingTime = @LoadingTime \r\n                            WHERE Description = @Description";
             //Create connection
             SqlConnection myConn = new SqlConnection(UtilityCode.GetConnectionString());
             try
             {
                 myConn.Open();
                 //create command object
-                SqlCommand myCommand = new SqlCommand(InsertQ, myConn);
+                SqlCommand myCommand = new SqlCommand(UpdateQ, myConn);
                 //start to add parameters
 
                 myCommand.Parameters.AddWithValue("@LoadingTime", loadingTime);

@@ -691,11 +691,11 @@ namespace DataAccess
         public int ConvertStockNumberToInt(string stockNumber)
         {
             string num = string.Empty;
-            String province = @"0123456789";
+            String digits = @"0123456789";
 
             for (int i = 0; i < stockNumber.Length; i++)
             {
-                if (province.IndexOf(stockNumber[i]) != -1)
+                if (digits.IndexOf(stockNumber[i]) != -1)
                     num += stockNumber[i];
             }
             return NullHandler.ToInt32(num);
