@@ -504,14 +504,14 @@ namespace Pelbeza
         public static string GetComboBoxName(int ledgerAccountID)
         {
             string cbItemName = "";
-            string countSql = "SELECT ComboBoxName FROM LedgerAccountMapping WHERE LedgerAccountID = @LedgerAccountID";  
+            string lookupSql = "SELECT ComboBoxName FROM LedgerAccountMapping WHERE LedgerAccountID = @LedgerAccountID";  
             SqlConnection cbLookupConn = new SqlConnection(UtilityCode.GetConnectionString());
             using (cbLookupConn)
             {
                 try
                 {
                     cbLookupConn.Open();
-                    SqlCommand cbLookupCmd = new SqlCommand(countSql, cbLookupConn);
+                    SqlCommand cbLookupCmd = new SqlCommand(lookupSql, cbLookupConn);
                     cbLookupCmd.Parameters.AddWithValue("@LedgerAccountID", ledgerAccountID);
                     cbItemName = NullHandler.MyToString(cbLookupCmd.ExecuteScalar());
                 }
