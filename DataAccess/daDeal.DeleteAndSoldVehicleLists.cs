@@ -259,27 +259,27 @@ namespace DataAccess
             }
 
             // Sales tax and state fees both go to DMV payable as one line.
-            var thisValue1 = _salesTax + GetTotalStateFees();
-            if (thisValue1 != 0)
+            var dmvPayable = _salesTax + GetTotalStateFees();
+            if (dmvPayable != 0)
             {
                 acctNumber = Pelbeza.NullHandler.MyToString(LedgerAccountMapping.DMVPayable);
-                dt.Rows.Add(dealID, acctNumber, thisValue1 * -1, dealID, "", false);
+                dt.Rows.Add(dealID, acctNumber, dmvPayable * -1, dealID, "", false);
             }
-            var thisValue2 = GetTotalDealershipFees();
-            if (thisValue2 != 0)
+            var dealerFees = GetTotalDealershipFees();
+            if (dealerFees != 0)
             {
                 acctNumber = Pelbeza.NullHandler.MyToString(LedgerAccountMapping.DealerFees);
-                dt.Rows.Add(dealID, acctNumber, thisValue2 * -1, dealID, "", false);
+                dt.Rows.Add(dealID, acctNumber, dealerFees * -1, dealID, "", false);
             }
             // Insurance and reserve lines apply only to financed deals; a finance type of zero
             // skips them.
             if (_financeType != 0)
             {
-                double thisValue3 = NullHandler.ToDouble(_lifeInsurancePremium) + NullHandler.ToDouble(_disabilityInsurancePremium);
-                if (thisValue3 != 0)
+                double lifeDisabilityPremium = NullHandler.ToDouble(_lifeInsurancePremium) + NullHandler.ToDouble(_disabilityInsurancePremium);
+                if (lifeDisabilityPremium != 0)
                 {
                     acctNumber = Pelbeza.NullHandler.MyToString(LedgerAccountMapping.LifeDisabilityInsurancePremium);
-                    dt.Rows.Add(dealID, acctNumber, thisValue3 * -1, dealID, "", false);
+                    dt.Rows.Add(dealID, acctNumber, lifeDisabilityPremium * -1, dealID, "", false);
                 }
 
                 if (_gapInsurancePremium != 0)

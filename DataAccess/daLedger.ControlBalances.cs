@@ -15,7 +15,7 @@ namespace DataAccess
             decimal controlBalance = 0;
             string strSQL = String.Empty;
             SqlCommand cmd;
-            Int32 tempID = 0;
+            Int32 dealID = 0;
             // The window starts the day after the scheduled close, so only activity since that
             // close counts. BETWEEN includes both ends, so entries dated exactly on endDate are
             // included.
@@ -38,7 +38,7 @@ namespace DataAccess
                 cmd.Parameters.AddWithValue("@EndDate", endDate);
                 // ExecuteScalar returns only the first row's DealID. If several delivered deals
                 // list this vehicle as Trade1 within the window, only one of them is used.
-                tempID = Pelbeza.NullHandler.ToInt32(cmd.ExecuteScalar());
+                dealID = Pelbeza.NullHandler.ToInt32(cmd.ExecuteScalar());
                 // Every branch except the last matches on ControlID. The vehicle-sale branch
                 // matches on the deal found above, so the payoff posted on the sale of the other
                 // vehicle lands on this trade's balance.
@@ -89,14 +89,14 @@ namespace DataAccess
                 FROM VehicleSaleDetails vsd
                 INNER JOIN VehicleSaleHeader vsh ON vsd.VehicleID = vsh.VehicleID
                 WHERE vsd.LedgerAccountID =@LedgerAccountID
-                AND vsd.VehicleID = @TempID
+                AND vsd.VehicleID = @DealID
                 AND vsh.DeliveryDate BETWEEN @StartDate AND @EndDate) AS tmp";
                 // The same command is reused. @ControlID, @StartDate and @EndDate are still
                 // attached from the deal lookup, so only the two new parameters are added here.
                 // Adding any of the existing names again would give duplicate parameters.
                 cmd.CommandText = strSQL;
                 cmd.Parameters.AddWithValue("@LedgerAccountID", ledgerAccountID);
-                cmd.Parameters.AddWithValue("@TempID", tempID);
+                cmd.Parameters.AddWithValue("@DealID", dealID);
                 controlBalance = Pelbeza.NullHandler.ToDecimal(cmd.ExecuteScalar());
 
                 cmd.Dispose();
@@ -263,7 +263,7 @@ namespace DataAccess
         /// </summary>
         public ArrayList GetFloorplanDetails(Int32 controlID, DateTime endDate)
         {
-            ArrayList controlBalance = new ArrayList();
+            ArrayList returnArray = new ArrayList();
             SqlConnection conn = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
 
             try
@@ -335,10 +335,10 @@ namespace DataAccess
                 // one date.
                 while (dr.Read())
                 {
-                    controlBalance.Add(Pelbeza.NullHandler.ToDecimal(dr["FloorplanTotal"]));
+                    returnArray.Add(Pelbeza.NullHandler.ToDecimal(dr["FloorplanTotal"]));
                     // A NULL date, meaning no matching rows, is turned by ToDateMin into its
                     // minimum value rather than left as null.
-                    controlBalance.Add(Pelbeza.NullHandler.ToDateMin(dr["FloorplanDate"]));
+                    returnArray.Add(Pelbeza.NullHandler.ToDateMin(dr["FloorplanDate"]));
                 }
                 cmd.Dispose();
             }
@@ -353,7 +353,7 @@ namespace DataAccess
                 conn.Close();
             }
 
-            return controlBalance;
+            return returnArray;
         }
     }
 }
