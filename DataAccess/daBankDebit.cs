@@ -270,17 +270,10 @@ namespace DataAccess
                             SqlBulkCopyColumnMapping mapping8 =
                                 new SqlBulkCopyColumnMapping("RefNumber", "RefNumber");
                             sqlBulkCopy.ColumnMappings.Add(mapping8);
-                            try
-                            {
-                                sqlBulkCopy.WriteToServer(dtDetails);
-                            }
-                            catch
-                            {
-                                throw;
-                            }
+                            sqlBulkCopy.WriteToServer(dtDetails);
                         }
                         // Commit runs here only if no exception escaped the steps above. Failures
-                        // inside WriteToServer are caught in the block just before it and thrown again.
+                        // inside WriteToServer escape too, so the catch below rolls back.
                         myTransaction.Commit();
                     }
                     catch

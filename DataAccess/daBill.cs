@@ -195,11 +195,7 @@ namespace DataAccess
                             SqlBulkCopyColumnMapping memoColumn = new SqlBulkCopyColumnMapping("Memo", "Memo");
                             bulkCopy.ColumnMappings.Add(memoColumn);
 
-                            try
-                            {
-                                bulkCopy.WriteToServer(currentBillDetails);
-                            }
-                            catch { throw; }
+                            bulkCopy.WriteToServer(currentBillDetails);
                         }
                         tran.Commit();
                     }
@@ -300,11 +296,7 @@ namespace DataAccess
                             SqlBulkCopyColumnMapping memoColumn = new SqlBulkCopyColumnMapping("Memo", "Memo");
                             bulkCopy.ColumnMappings.Add(memoColumn);
 
-                            try
-                            {
-                                bulkCopy.WriteToServer(currentBillDetails);
-                            }
-                            catch { throw; }
+                            bulkCopy.WriteToServer(currentBillDetails);
                         }
                         tran.Commit();
                     }

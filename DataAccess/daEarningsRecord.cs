@@ -347,14 +347,7 @@ namespace DataAccess
                     SqlBulkCopyColumnMapping mapAmount = new SqlBulkCopyColumnMapping("Amount", "Amount");
                     blkCopy.ColumnMappings.Add(mapAmount);
 
-                    try
-                    {
-                        blkCopy.WriteToServer(dtPaycheckDetails);
-                    }
-                    catch (Exception myError)
-                    {
-                        throw;
-                    }
+                    blkCopy.WriteToServer(dtPaycheckDetails);
                 }
                                
                 trans.Commit();

@@ -244,14 +244,7 @@ namespace DataAccess
                             SqlBulkCopyColumnMapping map4 = new SqlBulkCopyColumnMapping("Memo", "Memo");
                             bc.ColumnMappings.Add(map4);
 
-                            try
-                            {
-                                bc.WriteToServer(values);
-                            }
-                            catch
-                            {
-                                throw;
-                            }
+                            bc.WriteToServer(values);
                         }
 
                         trn.Commit();

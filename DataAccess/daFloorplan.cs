@@ -208,11 +208,7 @@ namespace DataAccess
 
                                 // A bulk-copy failure is passed on to the catch below, which
                                 // reports it and rolls the header back together with its lines.
-                                try
-                                {
-                                    bc.WriteToServer(dtbl);
-                                }
-                                catch { throw; }
+                                bc.WriteToServer(dtbl);
                             }
 
                             stnFloorplanTran.Commit();
@@ -312,11 +308,7 @@ namespace DataAccess
 
                                 // Bulk-copy errors on this path are passed on to the outer catch,
                                 // so Commit is skipped.
-                                try
-                                {
-                                    bc.WriteToServer(dtbl);
-                                }
-                                catch { throw; }
+                                bc.WriteToServer(dtbl);
                             }
 
                             stnFloorplanTran.Commit();
