@@ -13,11 +13,7 @@ namespace DataAccess
     /// </summary>
     public class daBank
     {
-        /// <summary>
-        /// Static, unlike every other field, so one bank name is shared by all daBank instances;
-        /// loading or saving through one instance changes what the others see and write.
-        /// </summary>
-        private static string _bankName;
+        private string _bankName;
         private string _street;
         private string _city;
         private string _state;
@@ -36,7 +32,7 @@ namespace DataAccess
         private Boolean _indirectLender;
         private double _reservePercentage;
 
-        public static string BankName
+        public string BankName
         {
             get { return _bankName; }
             set { _bankName = value; }

@@ -11,7 +11,7 @@ namespace Sk1.Tests
         private static int NewBank(string name, bool indirect, double reserve)
         {
             daBank bank = Make.Blank(new daBank());
-            daBank.BankName = name;
+            bank.BankName = name;
             bank.City = "Austin";
             bank.PaymentsPerYear = 12;
             bank.YearLengthInDays = 365;
@@ -40,6 +40,7 @@ namespace Sk1.Tests
             Assert.Equal(2.5, bank.GetReservePercentage(second));
 
             bank.GetBankInfo(third);
+            new daBank().GetBankInfo(second);
             Assert.Equal("Waco", bank.City);
             Assert.Equal(26, bank.PaymentsPerYear);
             bank.City = "Dallas";
@@ -55,6 +56,7 @@ namespace Sk1.Tests
             Assert.Equal("", bank.GetBankName(second));
             Assert.Equal("Renamed " + tag, bank.GetBankName(first));
             Assert.Equal("Dallas", Db.Scalar("SELECT City FROM Banks WHERE BankID = @p0", third));
+            Assert.Equal("Listed " + tag, bank.GetBankName(third));
         }
     }
 }

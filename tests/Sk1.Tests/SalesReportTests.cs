@@ -70,8 +70,7 @@ namespace Sk1.Tests
             var shown = MessageBoxes.Capture(() =>
             {
                 MapAccounts();
-                daBank.BankName = "Lender " + tag;
-                bank = Make.Blank(new daBank()).Save(0);
+                bank = Make.Blank(new daBank { BankName = "Lender " + tag }).Save(0);
                 cash = Sell("C" + tag, day, 1, 9000, 6000m, d => { });
                 financed = Sell("F" + tag, day, 1, 15000, 11000m, d => { d.FinanceType = 1; d.BankID = bank; d.AmountFinanced = 14000; d.ExtendedWarranty = 800; d.DealerReserve = 300; });
                 pending = Sell("P" + tag, day, 0, 7000, 5000m, d => { });
