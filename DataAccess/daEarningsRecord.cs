@@ -273,6 +273,7 @@ namespace DataAccess
                             SET EarningsRecordID = @EarningsRecordID,
                             EmployeeID = @EmployeeID,
                             PayDate = @PayDate,
+                            BankID = @BankID,
                             CheckNumber = @CheckNumber 
                             WHERE PaycheckID = @PaycheckID";
 
@@ -451,7 +452,7 @@ namespace DataAccess
             // Gross in the summary includes commission. COALESCE keeps a null Commission sum from
             // turning the whole total null. Employees are grouped by name parts, so two employees
             // with identical names are merged into one row.
-            string sql = @"SELECT em.LastName + ', ' + em.FirstName + ' ' + em.MiddleName AS EmployeeName,
+            string sql = @"SELECT em.LastName + ', ' + em.FirstName + ' ' + COALESCE(em.MiddleName, '') AS EmployeeName,
                             COALESCE(SUM(ea.Gross),0) + COALESCE(SUM(ea.Commission),0) AS TotalGross, 
                             SUM(ea.RetirementPre) AS TotalRetirementPre,
                             SUM(ea.Federal) AS TotalFederal, SUM(ea.EEOasdi) AS TotalOasdi, 
@@ -664,12 +665,11 @@ namespace DataAccess
             }
         }
         /// <summary>
-        /// Changes the pay date of every header with this check number. The bank is not part of the
-        /// match, so equal check numbers at different banks are all updated.
+        /// Changes the pay date of the header with this bank and check number.
         /// </summary>
-        public void UpdatePaycheckHeaderDate(string checkNumber, DateTime checkDate)
+        public void UpdatePaycheckHeaderDate(int bankID, string checkNumber, DateTime checkDate)
         {
-            string sql = @"UPDATE PaycheckHeader SET PayDate = @CheckDate WHERE CheckNumber = @CheckNumber";
+            string sql = @"UPDATE PaycheckHeader SET PayDate = @CheckDate WHERE BankID = @BankID AND CheckNumber = @CheckNumber";
 
             SqlConnection conn = new SqlConnection(UtilityCode.GetConnectionString());
             try
@@ -677,6 +677,7 @@ namespace DataAccess
                 conn.Open();
                 SqlCommand cmd = new SqlCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@CheckDate", checkDate);
+                cmd.Parameters.AddWithValue("@BankID", bankID);
                 cmd.Parameters.AddWithValue("@CheckNumber", checkNumber);
                 cmd.ExecuteNonQuery();
                 cmd.Dispose();

@@ -89,6 +89,32 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void APaycheckMovesToItsNewBankOnlyItsOwnDateChangesAndANameWithoutMiddleNameIsSummarised()
+        {
+            LedgerAccountMapping.Save("Account25", 2500);
+            LedgerAccountMapping.MapLedgerAccounts();
+            string last = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8), check = last.Substring(3, 6);
+            daEmployee employee = new daEmployee { LastName = last, FirstName = "Ann", MiddleName = "", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", SecondaryPhone = "", TerminationDate = UtilityCode.MinDate };
+            DateTime today = DateTime.Today;
+            int oldBank = new Random().Next(1000, 4999), newBank = oldBank + 5000;
+            daEarningsRecord moved = Paycheck(1000m, 100m);
+            ArrayList summary = null;
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                int employeeID = employee.Save(0);
+                Db.Execute("UPDATE Employees SET MiddleName = NULL WHERE EmployeeID = @p0", employeeID);
+                moved.Save(0, employeeID, today, oldBank, check, Lines(1000m, 100m));
+                moved.Save(moved.EarningsRecordID, employeeID, today, newBank, check, Lines(1000m, 100m));
+                Paycheck(500m, 50m).Save(0, employeeID, today, oldBank, check, Lines(500m, 50m));
+                moved.UpdatePaycheckHeaderDate(newBank, check, today.AddDays(-1));
+                summary = moved.GetPayrollSummary(today.AddDays(-1), today);
+            }));
+            Assert.Equal(newBank, Convert.ToInt32(Db.Scalar("SELECT BankID FROM PaycheckHeader WHERE EarningsRecordID = @p0", moved.EarningsRecordID)));
+            Assert.Equal(1, Db.Count("PaycheckHeader", "BankID = @p0 AND CheckNumber = @p1 AND PayDate = @p2", oldBank, check, today));
+            Assert.Single(((DataTable)summary[0]).Select("EmployeeName = '" + last + ", Ann '"));
+        }
+
+        [Fact]
         public void PriorPaysOfALastYearPayDateRunFromThatYearsStart()
         {
             LedgerAccountMapping.Save("Account25", 2500);
