@@ -883,7 +883,7 @@ namespace DataAccess
 
             // The comparison with a single space also removes NULL sum types, because NULL never
             // satisfies <>.
-            string strSQL = @"SELECT DISTINCT COALESCE(LedgerAccountSumType, ' ') AS Cat FROM ChartOfAccounts 
+            string strSQL = @"SELECT DISTINCT COALESCE(LedgerAccountSumType, ' ') AS LedgerAccountSumType FROM ChartOfAccounts 
                         WHERE LedgerAccountType = @LedgerAccountType
                         AND LedgerAccountSumType <>' '";
 

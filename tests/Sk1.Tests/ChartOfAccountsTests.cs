@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Linq;
 using DataAccess;
 using Xunit;
 using static Sk1.Tests.Make;
@@ -41,6 +42,16 @@ namespace Sk1.Tests
             Assert.Empty(MessageBoxes.Capture(() => deleted = ledger.Delete(id)));
             Assert.True(deleted);
             Assert.False(ledger.GoodAccountID(id));
+        }
+
+        [Fact]
+        public void AnAccountTypesSumTypesAreListed()
+        {
+            string sumType = Unique("Sum");
+            Db.Execute("UPDATE ChartOfAccounts SET LedgerAccountSumType = @p0 WHERE LedgerAccountID = @p1", sumType, Account("Sales"));
+            DataTable list = null;
+            Assert.Empty(MessageBoxes.Capture(() => list = new daLedger().GetLedgerAccountSumTypeList("Sales")));
+            Assert.Contains(list.Rows.Cast<DataRow>(), r => r["LedgerAccountSumType"] as string == sumType);
         }
 
         [Fact]
