@@ -568,16 +568,14 @@ namespace DataAccess
                         
                         UNION ALL 
                         SELECT InternalROs.RecordID AS thisKey, InternalROs.RoDate AS thisDate, 'Int RO' AS thisTransaction,
-                        InternalROs.RoNumber AS thisDocument, ' ' AS thisName, InternalROs.StockNumber AS thisControl, 
+                        InternalROs.RoNumber AS thisDocument, ' ' AS thisName, InternalROs.VehicleID AS thisControl, 
                         InternalROs.RoDescription AS thisMemo, 
                         InternalROs.PartsAmount *-1 AS thisAmount
                         FROM InternalROs
                         WHERE InternalROs.RoDate BETWEEN @StartDate AND @EndDate
                         ORDER BY thisDate, thisTransaction";
                         // In the Internal Parts Sales query, internal repair orders contribute
-                        // their parts amount, negated. thisControl here is StockNumber rather than
-                        // VehicleID, so the stock-number lookup at 820 receives whatever that
-                        // value converts to.
+                        // their parts amount, negated.
                         break;
                     case "House Loan" : //house loan and interest are by control number
                         daHouseLoan oDaHouseLoan = new daHouseLoan();

@@ -122,6 +122,20 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void InternalPartsSalesShowTheStockNumberOfTheRepairOrdersVehicle()
+        {
+            int account = Make.Account("Sales");
+            string stock = "R" + Guid.NewGuid().ToString("N").Substring(0, 7);
+            int vehicle = new daVehicle { StockNumber = stock, Year = 2019, Make = "Kia", Model = "Soul", Vin = "" }.Save(0);
+            DateTime day = new DateTime(2058, 1, 1).AddDays(new Random().Next(3000));
+            Db.Execute("INSERT INTO InternalROs (VehicleID, StockNumber, RoNumber, RoDate, RoDescription, PartsAmount) VALUES (@p0, @p1, 'RO-1', @p2, 'brakes', 40)", vehicle, stock, day);
+            Db.Execute("UPDATE ChartOfAccounts SET LedgerAccountSumType = 'Internal Parts Sales', ControlledBy = 'Stock Number' WHERE LedgerAccountID = @p0", account);
+            DataTable control = null;
+            Assert.Empty(MessageBoxes.Capture(() => control = new daLedger().GetControlDetail(account, 0, 0, day, day, false)));
+            Assert.Equal(new object[] { stock, -40m }, new[] { control.Rows[1]["Control"], control.Rows[1]["Amount"] });
+        }
+
+        [Fact]
         public void ControlDetailNamesTheVendorOfAnAccountControlledByVendor()
         {
             int account = Make.Account("Liability"), cash = Make.Account("Asset");
