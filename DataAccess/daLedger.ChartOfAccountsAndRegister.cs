@@ -216,7 +216,7 @@ namespace DataAccess
                                 GROUP BY jd.LedgerAccountID, jh.EntryDate, jh.EntryID
                                 HAVING jd.LedgerAccountID = @BankID 
                                     AND jh.EntryDate BETWEEN @StartDate AND @EndDate
-                                ORDER BY RegisterType, Number";
+                                ORDER BY TransDate, RegisterType, Number";
                 }
                 else
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Linq;
 using DataAccess;
 using Xunit;
 
@@ -69,7 +70,8 @@ namespace Sk1.Tests
             Assert.Empty(MessageBoxes.Capture(() => register = ledger.GetCheckbookRegister(bank, start, end, false)));
             DataView rows = (DataView)register[0];
             Assert.Equal(4, rows.Count);
-            Assert.Equal(new[] { "Bank Debit", "Check", "Deposit", "Journal Entry" }, new[] { rows[0]["RegisterType"], rows[1]["RegisterType"], rows[2]["RegisterType"], rows[3]["RegisterType"] });
+            Assert.Equal(new[] { "Check", "Deposit", "Bank Debit", "Journal Entry" }, new[] { rows[0]["RegisterType"], rows[1]["RegisterType"], rows[2]["RegisterType"], rows[3]["RegisterType"] });
+            Assert.Equal(new[] { -100m, 400m, 375m, 405m }, rows.Cast<DataRowView>().Select(r => (decimal)r["Balance"]));
             Assert.Equal(405m, register[1]);
             Assert.Equal(405m, register[2]);
         }
