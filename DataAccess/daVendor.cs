@@ -764,8 +764,7 @@ namespace DataAccess
 
         /// <summary>
         /// Returns the number of bill, check and ledger rows that reference the supplier. The
-        /// counting rules match Delete. Unlike MergeVendors, this does not count vehicle sale lines
-        /// on the sales commission account.
+        /// counting rules match Delete.
         /// </summary>
         public int GetNumTimes(int vendorID)
         {
@@ -806,7 +805,7 @@ namespace DataAccess
 
                     UNION ALL
                     SELECT COUNT(*) AS counter FROM VehicleSaleDetails
-                    WHERE LedgerAccountID = @LedgerAccountID
+                    WHERE LedgerAccountID = @SalesCommissionID
                     AND ControlID = @ControlID) AS tmp";
 
             SqlConnection myConn = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
@@ -816,6 +815,7 @@ namespace DataAccess
                 myConn.Open();
                 SqlCommand myCommand = new SqlCommand(qry, myConn);
                 myCommand.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.AccountsPayable);
+                myCommand.Parameters.AddWithValue("@SalesCommissionID", Pelbeza.LedgerAccountMapping.SalesCommission);
                 myCommand.Parameters.AddWithValue("@ControlID", vendorID);
                 returnInt = Pelbeza.NullHandler.ToInt32(myCommand.ExecuteScalar());
             }
@@ -842,8 +842,9 @@ namespace DataAccess
             int numTimes = 0;
 
             // Counts how many times the ID is referenced. Header tables match on VendorID; detail
-            // tables match on ControlID, but only on the accounts payable account. SUM over UNION
-            // ALL adds the counts together, so 2 bills plus 3 check lines gives 5.
+            // tables match on ControlID, but only on the accounts payable account, and vehicle sale
+            // lines on the sales commission account. SUM over UNION ALL adds the counts together,
+            // so 2 bills plus 3 check lines gives 5.
             string qry = @"SELECT SUM(counter) FROM
                     (SELECT COUNT(*) AS counter FROM BillHeader
                     WHERE VendorID = @ControlID
@@ -879,7 +880,7 @@ namespace DataAccess
 
                     UNION ALL
                     SELECT COUNT(*) AS counter FROM VehicleSaleDetails
-                    WHERE LedgerAccountID = @LedgerAccountID
+                    WHERE LedgerAccountID = @SalesCommissionID
                     AND ControlID = @ControlID) AS tmp";
 
             SqlConnection myConn = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());
@@ -889,6 +890,7 @@ namespace DataAccess
                 myConn.Open();
                 SqlCommand myCommand = new SqlCommand(qry, myConn);
                 myCommand.Parameters.AddWithValue("@LedgerAccountID", Pelbeza.LedgerAccountMapping.AccountsPayable);
+                myCommand.Parameters.AddWithValue("@SalesCommissionID", Pelbeza.LedgerAccountMapping.SalesCommission);
                 myCommand.Parameters.AddWithValue("@ControlID", vendorID);
                 numTimes = Pelbeza.NullHandler.ToInt32(myCommand.ExecuteScalar());
 

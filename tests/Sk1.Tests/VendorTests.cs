@@ -39,7 +39,7 @@ namespace Sk1.Tests
             Assert.False(vendor.GoodVendorID(dup));
             Assert.Equal(3L, Convert.ToInt64(Db.Scalar(@"SELECT (SELECT COUNT(*) FROM BillHeader WHERE VendorID = @p0) + (SELECT COUNT(*) FROM CheckDetails WHERE ControlID = @p0 AND LedgerAccountID = 2000)
                 + (SELECT COUNT(*) FROM VehicleSaleDetails WHERE ControlID = @p0 AND LedgerAccountID = 6100)", keep)));
-            Assert.Equal(2, vendor.GetNumTimes(keep));
+            Assert.Equal(3, vendor.GetNumTimes(keep));
             Assert.Equal(5300, vendor.GetDefaultLedgerAccount(keep));
             Assert.Equal(keep, vendor.GetVendorID("Parts " + tag));
             Assert.True(vendor.GoodVendorName("PARTS " + tag.ToUpper()));
@@ -53,6 +53,9 @@ namespace Sk1.Tests
             Assert.Equal("Warranty Co " + tag, vendor.GetVendorName(warranty));
             Assert.Equal("Tyler", Db.Scalar("SELECT City FROM Vendors WHERE VendorID = @p0", warranty));
             Assert.False(vendor.Delete(keep));
+            int commissioned = NewVendor("Finder " + tag, "Vendor");
+            Db.Execute("INSERT INTO VehicleSaleDetails (VehicleID, LedgerAccountID, ControlID, Amount) VALUES (0, 6100, @p0, 75)", commissioned);
+            Assert.False(vendor.Delete(commissioned));
             Assert.True(vendor.Delete(warranty));
             Assert.False(vendor.GoodCompanyName("Warranty Co " + tag));
         }
