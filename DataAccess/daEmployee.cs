@@ -758,7 +758,7 @@ namespace DataAccess
         /// </summary>
         public bool Delete(int employeeID)
         {
-            bool deleted = true;
+            bool deleted = false;
             int counter = 0;
 
             // Adds up every reference to this ID across the listed tables. UNION ALL keeps equal
