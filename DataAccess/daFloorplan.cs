@@ -159,9 +159,6 @@ namespace DataAccess
                             dtbl.Columns.Add("Memo", typeof(string));
                             dtbl.Columns.Add("LedgerAccountID", typeof(int));
                             dtbl.Columns.Add("ControlID", typeof(int));
-                            // This column exists only on the insert path. The update path builds
-                            // its table without it, so rewritten lines take the schema's default
-                            // for InCostOverride, which is also 1.
                             dtbl.Columns.Add("InCostOverride", typeof(bool));
 
                             // Rows whose Amount is null or converts to an empty string are
@@ -276,6 +273,7 @@ namespace DataAccess
                             dtbl.Columns.Add("Memo", typeof(string));
                             dtbl.Columns.Add("LedgerAccountID", typeof(int));
                             dtbl.Columns.Add("ControlID", typeof(int));
+                            dtbl.Columns.Add("InCostOverride", typeof(bool));
 
                             for (int i = 0; i <= floorplanDetail.Rows.Count - 1; i++)
                             {
@@ -287,6 +285,7 @@ namespace DataAccess
                                     dr["Amount"] = floorplanDetail.Rows[i]["Amount"].ToString();
                                     dr["ControlID"] = NullHandler.ToInt32(floorplanDetail.Rows[i]["ControlID"]);
                                     dr["Memo"] = floorplanDetail.Rows[i]["Memo"].ToString();
+                                    dr["InCostOverride"] = true;
                                     dtbl.Rows.Add(dr);
                                 }
                             }
@@ -305,6 +304,8 @@ namespace DataAccess
                                 bc.ColumnMappings.Add(cmap4);
                                 SqlBulkCopyColumnMapping cmap5 = new SqlBulkCopyColumnMapping("Memo", "Memo");
                                 bc.ColumnMappings.Add(cmap5);
+                                SqlBulkCopyColumnMapping cmap6 = new SqlBulkCopyColumnMapping("InCostOverride", "InCostOverride");
+                                bc.ColumnMappings.Add(cmap6);
 
                                 // Bulk-copy errors on this path are passed on to the outer catch,
                                 // so Commit is skipped.
