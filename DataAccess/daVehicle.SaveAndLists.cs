@@ -897,13 +897,14 @@ namespace DataAccess
                // Each vehicle runs two updates that flip the sign of its ledger amounts, and both
                // apply only when the matching Deals row has a TradeAllowance of exactly 0. The
                // inventory update also requires Amount > 0, so running it again does not flip
-               // those rows back. The cost-of-sales update has no such check, so each run flips
-               // its sign again.
+               // those rows back. The cost-of-sales update runs only when the inventory update
+               // flipped a row, so a second run leaves its sign alone too.
                sqlCommand = @"UPDATE VehicleSaleDetails SET Amount = Amount * -1 
                                 WHERE LedgerAccountID = @Inventory
                                 AND VehicleID = @VehicleID 
                                 AND Amount >0
                                 AND (SELECT TradeAllowance FROM Deals WHERE DealID = @VehicleID) = 0
+                        IF @@ROWCOUNT > 0
                         UPDATE VehicleSaleDetails SET Amount = Amount * -1 
                                 WHERE LedgerAccountID = @CostOfSales
                                 AND VehicleID = @VehicleID 
@@ -948,6 +949,8 @@ namespace DataAccess
                 sqlComm.Parameters.AddWithValue("@LedgerAccountID", LedgerAccountMapping.VehicleInventory);
                 rd = sqlComm.ExecuteReader();
 
+                // A new table, so the bill lines are not merged into the vehicle rows loaded above.
+                dT = new DataTable();
                 dT.Load(rd);
 
                 for (int i = 0; i < dT.Rows.Count; i++)

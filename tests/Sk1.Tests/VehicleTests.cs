@@ -143,6 +143,22 @@ namespace Sk1.Tests
         }
 
         [Fact]
+        public void AnOrphanedTradesCostOfSalesIsFlippedOnlyOnce()
+        {
+            int inventory = LedgerAccountMapping.VehicleInventory = Make.Account("Asset"), cost = LedgerAccountMapping.VehicleCost = Make.Account("Asset");
+            int sold = SaveWithStatus("O" + Unique(), 1, new DateTime(2020, 1, 1), 0m, new DateTime(2024, 6, 1));
+            Db.Execute("INSERT INTO Deals (DealID, TradeAllowance) VALUES (@p0, 0)", sold);
+            Db.Execute("INSERT INTO VehicleSaleDetails (VehicleID, LedgerAccountID, ControlID, Amount) VALUES (@p0, @p1, 0, 500)", sold, inventory);
+            Db.Execute("INSERT INTO VehicleSaleDetails (VehicleID, LedgerAccountID, ControlID, Amount) VALUES (@p0, @p1, 0, -500)", sold, cost);
+            Assert.Empty(MessageBoxes.Capture(() =>
+            {
+                new daVehicle().ZeroOutOrphanedTrades();
+                new daVehicle().ZeroOutOrphanedTrades();
+            }));
+            Assert.Equal(new[] { -500m, 500m }, new[] { inventory, cost }.Select(a => Convert.ToDecimal(Db.Scalar("SELECT Amount FROM VehicleSaleDetails WHERE VehicleID = @p0 AND LedgerAccountID = @p1", sold, a))));
+        }
+
+        [Fact]
         public void ADayFirstClientSavesTheInDateItWasGivenAndHighMileageLoads()
         {
             int id = 0;
