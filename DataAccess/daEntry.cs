@@ -334,8 +334,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Returns the first entry after currentID with a date on or after thisDate and a higher
-        /// ID, or 0.
+        /// Returns the first entry after currentID in date-then-ID order, or 0.
         /// </summary>
         public int GetNextEntryID(int currentID, DateTime thisDate)
         {
@@ -344,8 +343,8 @@ namespace DataAccess
             if (currentID != 0)
             {  // 0 is a new record  (No ID available yet without saving)
                 string query = @"SELECT EntryID FROM JournalEntryHeader 
-                                    WHERE EntryDate >= @EntryDate 
-                                    AND EntryID > @EntryID
+                                    WHERE EntryDate > @EntryDate 
+                                    OR (EntryDate = @EntryDate AND EntryID > @EntryID)
                                     ORDER BY EntryDate, EntryID";
                 
                 SqlConnection cnn = new SqlConnection(Pelbeza.UtilityCode.GetConnectionString());

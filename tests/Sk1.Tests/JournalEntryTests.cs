@@ -73,6 +73,8 @@ namespace Sk1.Tests
             Assert.Equal(c, entry.GetPreviousEntryID(0, day));
             Assert.Equal(b, entry.GetNextEntryID(a, day));
             Assert.Equal(0, entry.GetNextEntryID(c, day.AddDays(1)));
+            int earlier = NewEntry(day.AddDays(-1), "nav earlier", Lines());
+            Assert.Equal(a, entry.GetNextEntryID(earlier, day.AddDays(-1)));
         }
 
         [Fact]
