@@ -94,7 +94,7 @@ namespace Sk1.Tests
             LedgerAccountMapping.Save("Account25", 2500);
             LedgerAccountMapping.MapLedgerAccounts();
             string last = "Pay" + Guid.NewGuid().ToString("N").Substring(0, 8), check = last.Substring(3, 6);
-            daEmployee employee = new daEmployee { LastName = last, FirstName = "Ann", MiddleName = "", SocialSecurityNumber = "123-45-6789", Street = "2 Elm", City = "Dayton", State = "OH", Zip = "45402", MainPhone = "", SecondaryPhone = "", TerminationDate = UtilityCode.MinDate };
+            daEmployee employee = Make.Blank(new daEmployee { LastName = last, FirstName = "Ann", TerminationDate = UtilityCode.MinDate });
             DateTime today = DateTime.Today;
             int oldBank = new Random().Next(1000, 4999), newBank = oldBank + 5000;
             daEarningsRecord moved = Paycheck(1000m, 100m);
